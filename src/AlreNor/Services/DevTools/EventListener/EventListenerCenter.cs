@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AlreNor.Services.DevTools.EventListener
+{
+    public static class EventListenerCenter
+    {
+        private static readonly Dictionary<string, ListenerPool> Pools = new Dictionary<string, ListenerPool>();
+        public static ListenerPool Default => GetPool("default");
+
+        public static void Subscribe<T>(string key, GameObject target, Action<T, T> action, Func<T, T, bool> filter = null) => Default.SubscribeUntilDestroy(key, target, action, filter);
+        public static void Subscribe<T>(string key, GameObject target, Action<T> action, Func<T, bool> filter = null) => Subscribe<T>(key, target, (newValue, oldValue) => action(newValue), filter != null ? (newValue, oldValue) => filter(newValue) : (Func<T, T, bool>)null);
+
+        public static void TriggerEvent<T>(string key, T value) => Default.Trigger(key, value);
+
+        public static ListenerPool GetPool(string key = "default")
+        {
+            if (Pools.ContainsKey(key))
+                return Pools[key];
+            var newPool = new ListenerPool();
+            Pools.Add(key, newPool);
+            return newPool;
+        }
+
+        public static void DestroyPool(string key)
+        {
+            if (Pools.ContainsKey(key))
+                Pools.Remove(key);
+        }
+    }
+}

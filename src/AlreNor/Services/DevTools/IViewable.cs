@@ -1,0 +1,7 @@
+namespace AlreNor.Services.DevTools
+{
+    public interface IViewable<T>
+    {
+        T GetView();
+    }
+}

@@ -1,0 +1,23 @@
+	using System;
+	using AlreNor.Libs.JSON;
+
+	namespace AlreNor.Services.DevTools.Request
+	{
+		/// <summary>
+		/// Represents an error from API.
+		/// </summary>
+		public class AlreNorError : Exception{
+			
+			public ERROR_STATUS Code {get;private set;}
+			
+			public AlreNorError(JSONObject json) : base(json["message"])
+			{
+				Code = (ERROR_STATUS) json["code"].AsInt;
+			}
+
+			public AlreNorError(ERROR_STATUS code, string message) : base(message)
+			{
+				Code = code;
+			}
+		}
+	}

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using UnityEngine;
+using RSG;
+using AlreNor.Services.MetaGame;
+using AlreNor.Services.DevTools.Request;
+using AlreNor.Libs.JSON;
+using AlreNor.Services.DevTools;
+using AlreNor.Tools.Logger;
+using AlreNor.Services.GamingCloud;
+using AlreNor.Tools.Cache;
+using AlreNor.Services.DevTools.Cache;
+using AlreNor.Tools.BabyLogger;
+using AlreNor.Tools.Facebook;
+
+namespace AlreNor.Services.MetaGame
+{
+    public static class Friendship
+    {
+        public static IPromise<List<User>> SearchAlreNorUser(string prefix)
+        {
+            Promise<List<User>> prm = new Promise<List<User>>();
+
+            if (!Session.Instance.IsOpen)
+            {
+                prm.Reject(new AlreNorError(ERROR_STATUS.NOT_LOGGED_IN, "You are not logged in."));
+                return prm;
+            }
+
+            JSONObject parameters = new JSONObject();
+            parameters.Add("prefix", (JSONNode)prefix);
+
+            RequestHandler.Post(
+                "/friendship/search",
+                parameters
+            ).Then(
+                res =>
+                {
+                    List<User> result = new List<User>();
+                    var dirs = res.Data["users"].AsArray;
+
+                    if (dirs == null)
+                    {
+                        prm.Reject(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "Could not parse JSONObject."));
+                        return;
+                    }
+                    
+                    foreach (JSONObject dir in dirs)
+                    {
+                        result.Add(new User(dir));
+                    }
+
+                    prm.Resolve(result);
+                }).Catch(
+                err =>
+                {
+                    prm.Reject(err);
+                }).Done();
+            return prm;
+        }
+
+        public static IPromise<APIResponse> ImportAllFacebookFriends(bool forceAdd)
+        {
+            return FetchAllFacebookriends ()
+                .Then(array => AddFacebookFriends (array, forceAdd));
+        }
+
+        public static IPromise<JSONArray> FetchAllFacebookriends ()
+        {
+            var fb = new FBDelegate ("/me/friends?fields=id", null);
+            fb.StartCall ();
+
+            return fb.ResultPromise.Then (dir =>
+            {
+                var friends = dir ["data"].AsArray;
+                var array = new JSONArray ();
+                foreach (JSONObject friend in friends)
+                {
+                    array.Add((JSONNode)friend["id"].AsString);
+                }
+                return array;
+            });
+        }
+
+        public static IPromise<APIResponse> AddFacebookFriends (JSONArray facebookIds, bool forceAdd)
+        {
+            if (facebookIds.Count == 0)
+            {
+                var prm = new Promise<APIResponse>();
+                prm.Resolve(APIResponse.SuccessResponse);
+                return prm;
+            }
+            
+            var url = forceAdd ? "/friendship/add/facebook/friends" : "/friendship/add/facebook";
+            return RequestHandler.Post(url, 
+                new JSONObject().Accumulate("facebook_ids", facebookIds.ToString()) as JSONObject);
+        }
+
+        public static IPromise<APIResponse> AddFacebookFriend (string facebookId, bool forceAdd)
+        {
+            var array = new JSONArray();
+            array.Add(facebookId);
+            return AddFacebookFriends(array, forceAdd);
+        }
+   }
+}

@@ -1,0 +1,495 @@
+using AlreNor.Libs.JSON;
+using AlreNor.Services.DevTools;
+using AlreNor.Services.DevTools.Request;
+using AlreNor.Services.MetaGame.Achievements;
+using AlreNor.Services.MetaGame.Achievements.Model;
+using AlreNor.Services.MetaGame.Money;
+using AlreNor.Services.UI.UltimateConsole;
+using AlreNor.Tools.Extensions;
+using Newtonsoft.Json.Linq;
+using RSG;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace AlreNor.Services.MetaGame.Shop
+{
+    [Serializable]
+    public class ShopProduct : JSONBasedClass, ICloneable, IComparable<ShopProduct>
+    {
+        public string CategoryId { get; private set; }
+
+        public ShopCategory Category { get; private set; }
+
+        public string ProductId { get; private set; }
+
+        public ShopProduct.LEVELS Level { get; private set; }
+
+        public string IconURL { get; private set; }
+
+        public string NameLocale { get; private set; }
+
+        public string Name { get; private set; }
+
+        public ShopProductPrices Prices { get; private set; }
+
+        public int Promotion { get; private set; }
+
+        public Dictionary<string, ShopProductAsset> Assets { get; private set; }
+
+        public List<string> AchievementIds { get; private set; }
+
+        public JSONObject CategoryFields { get; private set; }
+
+        public JSONObject CustomData { get; private set; }
+
+        public bool NotBuyable { get; private set; }
+
+        public bool NotInChest { get; private set; }
+
+        public bool Released { get; private set; }
+
+        public int Order { get; private set; }
+
+        public List<string> Tags { get; private set; }
+
+        public int Quantity { get; private set; }
+
+        public bool Activated { get; set; }
+
+        public bool IsOwned => this.Quantity > 0;
+
+        public string CategoryProductId => this.CategoryId + "_" + this.ProductId;
+
+        public string CategoryLevelProductId
+        {
+            get
+            {
+                return this.CategoryId + "_" + this.Level.ToString() + "_" + this.ProductId;
+            }
+        }
+
+        public string CategoryLevelOrderProductId
+        {
+            get
+            {
+                return this.CategoryId + "_" + this.Level.ToString() + "_" + (this.Order * 0.0001f).ToString() + "_" + this.ProductId;
+            }
+        }
+
+        public ShopProduct()
+        {
+            this.Prices = new ShopProductPrices();
+            this.AchievementIds = new List<string>();
+            this.Released = true;
+            this.Tags = new List<string>();
+            this.CategoryFields = new JSONObject();
+            this.CustomData = new JSONObject();
+        }
+
+        public ShopProduct(JSONObject json, ShopCategory category = null)
+          : this()
+        {
+            this.Init(json, category);
+        }
+
+        public ShopProduct(JObject job, ShopCategory category = null)
+              : this()
+        {
+            if (job == null)
+                return;
+            this.CategoryId = job["category_id"].ToString();
+            this.ProductId = job["product_id"].ToString();
+            this.Level = (ShopProduct.LEVELS)(int)job["level"];
+            this.Promotion = (int)job["promotion"];
+            this.IconURL = job["icon_url"].ToString();
+            this.NameLocale = job["name_locale"].ToString();
+            this.Name = job["name"].ToString();
+            this.Quantity = ShopController.GetSkinExit(this.ProductId);
+            this.Activated = (bool)job["activated"];
+            this.NotBuyable = (bool)job["notBuyable"];
+            this.NotInChest = (bool)job["notInChest"];
+            this.Released = (bool)job["released"];
+            this.Order = (int)job["order"];
+        }
+
+        public override void Init(JSONObject json)
+        {
+            this.Init(json, (ShopCategory)null);
+        }
+
+        public virtual void Init(JSONObject json, ShopCategory category)
+        {
+            if (!object.ReferenceEquals((object)category, (object)null))
+                this.Category = category;
+            if (json == null)
+                return;
+            this.CategoryId = json["category_id"].AsString;
+            this.ProductId = json["product_id"].AsString;
+            this.Level = (ShopProduct.LEVELS)json["level"].AsInt;
+            this.Promotion = json["promotion"].AsInt;
+            this.IconURL = json["icon_url"].AsString;
+            this.NameLocale = json["name_locale"].AsString;
+            this.Name = json["name"].AsString;
+            if (json.Has("assets"))
+                this.Assets = json["assets"].AsObject.ConvertIntoDictionary<ShopProductAsset>();
+            this.Prices = new ShopProductPrices(json["prices"].AsObject);
+            this.Quantity = json["quantity"].AsInt;
+            this.Activated = json["activated"].AsBool;
+            this.NotBuyable = json["notBuyable"].AsBool;
+            this.NotInChest = json["notInChest"].AsBool;
+            this.Released = json["released"].AsBool;
+            this.Order = json["order"].AsInt;
+            this.CustomData = json["custom"].AsObject;
+            if (json["tags"] != (JSONNode)null && json["tags"].AsArray != (JSONNode)null)
+            {
+                JSONArray asArray = json["tags"].AsArray;
+                this.Tags.Clear();
+                for (int index = 0; index < asArray.Count; ++index)
+                    this.Tags.Add(asArray[index].AsString);
+            }
+            if (json["achievement_ids"] != (JSONNode)null && json["achievement_ids"].AsArray != (JSONNode)null)
+            {
+                JSONArray asArray = json["achievement_ids"].AsArray;
+                this.AchievementIds.Clear();
+                for (int index = 0; index < asArray.Count; ++index)
+                    this.AchievementIds.Add(asArray[index].AsString);
+            }
+            this.GetCategory(json["category"].AsObject).Then<ShopCategory>((Action<ShopCategory>)(a =>
+            {
+                this.CategoryFields = new JSONObject();
+                foreach (ShopCategory.Field field in (IEnumerable<ShopCategory.Field>)this.Category.Fields)
+                    this.CategoryFields[field.Name] = json[field.Name];
+            }));
+        }
+
+        public override JSONObject ToJSON()
+        {
+            JSONArray jsonArray1 = new JSONArray();
+            foreach (string tag in (IEnumerable<string>)this.Tags)
+                jsonArray1.Add((JSONNode)tag);
+            JSONArray jsonArray2 = new JSONArray();
+            foreach (string achievementId in (IEnumerable<string>)this.AchievementIds)
+                jsonArray2.Add((JSONNode)achievementId);
+            JSONObject jsonObject = new JSONObject()
+            {
+                {
+                    "category_id",
+                    (JSONNode)this.CategoryId
+                },
+                {
+                    "product_id",
+                    (JSONNode)this.ProductId
+                },
+                {
+                    "level",
+                    (JSONNode)(int)this.Level
+                },
+                {
+                    "promotion",
+                    (JSONNode)this.Promotion
+                },
+                {
+                    "icon_url",
+                    (JSONNode)this.IconURL
+                },
+                {
+                    "name_locale",
+                    (JSONNode)this.NameLocale
+                },
+                {
+                    "name",
+                    (JSONNode)this.Name
+                },
+                {
+                    "assets",
+                    (JSONNode)this.Assets.ConvertToJSON<ShopProductAsset>()
+                },
+                {
+                    "prices",
+                    (JSONNode)this.Prices.ToJSON()
+                },
+                {
+                    "quantity",
+                    (JSONNode)this.Quantity
+                },
+                {
+                    "activated",
+                    (JSONNode)this.Activated
+                },
+                {
+                    "notBuyable",
+                    (JSONNode)this.NotBuyable
+                },
+                {
+                    "notInChest",
+                    (JSONNode)this.NotInChest
+                },
+                {
+                    "released",
+                    (JSONNode)this.Released
+                },
+                {
+                    "order",
+                    (JSONNode)this.Order
+                },
+                {
+                    "tags",
+                    (JSONNode)jsonArray1
+                },
+                {
+                    "custom",
+                    (JSONNode)this.CustomData
+                },
+                {
+                    "sku",
+                    (JSONNode)this.ProductId
+                },
+                {
+                    "achievement_ids",
+                    (JSONNode)jsonArray2
+                }
+            };
+            foreach (string key in (IEnumerable<string>)this.CategoryFields.Keys)
+            {
+                if (this.CategoryFields[key] != (JSONNode)null)
+                    jsonObject[key] = this.CategoryFields[key];
+            }
+            return jsonObject;
+        }
+
+        public override string GetPageIndex(string pageIndexKey = "")
+        {
+            return this.CategoryLevelProductId;
+        }
+
+        public IPromise<ShopCategory> GetCategory(JSONObject fallbackJSON = null)
+        {
+            bool allowCache = false;
+            return ((object)this.Category == null ? ShopSDK.GetCategory(this.CategoryId, allowCache, fallbackJSON, this) : Promise<ShopCategory>.Resolved(this.Category)).Then<ShopCategory>((Func<ShopCategory, ShopCategory>)(newCategory =>
+            {
+                this.Category = newCategory;
+                return this.Category;
+            }));
+        }
+
+        public IPromise<Sprite> GetIcon()
+        {
+            return this.IconURL == null ? Promise<Sprite>.Rejected((Exception)new AlreNorError(ERROR_STATUS.NETWORK_ERROR, "No icon url was found.")) : Media.GetSprite(this.IconURL, false, false);
+        }
+
+        public bool AddAsset(string key, ShopProductAsset shopProductAsset)
+        {
+            if (this.Assets.ContainsKey(key))
+                return false;
+            this.Assets.Add(key, shopProductAsset);
+            return true;
+        }
+
+        public bool RemoveAsset(string key)
+        {
+            if (!this.Assets.ContainsKey(key))
+                return false;
+            this.Assets.Remove(key);
+            return true;
+        }
+
+        public ShopProductAsset GetAsset(string key)
+        {
+            return this.Assets.ContainsKey(key) ? this.Assets[key] : (ShopProductAsset)null;
+        }
+
+        public Dictionary<CURRENCY, ShopProductPrice> GetPrices()
+        {
+            return this.Prices.Prices;
+        }
+
+        public int GetPrice(CURRENCY currency)
+        {
+            return this.Prices.GetPrice(currency);
+        }
+
+        public IPromise<AchievementThreshold> GetAchievementThreshold(bool isAdmin = false)
+        {
+            return this.GetAchievementThresholds(isAdmin).Then<AchievementThreshold>((Func<List<AchievementThreshold>, IPromise<AchievementThreshold>>)(thresholds => thresholds.Count > 0 ? Promise<AchievementThreshold>.Resolved(thresholds[0]) : Promise<AchievementThreshold>.Rejected((Exception)new Exception("This shop product is not linked to any achievement"))));
+        }
+
+        public IPromise<List<AchievementThreshold>> GetAchievementThresholds(bool isAdmin = false)
+        {
+            return AchievementsSDK.GetAll(isAdmin, false).Then<List<AchievementThreshold>>((Func<AchievementsCatalogue, List<AchievementThreshold>>)(achievementsCatalogue =>
+            {
+                List<AchievementThreshold> thresholds = new List<AchievementThreshold>();
+                foreach (string achievementId in this.AchievementIds)
+                {
+                    if (achievementsCatalogue.Achievements.ContainsKey(achievementId))
+                    {
+                        foreach (AchievementThreshold threshold in achievementsCatalogue.Achievements[achievementId].Thresholds)
+                        {
+                            if (threshold.Prize != (JSONNode)null && threshold.Prize.CategoryId == this.CategoryId && threshold.Prize.ProductId == this.ProductId)
+                                thresholds.Add(threshold);
+                        }
+                    }
+                }
+                return thresholds;
+            }));
+        }
+
+        public ShopProductRef GetProductRef()
+        {
+            return new ShopProductRef(this.ToJSON());
+        }
+
+        public IPromise<int> AddQuantity(int quantity, CURRENCY compensationCurrency = CURRENCY.NONE)
+        {
+            return this.TryAddQuantity(quantity, compensationCurrency).Then<int>((Func<OfferedProduct, IPromise<int>>)(addQuantity => Promise<int>.Resolved(this.Quantity)));
+        }
+
+        public IPromise<OfferedProduct> TryAddQuantity(
+          int quantity,
+          CURRENCY compensationCurrency = CURRENCY.NONE)
+        {
+            if (Quantity + quantity < 0)
+            {
+                return Promise<OfferedProduct>.Rejected(
+                    new Exception("Quantity value can not be less than 0"));
+            }
+
+            return this.CheckAuthorizedToAddQuantity(quantity).Then<OfferedProduct>((Func<bool, IPromise<OfferedProduct>>)(canAddQuantity =>
+            {
+                ShopProductRef productRef = this.GetProductRef();
+                productRef.Quantity = quantity;
+                if (canAddQuantity)
+                    this.Quantity += quantity;
+                return !canAddQuantity && compensationCurrency != CURRENCY.NONE ? this.OfferCompensation(quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation)))) : Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)null));
+            }));
+        }
+
+        public virtual IPromise<bool> CheckAuthorizedToAddQuantity(int quantity)
+        {
+            if (this.Quantity + quantity < 0)
+                return Promise<bool>.Rejected((Exception)new Exception("Quantity value can not be less than 0"));
+            if (this.Quantity + quantity <= 1)
+                return Promise<bool>.Resolved(true);
+            return this.GetCategory().Then<bool>((Func<ShopCategory, bool>)(category => category.MultiOwnership));
+        }
+
+        public IPromise<int> SetQuantity(int quantity, CURRENCY compensationCurrency)
+        {
+            return this.TrySetQuantity(quantity, compensationCurrency).Then<int>((Func<OfferedProduct, int>)(addQuantity => this.Quantity));
+        }
+
+        public IPromise<OfferedProduct> TrySetQuantity(int quantity, CURRENCY compensationCurrency)
+        {
+            if (quantity < 0)
+                return Promise<OfferedProduct>.Rejected((Exception)new Exception("Quantity value can not be less than 0"));
+            return this.CheckAuthorizedToAddQuantity(quantity - this.Quantity).Then<OfferedProduct>((Func<bool, IPromise<OfferedProduct>>)(canSetQuantity => this.GetCategory().Then<OfferedProduct>((Func<ShopCategory, IPromise<OfferedProduct>>)(category =>
+            {
+                ShopProductRef productRef = this.GetProductRef();
+                productRef.Quantity = quantity;
+                if (!canSetQuantity && compensationCurrency != CURRENCY.NONE)
+                    return this.OfferCompensation(this.Quantity - quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation))));
+                if (!category.MultiOwnership && quantity > 1)
+                    this.Quantity = 1;
+                else
+                    this.Quantity = quantity;
+                return Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)null));
+            }))));
+        }
+
+        public IPromise<Transaction> OfferCompensation(int quantity, CURRENCY currency)
+        {
+            JSONArray compensationTable = new JSONArray();
+            compensationTable.Add((JSONNode)10);
+            compensationTable.Add((JSONNode)50);
+            compensationTable.Add((JSONNode)300);
+            compensationTable.Add((JSONNode)1000);
+            int compensation = (int)compensationTable[(int)this.Level] * quantity;
+            return MoneyController.Earn(currency, compensation, TransactionSource.NONE).Then<Transaction>((Func<WalletView, IPromise<Transaction>>)(a =>
+            {
+                ShellLog.Log(ShellLog.LogSource.Shop, (object)("Offer financial compensation of " + (object)compensation + " " + currency.ToString() + " for shopProduct : " + this.Name));
+                return Promise<Transaction>.Resolved(new Transaction(currency, compensation, TransactionSource.NONE));
+            }));
+        }
+
+        public virtual object Clone()
+        {
+            return (object)new ShopProduct(this.ToJSON(), this.Category);
+        }
+
+        public override bool IsSame(JSONBasedClass other)
+        {
+            ShopProduct shopProduct = other as ShopProduct;
+            return !((JSONNode)shopProduct == (JSONNode)null) && shopProduct.ProductId == this.ProductId && shopProduct.CategoryId == this.CategoryId;
+        }
+
+        public override bool Update(JSONBasedClass other)
+        {
+            return this.Update(other, false);
+        }
+
+        public bool Update(JSONBasedClass other, bool keepUserData)
+        {
+            ShopProduct shopProduct = other as ShopProduct;
+            if ((JSONNode)shopProduct == (JSONNode)null)
+                return false;
+            bool flag = false;
+            List<string> localGameFields = new List<string>()
+            {
+                "Quantity",
+                "Activated"
+            };
+            foreach (string str in new List<string>()
+            {
+                "CategoryId",
+                "ProductId",
+                "Level",
+                "Promotion",
+                "IconURL",
+                "NameLocale",
+                "Name",
+                "Assets",
+                "Prices",
+                "Quantity",
+                "Activated",
+                "NotBuyable",
+                "NotInChest",
+                "Released",
+                "Order",
+                "Tags",
+                "CategoryFields",
+                "CustomData"
+            })
+            {
+                if (!localGameFields.Contains(str) || !keepUserData)
+                {
+                    PropertyInfo property = shopProduct.GetType().GetProperty(str);
+                    if (!(property == (PropertyInfo)null))
+                    {
+                        object obj = property.GetValue((object)shopProduct, (object[])null);
+                        object left = property.GetValue((object)this, (object[])null);
+                        if (obj != null && obj != left)
+                        {
+                            flag = true;
+                            property.SetValue((object)this, obj, (object[])null);
+                        }
+                    }
+                }
+            }
+            return flag;
+        }
+
+        public int CompareTo(ShopProduct shopProduct)
+        {
+            return string.Compare(this.CategoryLevelOrderProductId, shopProduct.CategoryLevelOrderProductId, StringComparison.Ordinal);
+        }
+
+        public enum LEVELS
+        {
+            SILVER,
+            GOLD,
+            EPIC,
+            LEGENDARY,
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using AlreNor.Libs.JSON;
+using System;
+using System.Linq;
+using UnityEngine;
+using AlreNor.Services.UI.UltimateConsole;
+
+namespace AlreNor.Tools.Extensions
+{
+    public static class ImageExtensions
+    {
+        static readonly Vector2 PIVOT = new Vector2(0.5f, 0.5f);
+
+        public static Sprite Rescale(this Sprite sprite, int width, int height, RESCALE_MODE fit = RESCALE_MODE.FIT)
+        {
+            var img = sprite.texture.Rescale(width, height, fit);
+            var spriteRect = new Rect(0, 0, width, height);
+            return Sprite.Create(img, spriteRect, PIVOT);
+        }
+
+        public static Texture2D Rescale(this Texture2D texture, int width, int height, RESCALE_MODE fit = RESCALE_MODE.FIT)
+        {
+            var wScale = width / (float)texture.width;
+            var hScale = height / (float)texture.height;
+            var scale = fit == RESCALE_MODE.COVER ? Mathf.Max(wScale, hScale) : Mathf.Min(wScale, hScale);
+            var scaled = new Rect(0, 0, texture.width * scale, texture.height * scale);
+            texture.Resize((int)scaled.width, (int)scaled.height);
+
+            return texture;
+        }
+
+		public static byte[] GetBytes(this Texture2D texture)
+		{
+            byte[] bytes = null;
+
+            try
+			{
+                bytes = texture.EncodeToPNG();
+                return bytes;
+            }
+            catch (Exception e)
+			{
+                ShellLog.LogError(e);
+                return bytes;
+            }
+		}
+
+        public static Texture2D LoadTexture(byte[] bytes)
+        {
+            if (bytes == null)
+                return null;
+
+            var texture = new Texture2D(2, 2);
+            texture.LoadImage(bytes);
+            return texture;
+        }
+    }
+}

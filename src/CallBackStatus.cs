@@ -1,0 +1,5 @@
+public enum CallBackStatus
+{
+    SUCCEED = 0,
+    FAILURE = 1,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace LevelDesign
+{
+	public class Coin : MonoBehaviour 
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Entities.Utils;
+using UnityEngine;
+using Entities.LevelDesign;
+
+
+namespace LevelDesign {
+    [CreateAssetMenu]
+    public class Level : ScriptableObject
+    {
+
+        public bool HasFixedComposition;
+
+        public List<Entities.LevelDesign.Difficulty> DifficultyComposition;
+
+        public List<Pattern> FixedComposition;
+
+    }
+
+}

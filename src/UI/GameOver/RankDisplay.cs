@@ -1,0 +1,16 @@
+using UI.InGame;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI.GameOver
+{
+    [RequireComponent(typeof(Text))]
+    public class RankDisplay : MonoBehaviour
+    {
+        private void Update()
+        {
+            string s = $"{RankIndicator.LastPlayerRank}";
+            GetComponent<Text>().text = $"{RankIndicator.LastPlayerRank}";
+        }
+    }
+}
