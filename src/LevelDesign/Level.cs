@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Entities.Utils;
 using UnityEngine;
 using Entities.LevelDesign;
 

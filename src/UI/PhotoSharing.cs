@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using AlreNor.Services.ExternalServices.Analytics;
-using AlreNor.Tools.Attribute;
 using AlreNor.Tools.Extensions;
 using NatShareU;
 using UnityEngine;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using AlreNor.Services.DevTools.EventListener;
-using AlreNor.Services.MetaGame.Monetization;
 using AlreNor.Services.CustomUserData;
 
 

@@ -1,7 +1,6 @@
 using LevelDesign;
 using UnityEngine;
 using UI.InGame;
-using AlreNor.Tools.Singletons;
 using AlreNor.Services.DevTools.EventListener;
 
 namespace Gameplay.Player

@@ -4,9 +4,7 @@ using AlreNor.Services.DevTools.EventListener;
 using System.Collections.Generic;
 using UnityEngine;
 using UI.InGame;
-using AlreNor.Tools.Singletons;
 using System.Collections;
-using AlreNor.Services.DevTools.Output;
 
 namespace Gameplay.Player
 {

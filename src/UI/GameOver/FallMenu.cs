@@ -1,4 +1,3 @@
-using AdvancedDeepLearning;
 using Challenges;
 using JetBrains.Annotations;
 using LevelDesign;

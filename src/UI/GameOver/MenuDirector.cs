@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Challenges;
-using DefaultNamespace;
 using Gameplay.Player;
 using LevelDesign;
 using AlreNor;

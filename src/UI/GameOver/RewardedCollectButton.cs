@@ -1,4 +1,3 @@
-using AdmobBannerUI;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.ExternalServices;
 using UI.Upgrade;

@@ -1,4 +1,3 @@
-using AdmobBannerUI;
 using LevelDesign;
 using AlreNor.Services.DevTools.EventListener;
 using AlreNor.Services.ExternalServices;

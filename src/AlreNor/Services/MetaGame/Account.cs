@@ -1,12 +1,7 @@
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.DevTools.Request;
-using AlreNor.Services.DevTools.Request.Handlers;
-using AlreNor.Libs.TransactionManager;
-using AlreNor.Libs.TransactionManager.Operations;
 using AlreNor.Libs.JSON;
-using AlreNor.Services.MetaGame.Time;
-using AlreNor.Tools.Logger;
 using RSG;
 using System;
 using UnityEngine;

@@ -5,11 +5,8 @@ using AlreNor.Services.MetaGame;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
-using AlreNor.Tools.Logger;
 using AlreNor.Services.GamingCloud;
-using AlreNor.Tools.Cache;
 using AlreNor.Services.DevTools.Cache;
-using AlreNor.Tools.BabyLogger;
 using AlreNor.Tools.Facebook;
 
 namespace AlreNor.Services.MetaGame

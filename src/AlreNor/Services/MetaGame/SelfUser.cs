@@ -1,13 +1,9 @@
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.GamingCloud;
-using AlreNor.Services.MetaGame.Mission;
 using AlreNor.Services.MetaGame.Money;
 using AlreNor.Services.MetaGame.Shop;
 using AlreNor.Libs.JSON;
-using AlreNor.Services.MetaGame.Time;
-using AlreNor.Tools.Logger;
-using AlreNor.Tools.Cache;
 using AlreNor.Tools.Extensions;
 using System;
 using System.Collections.Generic;

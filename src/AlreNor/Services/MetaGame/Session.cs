@@ -1,7 +1,5 @@
 using UnityEngine;
 using AlreNor.Services.Security;
-using fastJSON;
-using AlreNor.Tools.Logger;
 using AlreNor.Services.GamingCloud;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.DevTools;

@@ -4,8 +4,6 @@ using AlreNor.Services.MetaGame.DailyRewards.Model;
 using AlreNor.Services.MetaGame.DailyRewards.Unity;
 using AlreNor.Services.MetaGame.Shop;
 using AlreNor.Services.DevTools.Request;
-using AlreNor.Services.DevTools.Session;
-using AlreNor.Services.DevTools.Unity.Popup;
 using RSG;
 using UnityEngine;
 

@@ -5,12 +5,9 @@
  * master shelves for that category, highlights this item and asks the shop controller to activate
  * it.
  */
-using AlreNor.Services.Download;
-using AlreNor.Services.MetaGame.Inventory;
 using AlreNor.Services.MetaGame.Shop;
 using RSG;
 using TMPro;
-using UltimateLogger;
 using UnityEngine;
 using UnityEngine.UI;
 

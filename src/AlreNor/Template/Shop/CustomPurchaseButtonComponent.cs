@@ -3,7 +3,6 @@
  * the ShopProductComponent on the parent, tints the button from the currency's active settings and
  * shows the product's price in that currency.
  */
-using AlreNor.Services.MetaGame.Inventory;
 using AlreNor.Services.MetaGame.Money.Unity;
 using AlreNor.Services.MetaGame.Shop;
 using UnityEngine;

@@ -3,17 +3,13 @@
  * once it loads, and rebuilds the purchase buttons, one per currency with a non-zero price. Each
  * button gets this tile's object, from which it reads the price.
  */
-using AlreNor.Services.Dependancies;
 using RSG;
 using UnityEngine.Events;
 using AlreNor.Services.CustomUserData;
-using AlreNor.Services.Download;
-using AlreNor.Services.MetaGame.Inventory;
 using AlreNor.Services.MetaGame.Shop;
 using AlreNor.Tools.Extensions;
 using Newtonsoft.Json;
 using TMPro;
-using UltimateLogger;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -12,12 +12,7 @@ using AlreNor.Tools.Extensions;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Libs.JSON;
 using AlreNor.Tools;
-using AlreNor.Services.GamingCloud.UltimateStore;
-using UltimateLogger;
-using AlreNor.Libs.LocSDK.UL.MiniScripts;
 using AlreNor.Services.GamingCloud.WorkspaceSettings;
-using AlreNor.Libs.WriterEngine.DataLayout;
-using AlreNor.Services.GamingCloud.RuleSets;
 
 namespace AlreNor.Services.ExternalServices.Analytics
 {

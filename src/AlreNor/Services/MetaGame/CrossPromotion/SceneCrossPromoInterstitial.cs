@@ -1,11 +1,9 @@
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.GamingCloud;
-using AlreNor.Services.GamingCloud.Enums;
 using AlreNor.Tools.Extensions;
 using AlreNor.Tools.NET;
 using AlreNor.Tools.Unity;
-using AlreNor.UI;
 using RSG;
 using UnityEngine;
 using UnityEngine.SceneManagement;

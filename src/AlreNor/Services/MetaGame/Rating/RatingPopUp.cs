@@ -1,9 +1,6 @@
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools.Request;
-using AlreNor.Services.DevTools.Time;
 using AlreNor.Services.ExternalServices.Analytics;
-using AlreNor.Services.UI.Animations.Groups;
-using AlreNor.Services.UI.Animations.Presets;
 using RSG;
 using System;
 using UnityEngine;
