@@ -33,7 +33,7 @@ public static class PromiseExtensions
 					prm.Reject(err);
 				});
 			});
-		});
+		}).Catch(err => prm.Reject(err));
 		return prm;
 	}
 	public static Promise<T2> ThenInMainThread<T2>(this IPromise promise, Func<IPromise<T2>> func)
@@ -49,7 +49,7 @@ public static class PromiseExtensions
 					prm.Reject(err);
 				});
 			});
-		});
+		}).Catch(err => prm.Reject(err));
 		return prm;
 	}
 	public static Promise<T> CatchInMainThread<T>(this IPromise<T> promise, Action<Exception> func)

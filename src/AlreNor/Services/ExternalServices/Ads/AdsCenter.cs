@@ -412,7 +412,7 @@ namespace AlreNor.Services.ExternalServices.Ads
         public IPromise<bool> DisplayInterstitial(string location = null)
         {
             ShowLoadingScreen();
-            return WaitUntilIntialized().Then(_ =>
+            return WaitUntilIntialized().Then(() =>
             {
                 if (_provider.IsInterstitialReady)
                 {
@@ -536,7 +536,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 		public IPromise<ActionToken> DisplayRewarded(string location = null)
         {
             ShowLoadingScreen();
-            return WaitUntilIntialized().Then(_ =>
+            return WaitUntilIntialized().Then(() =>
             {
                 Promise<ActionToken> result = new Promise<ActionToken>();
                 Func<string, ActionToken> shownCallback = token =>

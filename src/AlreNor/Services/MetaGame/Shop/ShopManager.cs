@@ -15,7 +15,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 throw new Exception("ShopProduct Prefab was not defined");
             foreach (GameObject child in this.ProductsContainer.GetChildren())
                 UnityEngine.Object.Destroy((UnityEngine.Object)child);
-            ShopController.GetCatalogue(false).Then<ShopCatalogue>((Action<ShopCatalogue>)(catalogue =>
+            ShopController.GetCatalogue(false).Then((Action<ShopCatalogue>)(catalogue =>
             {
                 foreach (ShopCategory shopCategory in catalogue.Catalogue.Values)
                 {

@@ -156,7 +156,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 for (int index = 0; index < asArray.Count; ++index)
                     this.AchievementIds.Add(asArray[index].AsString);
             }
-            this.GetCategory(json["category"].AsObject).Then<ShopCategory>((Action<ShopCategory>)(a =>
+            this.GetCategory(json["category"].AsObject).Then((Action<ShopCategory>)(a =>
             {
                 this.CategoryFields = new JSONObject();
                 foreach (ShopCategory.Field field in (IEnumerable<ShopCategory.Field>)this.Category.Fields)
