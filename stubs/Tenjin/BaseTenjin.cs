@@ -1,0 +1,23 @@
+// Stand-in for the Tenjin SDK (BaseTenjin): sends nothing, logs each event and transaction with its values
+// to the console.
+using UnityEngine;
+
+public class BaseTenjin : MonoBehaviour
+{
+    public void SendEvent(string eventName)
+    {
+        Debug.Log("Tenjin event: " + eventName);
+    }
+
+    public void SendEvent(string eventName, string eventValue)
+    {
+        Debug.Log("Tenjin event: " + eventName + " value=" + eventValue);
+    }
+
+    public void Transaction(string productId, string currencyCode, int quantity, double unitPrice, string transactionId,
+        string receipt, string signature)
+    {
+        Debug.Log("Tenjin transaction: productId=" + productId + " currencyCode=" + currencyCode + " quantity=" + quantity +
+                  " unitPrice=" + unitPrice + " transactionId=" + transactionId + " receipt=" + receipt + " signature=" + signature);
+    }
+}

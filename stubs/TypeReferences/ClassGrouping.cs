@@ -1,0 +1,9 @@
+// Stand-in for the TypeReferences library (TypeReferences.ClassGrouping): the rest of it is in
+// src/TypeReferences/ClassTypeReference.cs.
+namespace TypeReferences
+{
+    public enum ClassGrouping
+    {
+        ByNamespaceFlat,
+    }
+}
