@@ -1,7 +1,6 @@
 using UnityEngine;
 using AlreNor.Services.MetaGame.CrossPromotion;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using AlreNor.Services.ExternalServices.Analytics;
 using System.Collections.Generic;
 
