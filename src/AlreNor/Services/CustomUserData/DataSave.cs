@@ -66,7 +66,7 @@ namespace AlreNor.Services.CustomUserData {
 			var data = new JSONObject {
 				{ "custom_user_data", _Instance._cachedData.ConvertToJSON() }
 			};
-			return DataLoader.GetOne<APIResponse>(PUSH_URL, data: data, authorizationHeader: true);
+			return DataLoader.GetOne<APIResponse>(PUSH_URL, null, data);
 		}
 
 		public static T Get<T>(string key) {
@@ -90,7 +90,7 @@ namespace AlreNor.Services.CustomUserData {
 			var data = new JSONObject();
 			var listKey = DataCache.GetJSONArray(CACHE_KEY);
 			data.Add("containers_id", listKey);
-			return RequestHandler.Post(PULL_URL, data: data, authorizationHeader: true).Then(response => {
+			return RequestHandler.Post(PULL_URL, data).Then(response => {
 					var jsonResponse = response.Data;
 					if (jsonResponse.Has("custom_user_data")) {
 						foreach (var key in (jsonResponse["custom_user_data"] as JSONObject).Keys) {

@@ -34,7 +34,7 @@ namespace AlreNor.Services.GamingCloud
 			json.Add("firstname", firstName);
 			json.Add("lastname", lastName);
 
-            return RequestHandler.PostAsAdminForStageProd("/admin/member/create", json, forceNoSession:true)
+            return RequestHandler.PostAsAdminForStageProd("/admin/member/create", json, noCredentials:true)
 
             .Then(apiResponses =>
             {
@@ -59,7 +59,7 @@ namespace AlreNor.Services.GamingCloud
 			json.Add("mail", mail);
 			json.Add("password", password);
 
-			return RequestHandler.PostAsAdminForStageProd("/admin/member/login", json, forceNoSession:true)
+			return RequestHandler.PostAsAdminForStageProd("/admin/member/login", json, noCredentials:true)
 
             .Then(apiResponses =>
             {
@@ -92,7 +92,7 @@ namespace AlreNor.Services.GamingCloud
         {
             return DataLoader.GetMap<Organization>(
                 "/admin/member/get/applications", "memberships", null, "MEMBER_APPLICATIONS", false,
-                null, true, false, true, false
+                null, true, false, false, true
             );
         }
 	}

@@ -41,7 +41,7 @@ namespace AlreNor.Tools.Class
             get { return _currentDelay; }
         }
 
-        public ExponentialBackOff(Action<int> actionToRepeat, float intitialTimeToWait, float multiplicator,
+        public ExponentialBackOff(Action<int> actionToRepeat, float intitialTimeToWait = 1f, float multiplicator = 2f,
             int maximumRepetition = Int32.MaxValue)
         {
             _actionToRepeat = actionToRepeat;

@@ -7,6 +7,7 @@ using RSG;
 
 using UnityEngine;
 using UnityEngine.Networking;
+using Application = UnityEngine.Application;
 
 using AlreNor.Services.GamingCloud;
 using JSON = AlreNor.Libs.JSON;

@@ -7,6 +7,7 @@ using AlreNor.Services.UI.UltimateConsole;
 using AlreNor.Tools.Extensions;
 using AlreNor.Tools.Unity;
 using UnityEngine;
+using Application = UnityEngine.Application;
 namespace AlreNor.Services.DevTools.Cache {
 	public static class DataCache {
 
@@ -278,9 +279,9 @@ namespace AlreNor.Services.DevTools.Cache {
 		public static void CacheJSONArray(string key, JSONArray array, long time = -1, TIME_UNIT timeUnit = TIME_UNIT.Milliseconds, bool keepOnLogout = false, WorkspaceSettings.ENVIRONMENT? environment = null) {
 			CheckIfInitialized();
 
-			_cacheData[key] = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+			_cacheData[GetCacheKey(key, environment)] = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
 			ExecuteOnMainThread(() => {
-				StoreData(key, _cacheData[key].ToString(), environment);
+				StoreData(key, _cacheData[GetCacheKey(key, environment)].ToString(), environment);
 				if (!keepOnLogout && !_keysToRemove.Contains(key)) {
 					_keysToRemove.Add(key);
 					StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
@@ -313,8 +314,8 @@ namespace AlreNor.Services.DevTools.Cache {
 
 			cachedData = null;
 			JSONNode data;
-			if (_cacheData.ContainsKey(key)) {
-				cachedData = _cacheData[key];
+			if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
+				cachedData = _cacheData[GetCacheKey(key, environment)];
 				if(cachedData == null) {
 					RemoveOne(key, environment);
 					return null;
@@ -332,8 +333,8 @@ namespace AlreNor.Services.DevTools.Cache {
 			try {
 				var parsedData = JSONNode.Parse(cachedDataString).AsObject;
 				cachedData = new CachedData(parsedData);
-				_cacheData[key] = cachedData;
-				return _cacheData[key].IsValid(out data) ? data.AsArray : null;
+				_cacheData[GetCacheKey(key, environment)] = cachedData;
+				return _cacheData[GetCacheKey(key, environment)].IsValid(out data) ? data.AsArray : null;
 			} catch (Exception e) {
 				ShellLog.LogError("Error : " + e.Message);
 			}
@@ -391,8 +392,8 @@ namespace AlreNor.Services.DevTools.Cache {
 				}
 			}
 
-			if (_cacheData.ContainsKey(key)) {
-				_cacheData.Remove(key);
+			if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
+				_cacheData.Remove(GetCacheKey(key, environment));
 			}
 			ExecuteOnMainThread(() => {
 				DeleteKey(key, environment);

@@ -81,7 +81,7 @@ namespace AlreNor.Services.DevTools.Language {
             if (route == null) {
                 return Promise<bool>.Resolved(false);
             }
-            return WebRequest.PostRequest(route).Then(jsnode => {
+            return WebRequest.PostRequest(route, null).Then(jsnode => {
 
                 APIResponse apiresponse = new APIResponse(jsnode.AsObject);
                 _backfailed = false;

@@ -12,7 +12,6 @@ using AlreNor.Tools.Extensions;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Libs.JSON;
 using AlreNor.Tools;
-using AlreNor.Services.GamingCloud.WorkspaceSettings;
 
 namespace AlreNor.Services.ExternalServices.Analytics
 {

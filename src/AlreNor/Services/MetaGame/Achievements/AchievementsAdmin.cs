@@ -32,10 +32,11 @@ namespace AlreNor.Services.MetaGame.Achievements
         public static IPromise<AchievementsCatalogue> Update(JSONObject achievementsJson)
         {
             return DataLoader.GetOne<JSONObjectClass>(
-                url: "/admin/application/module/update",
-                requestBody: achievementsJson,
-                expireTime: 3,
-                expireTimeUnit: TIME_UNIT.Hours).Then(category =>
+                route: "/admin/application/module/update",
+                dataKey: null,
+                parameters: achievementsJson,
+                nbCacheTime: 3,
+                timeUnit: TIME_UNIT.Hours).Then(category =>
                 {
                     return GetAll(forceReset: true);
                 });

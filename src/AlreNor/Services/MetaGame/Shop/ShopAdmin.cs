@@ -75,7 +75,6 @@ namespace AlreNor.Services.MetaGame.Shop
                 url,
                 rootObj,
                 productJSON,
-                isInvalidateEverythingUser: true,
                 file: file)
 				.Then(product =>
 				{
@@ -94,7 +93,6 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
 				rootObj,
 				productJSON,
-				isInvalidateEverythingUser: true,
 				file: file)
 				.Then(product =>
 				{
@@ -121,7 +119,6 @@ namespace AlreNor.Services.MetaGame.Shop
                 "/admin/shop/product/asset/add",
 				"product",
 				requestJSON,
-				isInvalidateEverythingUser: true,
 				file: file)
                 .Then(newProduct =>
                 {
@@ -156,7 +153,6 @@ namespace AlreNor.Services.MetaGame.Shop
 				"/admin/shop/product/asset/update",
 				"product",
 				requestJSON,
-				isInvalidateEverythingUser: true,
 				file: file)
 				.Then(newProduct =>
 				{
@@ -188,8 +184,7 @@ namespace AlreNor.Services.MetaGame.Shop
 			return DataLoader.GetOne<ShopProduct>(
 				"/admin/shop/product/asset/remove",
 				"product",
-				requestJSON,
-				isInvalidateEverythingUser: true)
+				requestJSON)
 				.Then(newProduct =>
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
@@ -213,7 +208,6 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
                 rootObj,
 				product,
-				isInvalidateEverythingUser: true,
 				file: file)
                 .Then(productPack =>
                 {
@@ -234,7 +228,6 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
                 rootObj,
 				product,
-				isInvalidateEverythingUser: true,
 				file: file)
                 .Then(productPack =>
                 {

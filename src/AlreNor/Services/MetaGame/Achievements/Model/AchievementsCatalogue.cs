@@ -112,7 +112,7 @@ namespace AlreNor.Services.MetaGame.Achievements.Model
 
 				internetPromise = 
 					DataLoader.GetOne<AchievementsCatalogue>(
-						path, "achievements", isAdmin:isAdmin, huge:true)
+						path, "achievements", adminUse: isAdmin)
 						.Then(internetCatalogue =>
 					{
 						Instance = internetCatalogue;
