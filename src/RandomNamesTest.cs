@@ -18,7 +18,7 @@ public class RandomNamesTest : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		RandomNames.Init(1, Cache.TIME_UNIT.Minutes,20);
+		RandomNames.Init(1, AlreNor.Services.DevTools.Cache.TIME_UNIT.Minutes,20);
     }
 
     // Update is called once per frame

@@ -22,7 +22,7 @@ public static class SA_Extensions_Bounds  {
 		}
 
 		switch(z) {
-			case SA_VertexZ.Forward: vertex.z += bounds.extents.z; break;
+			case SA_VertexZ.Front: vertex.z += bounds.extents.z; break;
 			case SA_VertexZ.Back: vertex.z -= bounds.extents.z; break;
 		}
 

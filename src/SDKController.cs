@@ -28,7 +28,7 @@ public class SDKController
 
     public SDKController()
     {
-
+        Init();
     }
     public void Init()
     {

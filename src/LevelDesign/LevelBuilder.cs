@@ -75,7 +75,7 @@ namespace LevelDesign {
                 if (Application.isEditor && forceSpecialModeStatic)
                     return specialModeStatic;
                 else
-                    return (CurrentLevelIndex / SpecialLevelInterval + 1).LoopElement<Mode>();
+                    return EnumUtils.LoopElement<Mode>(CurrentLevelIndex / SpecialLevelInterval + 1);
             }
         }
 

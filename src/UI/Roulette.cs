@@ -21,7 +21,7 @@ namespace UI
         [System.Serializable]
         class ModeIcon
         {
-            public SpecialModes.Mode mode;
+            public LevelDesign.SpecialModes.Mode mode;
             public Sprite icon;
         }
 

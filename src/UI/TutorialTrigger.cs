@@ -10,7 +10,7 @@ namespace UI
 	{
 		static bool IsTutorialPlayed
 		{
-			get { return DataSave.Get<bool>("IsTutorialPlayed"); }
+			get { return DataSave.Get("IsTutorialPlayed", false); }
 			set { DataSave.Set<bool>("IsTutorialPlayed", value); }
 		}
 

@@ -18,7 +18,7 @@ namespace UI.GameOver
             get
             {
                 saveKey = "double_reward_display_count";
-                return DataSave.Get<int>(saveKey);
+                return DataSave.Get(saveKey, 0);
             }
             set
             {    

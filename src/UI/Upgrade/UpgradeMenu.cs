@@ -29,7 +29,7 @@ namespace UI.Upgrade
         private bool isQuitting;
         public static bool HasCollectedMoney
         {
-            private get { return DataSave.Get<bool>("hasCollectedMoney"); }
+            private get { return DataSave.Get("hasCollectedMoney", false); }
             set { DataSave.Set("hasCollectedMoney", value); }
         }
 

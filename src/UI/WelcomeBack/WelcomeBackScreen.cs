@@ -17,7 +17,7 @@ namespace UI.WelcomeBack
 
         private System.DateTime LastCollectedTime
         {
-            get { return DataSave.Get<System.DateTime>(TimestampKey); }
+            get { return DataSave.Get(TimestampKey, new System.DateTime(0)); }
             set { DataSave.Set(TimestampKey, value); }
         }
 

@@ -10,5 +10,6 @@ namespace AlreNor.Services.GameTools.FeedbackHaptic
         Warning = 5,
         Failure = 6,
         None = 7,
+        Confirm = 8,
     }
 }

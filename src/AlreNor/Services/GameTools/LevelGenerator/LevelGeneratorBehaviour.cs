@@ -51,7 +51,7 @@ namespace AlreNor.Services.GameTools.LevelGenerator
             PatternSpawner.Init(this);
         }
 
-        public PatternDescriptor Spawn(Dictionary<string, object> data)
+        public PatternDescriptor Spawn(Dictionary<string, object> data = null)
         {
             var pattern = PatternChooser.GetPattern(data);
 

@@ -13,7 +13,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
     {
         AchievementsCatalogue catalogue;
         public void Init() {
-            AchievementsController.GetAll(forceRefresh:false).Then(c => {
+            AchievementsController.GetAll(forceReset:false).Then(c => {
                 catalogue = c;
             });
         }

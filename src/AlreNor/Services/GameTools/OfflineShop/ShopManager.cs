@@ -427,7 +427,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
             if (achievement == null || achievement.Achievement == null || achievement.Achievement.Id == "levels")
                 return Promise<AchievementReward>.Rejected(new Exception("Not a rewarded skin"));
 
-            return AchievementsController.IncrementUserValueAndClaim(achievement.Achievement.Id ?? product.ProductId);
+            return AchievementsController.IncrementUserValueAndClaim(achievement.Achievement.Id ?? product.ProductId, 1);
         }
 
         private void WaitForInit(Action a)

@@ -1,0 +1,8 @@
+namespace AlreNor.Services.GameTools.Sound.models
+{
+    public enum SoundType
+    {
+        Music,
+        FX,
+    }
+}
