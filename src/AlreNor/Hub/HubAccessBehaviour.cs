@@ -18,7 +18,7 @@ namespace AlreNor.Hub
         public void ClickOnButton()
         {
             SceneField scene = Portrait;
-            if (_choosenHub == HUB_CHOOSED.FLAT)
+            if (_choosenHub == HUB_CHOOSED.LANDSCAPE)
                 scene = Landscape;
             ASceneController.LoadSceneAsync(scene, true);
         }

@@ -29,7 +29,7 @@ namespace AlreNor.Hub
         {
             AnalyticsCenter.SendEvent("HUB_OPEN", AnalyticsCenter.PROVIDERS.UNITY | AnalyticsCenter.PROVIDERS.FACEBOOK | AnalyticsCenter.PROVIDERS.WEB_GL | AnalyticsCenter.PROVIDERS.ANSWERS | AnalyticsCenter.PROVIDERS.GAME_ANALYTICS | AnalyticsCenter.PROVIDERS.FIREBASE);
             Loader.SetActive(true);
-            LocalizedTranslate.Init();
+            LocalizedTranslate.Init(null);
             SDK.Init(true).Then((LoginResponse a) => 
             {
                 if (this)

@@ -19,7 +19,7 @@ namespace AlreNor.Template {
 		}
 
 		void Start() {
-			IapSaveModule = DataSave.Get<IapSave>("KEY_IAP_SAVE");
+			IapSaveModule = DataSave.Get(IapSave.SAVE_KEY, new IapSave());
 		}
 
 		void OnEnable() {

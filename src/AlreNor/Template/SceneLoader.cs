@@ -1,7 +1,8 @@
 /*
- * On Start, loads the named hub scene additively, so the current scene stays loaded, and registers
- * a completion callback.
+ * On Start, loads the named hub scene additively, so the current scene stays loaded, and once it is
+ * loaded starts it (InitScene on the scene controller of its root object).
  */
+using AlreNor.Tools.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,7 +14,7 @@ namespace AlreNor.Template {
 			ao.completed += delegate
 			{
 				var rootObject = SceneManager.GetSceneByName("AlreNorHUB").GetRootGameObjects()[0];
-				var transform = rootObject.transform;
+				rootObject.GetComponent<ASceneController>().InitScene();
 			};
 		}
 	}

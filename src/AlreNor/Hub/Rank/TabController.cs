@@ -21,7 +21,7 @@ namespace AlreNor.Hub.Rank
 
         public IEnumerator FillWithRanks(RankResponse response)
         {
-            if (podiums != null || RankLinePrefab != null || List != null)
+            if (podiums != null && RankLinePrefab != null && List != null)
             {
                 var wait = new WaitForEndOfFrame();
                 while (index < 3 && index < response.Ranks.Count)

@@ -127,10 +127,11 @@ namespace AlreNor.Services.GamingCloud
 				DailyReward = new DailyRewardConfig(json["modules"]["daily_reward"].AsObject);
 
 			ModulesConfig.Clear();
-			foreach (var key in json["modules"].AsObject.Keys)
-			{
-				ModulesConfig[key] = json["modules"].AsObject[key].AsObject;
-			}
+			if (json["modules"] != null)
+				foreach (var key in json["modules"].AsObject.Keys)
+				{
+					ModulesConfig[key] = json["modules"].AsObject[key].AsObject;
+				}
 		}
 
 		#endregion

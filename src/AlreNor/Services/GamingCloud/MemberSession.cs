@@ -23,7 +23,7 @@ namespace AlreNor.Services.GamingCloud
         public MemberSession(WorkspaceSettings.ENVIRONMENT environment)
         {
             Environment = environment;
-            Init(DataCache.GetJSONObject(CACHE_KEY));
+            Init(DataCache.GetJSONObject(CACHE_KEY, environment: environment));
         }
 
         public override void Init(JSONObject json)
@@ -69,7 +69,7 @@ namespace AlreNor.Services.GamingCloud
 
         public void Save()
         {
-            DataCache.CacheOne<MemberSession>(CACHE_KEY, this, forceStoring: true, environment: Environment);
+            DataCache.CacheOne<MemberSession>(CACHE_KEY, this, keepOnLogout: true, environment: Environment);
         }
     }
 }

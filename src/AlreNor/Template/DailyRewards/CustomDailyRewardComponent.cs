@@ -54,7 +54,7 @@ namespace AlreNor.Template.DailyRewards
 
 
             // Customise color depending on state
-            if (dailyRewardProduct.State == DailyRewardProduct.STATE.AVAILABLE)
+            if (dailyRewardProduct.State == DailyRewardProduct.STATE.CLAIMABLE)
             {
                 ColorUtility.TryParseHtmlString("#20bf6b", out Color customButtonColor);
                 ClaimButton.GetComponent<Image>().color = customButtonColor;
