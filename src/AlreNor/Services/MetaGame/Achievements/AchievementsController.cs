@@ -67,7 +67,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 			};
 
 			// Pour les achievements
-			DataLoader.GetOne<JSONObjectClass>("/achievements/send", parameters: parameters).Then(
+			DataLoader.GetOne<JSONObjectClass>("/achievements/send", null, parameters).Then(
 				result =>
 				{
 					return GetOne(achievementId).Then(achievement =>
@@ -93,7 +93,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 									achievement.RegisterActionToken(
 										actionId: actionToken["action_id"].AsString,
 										actionToken: actionToken["action_token"].AsString,
-										level: actionToken["data"].AsObject["threshold"].AsInt);
+										thresholdIndex: actionToken["data"].AsObject["threshold"].AsInt);
 								}
 							}
 
@@ -140,7 +140,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 						ShellLog.Log(ShellLog.LogSource.Achievements, "Achievement not found with key : " + key);
 						continue;
 					}
-					promises.Add(achievement.UpdateUserValueAndCheckReward(achievementsJson[key]));
+					promises.Add(achievement.UpdateUserValueAndCheckReward(achievementsJson[key], false));
 				}
 
 				return Promise<bool>.All(promises).Then((gotRewards) =>
@@ -185,7 +185,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 				// Save that we clear actionTokens
 				achievement.Save(false);
 				
-				DataLoader.GetOne<AchievementReward>(path: "/achievements/claim", parameters: parameters).Then((achievementReward) =>
+				DataLoader.GetOne<AchievementReward>("/achievements/claim", null, parameters).Then((achievementReward) =>
 				{
 					Account.UpdateUserData(achievementReward.User);
 					ShopController.UpdateProducts(achievementReward.Products);
@@ -197,12 +197,12 @@ namespace AlreNor.Services.MetaGame.Achievements
 					(shopCatalogue) =>
 						shopCatalogue.AddProductQuantity(
 							productRef: prize,
-							notify: true,
-							useCurrency: compensationCurrency
+							returnNullForNoUpdate: false,
+							compensationCurrency: compensationCurrency
 						)
 				).Then(shopProduct =>
 				{
-					return new AchievementReward(shopProduct, Account.GetMyLocalProfile());
+					return new AchievementReward(new List<ShopProduct> { shopProduct }, Account.GetMyLocalProfile());
 				});
 			});
 		}
@@ -236,7 +236,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 				};
 				
 				// Pour les achievements
-				DataLoader.GetOne<JSONObjectClass>("/achievements/send/claim", parameters: parameters).Then((result) =>
+				DataLoader.GetOne<JSONObjectClass>("/achievements/send/claim", null, parameters).Then((result) =>
 				{
 					List<ShopProduct> products = new List<ShopProduct>(result.Data["products"].AsArray.ConvertIntoList<ShopProduct>());
 					return Account.GetProfile().Then((selfUser) =>
@@ -302,7 +302,7 @@ namespace AlreNor.Services.MetaGame.Achievements
 			};
 			
 			// Pour les achievements
-			DataLoader.GetOne<JSONObjectClass>("/achievements/send/claim/multiple", parameters: parameters).Then((result) =>
+			DataLoader.GetOne<JSONObjectClass>("/achievements/send/claim/multiple", null, parameters).Then((result) =>
 			{
 				List<ShopProduct> products = new List<ShopProduct>();
 				List<IPromise> promises = new List<IPromise>();
@@ -352,7 +352,8 @@ namespace AlreNor.Services.MetaGame.Achievements
 					(shopCatalogue) =>
 						ShopController.UnlockMultipleShopProductSequential(
 							shopCatalogue,
-							prizes
+							prizes,
+							CURRENCY.NONE
 						)
 				).Then(shopProducts =>
 				{

@@ -33,7 +33,7 @@ namespace AlreNor.Services.MetaGame.Chest
 
         public override JSONObject ToJSON()
         {
-            var json = base.ToJSON();
+            var json = new JSONObject().Add("chest", base.ToJSON());
             json.Add("content", Content.ConvertIntoJSONArray());
             return json;
         }

@@ -7,7 +7,6 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
     using AlreNor.Services.DevTools;
     using AlreNor.Services.DevTools.Request;
     using AlreNor.Services.DevTools.Cache;
-    using AlreNor.Services.GamingCloud.WorkspaceSettings;
     using Newtonsoft.Json;
     using Libs.JSON;
 
@@ -51,19 +50,15 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             }
 
             return DataLoader.GetJSONArray(
-                API_PATH: "/public/cross_promotion/get/config",
-                JSONPath: "applications",
-                query: query,
-                LOCAL_CACHE_NAME: "CROSS_PROMOTION_APPS_" + adsType + "_" + (string)query["platform"],
-                USE_LOCAL_CACHE: true,
-                LOCAL_CACHE_FILE_NAME: "cross_promotion_apps_" + adsType + "_" + (string)query["platform"] + ".json",
-                ADMIN_USE: adminUse,
-                AUTO_RESOLVE: false,
-                FORCE_RESET: forceReset,
-                CACHE_INFO_PERSISTENCE: true,
-                SECURITY_TOKEN: null,
-                LOCAL_CACHE_EXPIRATION: 7,
-                LOCAL_CACHE_EXPIRATION_TYPE: TIME_UNIT.Days)
+                route: "/public/cross_promotion/get/config",
+                dataKey: "applications",
+                parameters: query,
+                cacheKey: "CROSS_PROMOTION_APPS_" + adsType + "_" + (string)query["platform"],
+                pathInStreamingAssets: "cross_promotion_apps_" + adsType + "_" + (string)query["platform"] + ".json",
+                adminUse: adminUse,
+                forceReset: forceReset,
+                nbCacheTime: 7,
+                timeUnit: TIME_UNIT.Days)
                 .Then<CrossPromotionModel>((apps) =>
                 {
                     var list = new List<CrossPromotionModel>();

@@ -109,8 +109,6 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
         public override JSONObject ToJSON()
         {
-            var jsonApp = new JSONObject();
-            
             var jsonData = new JSONObject();
             
             var Orga = Organization.ToJSON();
@@ -127,12 +125,11 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             cp.Add("links", jsonLinks);
             cp.Add("impression_tracking_links", jsonTrackingLinks);
             
+            jsonData.Add("name", Name).Add("slug", Slug).Add("androidAppId", AndroidAppId).Add("iosAppId", iOSAppId).Add("weight", Weight).Add("icon_url", IconURL);
             jsonData.Add("organization", Orga);
             jsonData.Add("cross_promotion", cp);
 
-            jsonApp.Add("application", jsonData);
-
-            return jsonApp;
+            return jsonData;
         }
 
         public IPromise<Sprite> GetIcon()

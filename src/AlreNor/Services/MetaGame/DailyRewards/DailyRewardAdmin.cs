@@ -16,7 +16,6 @@ namespace AlreNor.Services.MetaGame.DailyRewards
                     var _forceReset = forceReset;
                     return GamingCloud.ApplicationController.GetOne(
                         slug, 
-                        forceMapping: true,
                         forceReset: _forceReset); 
                 }).Then(application =>
                 {

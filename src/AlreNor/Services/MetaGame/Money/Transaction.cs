@@ -54,10 +54,10 @@ namespace AlreNor.Services.MetaGame.Money
 				Currency = CURRENCY.SOFT;
 			}
 
-			var transaction = json["coins_transaction"].AsObject;
-			Amount = transaction["amout"].AsInt;
+			var transaction = json["coin_transactions"].AsObject;
+			Amount = transaction["amount"].AsInt;
 			TransactionSource = (TransactionSource)transaction["source"].AsInt;
-			Date = new DateTime(transaction["date"].AsInt);
+			Date = new DateTime(1970, 1, 1).AddSeconds(transaction["date"].AsInt);
 		}
 
 		public override JSONObject ToJSON()

@@ -34,7 +34,7 @@ namespace AlreNor.Services.MetaGame.Shop
 		{
 			base.Init(json);
 			JSONObject transactionJSON = json["transaction"].AsObject;
-			this.Transaction = new Transaction(transactionJSON);
+			this.Transaction = transactionJSON == null ? null : new Transaction(transactionJSON);
 		}
 
 		public override JSONObject ToJSON()

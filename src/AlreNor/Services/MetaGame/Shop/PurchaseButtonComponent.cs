@@ -3,7 +3,7 @@ using System;
 using RSG;
 using UnityEngine.UI;
 using AlreNor.Libs.JSON;
-using AlreNor.Services.UI;
+using UltimateConsole = AlreNor.Services.UI.UltimateConsole;
 
 namespace AlreNor.Services.MetaGame.Shop
 {

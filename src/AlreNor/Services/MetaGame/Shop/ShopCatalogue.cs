@@ -1,6 +1,6 @@
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools.Cache;
-using AlreNor.Services.UI;
+using UltimateConsole = AlreNor.Services.UI.UltimateConsole;
 using RSG;
 using System.Collections.Generic;
 

@@ -73,14 +73,14 @@ namespace AlreNor.Services.MetaGame.Shop
             json["isCustomizable"] = job["isCustomizable"].ToString();
 
             json["inChest"] = job["inChest"].ToString();
+            Init(json);
 
-            if (job["inChest"].ToArray() != null)
+            if (job["fields"].ToArray() != null)
             {
                 JSONArray arrayFields = new JSONArray();
-                foreach (JToken token in job["inChest"].ToArray())
+                foreach (JToken token in job["fields"].ToArray())
                 {
-                    string name = (string)token;
-                    arrayFields.Add(name);
+                    arrayFields.Add(JSON.Parse(token.ToString()));
                 }
                 Fields = arrayFields.ConvertIntoList<Field>();
             }

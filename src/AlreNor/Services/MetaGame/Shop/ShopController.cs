@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.ExternalServices.Analytics;
 using AlreNor.Services.GamingCloud;
-using AlreNor.Services.GamingCloud.WorkspaceSettings;
 using AlreNor.Services.MetaGame.Money;
 using AlreNor.Services.DevTools;
 using RSG;
@@ -190,7 +189,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
           bool saveLocal = true;
 
-          return catalogue.AddProductQuantity(shopProductRef, forceLocalization: saveLocal);
+          return catalogue.AddProductQuantity(shopProductRef, doSave: saveLocal);
         }).Then(updatedShopProduct =>
         {
           if (currency != CURRENCY.IAP)
@@ -200,7 +199,7 @@ namespace AlreNor.Services.MetaGame.Shop
             data.Add("product_id", shopProduct.ProductId);
             data.Add("quantity", quantity);
             data.Add("currency", currency.ToString().ToLower());
-            DataLoader.GetList<ShopProduct>("/shop/product/buy", "products", data, updateCacheInBackground: true).Then(UpdateProducts);
+            DataLoader.GetList<ShopProduct>("/shop/product/buy", "products", data).Then(UpdateProducts);
           }
 
           return Promise<ShopProduct>.Resolved(updatedShopProduct);
@@ -233,7 +232,7 @@ namespace AlreNor.Services.MetaGame.Shop
         data.Add("quantity", quantity);
         data.Add("currency", currency.ToString().ToLower());
 
-        return DataLoader.GetList<ShopProduct>("/shop/product/buy", "products", data, updateCacheInBackground: false).Then(UpdateProducts);
+        return DataLoader.GetList<ShopProduct>("/shop/product/buy", "products", data).Then(UpdateProducts);
       }).Catch((Exception err) =>
       {
         ShopEvents.FailBuy(shopProduct.ProductId, err.Message);
@@ -254,7 +253,7 @@ namespace AlreNor.Services.MetaGame.Shop
       data.Add("category_id", shopProduct.CategoryId);
       data.Add("product_id", shopProduct.ProductId);
 
-      DataLoader.GetOne<ShopProduct>("/shop/product/activate", "product", data, updateCacheInBackground: true).Then(product =>
+      DataLoader.GetOne<ShopProduct>("/shop/product/activate", "product", data).Then(product =>
       {
         return ShopSDK.GetCatalogue(false, false, true).Then(catalogue =>
         {
@@ -310,7 +309,7 @@ namespace AlreNor.Services.MetaGame.Shop
         data.Add("category_id", shopProduct.CategoryId);
         data.Add("product_id", shopProduct.ProductId);
 
-        DataLoader.GetOne<ShopProduct>("/shop/product/use", "product", data, updateCacheInBackground: true).Then(updatedProduct =>
+        DataLoader.GetOne<ShopProduct>("/shop/product/use", "product", data).Then(updatedProduct =>
         {
 
           return ShopSDK.GetCatalogue(false, false, true).Then(catalogue =>
@@ -327,7 +326,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
         bool saveLocal = true;
 
-        return catalogue.AddProductQuantity(shopProductRef, forceLocalization: saveLocal);
+        return catalogue.AddProductQuantity(shopProductRef, doSave: saveLocal);
       });
     }
 
@@ -443,7 +442,7 @@ namespace AlreNor.Services.MetaGame.Shop
       data.Add("product_id", productId);
       data.Add("quantity", quantity);
 
-      DataLoader.GetOne<ShopProduct>("/signed/shop/product/unlock", "product", data, updateCacheInBackground: true);
+      DataLoader.GetOne<ShopProduct>("/signed/shop/product/unlock", "product", data);
 
       JSONObject shopProductData = new JSONObject();
       shopProductData.Add("category_id", categoryId);
@@ -465,7 +464,7 @@ namespace AlreNor.Services.MetaGame.Shop
       JSONObject data = new JSONObject();
       data.Add("products", listShopProductRefs.ConvertIntoJSONArray());
 
-      DataLoader.GetList<ShopProduct>("/signed/shop/product/unlock/multiple", "products", data, updateCacheInBackground: false);
+      DataLoader.GetList<ShopProduct>("/signed/shop/product/unlock/multiple", "products", data);
 
       return GetCatalogue().Then<List<ShopProduct>>(catalogue =>
       {
@@ -484,7 +483,7 @@ namespace AlreNor.Services.MetaGame.Shop
         return Promise<List<ShopProduct>>.Resolved(shopProducts);
       }
 
-      return catalogue.AddProductQuantity(listShopProductRefs[index], forceLocalization: false, compensationCurrency: compensationCurrency, forceNotifyProductObtained: true).Then(shopProduct =>
+      return catalogue.AddProductQuantity(listShopProductRefs[index], doSave: false, compensationCurrency: compensationCurrency, returnNullForNoUpdate: false).Then(shopProduct =>
       {
         if (shopProduct != null)
           shopProducts.Add(shopProduct);

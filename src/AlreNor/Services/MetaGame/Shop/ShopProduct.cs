@@ -132,7 +132,7 @@ namespace AlreNor.Services.MetaGame.Shop
             this.IconURL = json["icon_url"].AsString;
             this.NameLocale = json["name_locale"].AsString;
             this.Name = json["name"].AsString;
-            if (json.Has("assets"))
+            if (json["assets"].AsObject != null)
                 this.Assets = json["assets"].AsObject.ConvertIntoDictionary<ShopProductAsset>();
             this.Prices = new ShopProductPrices(json["prices"].AsObject);
             this.Quantity = json["quantity"].AsInt;
@@ -388,7 +388,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 ShopProductRef productRef = this.GetProductRef();
                 productRef.Quantity = quantity;
                 if (!canSetQuantity && compensationCurrency != CURRENCY.NONE)
-                    return this.OfferCompensation(this.Quantity - quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation))));
+                    return this.OfferCompensation(quantity - this.Quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation))));
                 if (!category.MultiOwnership && quantity > 1)
                     this.Quantity = 1;
                 else

@@ -46,7 +46,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards.Model
             JSONObject result = new JSONObject();
             result.Add("should_restore", this.ShouldRestore);
             result.Add("should_claim", this.ShouldClaim);
-            result.Add("action_token", this.ActionToken);
+            result.SafeAccumulate("action_token", this.ActionToken);
             return result;
         }
 

@@ -17,7 +17,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards.Unity
                 throw new System.Exception("Daily Rewards Prefab was not defined");
 
             var children = DailyRewardsContainer.GetChildren();
-            for (int i = 0; i < children.Count; i++)
+            for (int i = 0; i < children.Length; i++)
             {
                 var child = children[i];
                 Destroy(child);
@@ -64,7 +64,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards.Unity
             DailyRewardController.Get(true, true).Then((dailyRewardProducts) =>
             {
                 var children = DailyRewardsContainer.GetChildren();
-                for (int i = 0; i < children.Count; i++)
+                for (int i = 0; i < children.Length; i++)
                 {
                     var child = children[i];
                     Destroy(child);

@@ -1,0 +1,8 @@
+namespace AlreNor.Services.MetaGame.Money
+{
+    public enum TransactionSource
+    {
+        NONE,
+        PAYMENT
+    }
+}

@@ -1,0 +1,9 @@
+namespace AlreNor.Services.MetaGame.Ranking
+{
+    public enum RANKS_TYPE
+    {
+        FRIENDS,
+        GLOBAL,
+        MIXED
+    }
+}
