@@ -1,11 +1,9 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): initialisation is local, app events are logged
-// to the console. Nobody is logged in unless a login is made, and a login answers as cancelled unless the host
-// has set HostAccessToken to a real user access token; only then do Graph calls go to the real Graph API.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): a sign-in service, not rebuilt. Initialisation is
+// local, app events are logged to the console, a login answers as cancelled, so nobody is ever logged in and
+// Graph calls answer "Not logged in".
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -46,13 +44,7 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        private const string GraphUrl = "https://graph.facebook.com/";
-
-        private static readonly HttpClient http = new HttpClient();
         private static AccessToken currentToken;
-
-        // Host-side, not part of the SDK: the token a login through the stand-in gets; null: logins are cancelled.
-        public static string HostAccessToken;
 
         public static bool IsInitialized { get; private set; }
 
@@ -81,9 +73,8 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            Debug.Log("Facebook: login asked for " + string.Join(", ", permissions) + (HostAccessToken == null ? ", cancelled" : ""));
-            currentToken = HostAccessToken == null ? null : new AccessToken(HostAccessToken);
-            callback(new LoginResult(currentToken));
+            Debug.Log("Facebook: login asked for " + string.Join(", ", permissions) + ", cancelled");
+            callback(new LoginResult(null));
         }
 
         public static void LogOut()
@@ -94,26 +85,7 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, Dictionary<string, string> formData)
         {
-            if (!IsLoggedIn)
-            {
-                callback(new GraphResult(null, "Not logged in", null));
-                return;
-            }
-            string url = GraphUrl + query.TrimStart('/') + (query.Contains("?") ? "&" : "?") +
-                         string.Join("&", formData.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value))
-                             .Concat(new[] { "access_token=" + Uri.EscapeDataString(currentToken.TokenString) }));
-            try
-            {
-                HttpResponseMessage response = http.GetAsync(url).GetAwaiter().GetResult();
-                string body = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                callback(response.IsSuccessStatusCode
-                    ? new GraphResult(body, null, JsonConvert.DeserializeObject<Dictionary<string, object>>(body))
-                    : new GraphResult(body, body, null));
-            }
-            catch (HttpRequestException e)
-            {
-                callback(new GraphResult(null, e.Message, null));
-            }
+            callback(new GraphResult(null, "Not logged in", null));
         }
 
         private class LoginResult : ILoginResult
