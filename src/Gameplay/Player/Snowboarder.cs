@@ -262,7 +262,7 @@ namespace Gameplay.Player
         public static void ResetPlayer()
         {
             player = FindObjectsOfType<Snowboarder>().ToList().Find(s => !s.IsBot);
-            EventListenerCenter.Default.Trigger("reset_player", true);
+            if (player != null) EventListenerCenter.Default.Trigger("reset_player", true);
         }
 
         public static List<Snowboarder> FindContenders()

@@ -34,6 +34,7 @@ namespace LevelDesign.SpecialModes {
             // Destroyed coins compare equal to null in Unity, so collected coins drop out of the
             // list here.
             coins = coins.FindAll(c => c != null);
+            if (Snowboarder.Player() == null) return;
             foreach (var coin in coins) {
                 var playerPos = Snowboarder.Player().transform.position;
                 var diff = playerPos - coin.transform.position;
