@@ -67,6 +67,11 @@ namespace Tests
 			SetStatic(typeof(GameEvents), "sessionCount", 1);
 			SetStatic(typeof(GameEvents), "lastOpenedMenuName", null);
 			SetStatic(typeof(FbWraper), "instance", null);
+			AlreNor.Services.MetaGame.Shop.ShopSDK.Reset();
+			SetStatic(typeof(AlreNor.Services.MetaGame.Achievements.Model.AchievementsCatalogue), "Instance", null);
+			SetStatic(typeof(AlreNor.Services.MetaGame.CrossPromotion.CrossPromotionController), "promotions", null);
+			SetStatic(typeof(AlreNor.Services.MetaGame.HubApps.GlobalAppManager), "apps", null);
+			SetStatic(typeof(AlreNor.Services.MetaGame.HubApps.GlobalAppManager), "thisApp", null);
 			SetStatic(typeof(ABTesting), "Instance", new ABTesting());
 			// The SDK stand-ins' own state, as on a fresh device.
 			SetStatic(typeof(MoPubAndroid), "<IsSdkInitialized>k__BackingField", false);
@@ -79,7 +84,6 @@ namespace Tests
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
 					field.SetValue(null, null);
 			}
-			Facebook.Unity.FB.HostAccessToken = null;
 			UnityEngine.Analytics.Analytics.enabled = true;
 		}
 

@@ -208,7 +208,8 @@ namespace AlreNor.Services.DevTools
 
             string[] splittedURL = url.Split('?');
 
-            string spriteId = splittedURL[0].Remove(splittedURL[0].LastIndexOf('.'));
+            int extension = splittedURL[0].LastIndexOf('.');
+            string spriteId = extension > splittedURL[0].LastIndexOf('/') ? splittedURL[0].Remove(extension) : splittedURL[0];
             string parameters = splittedURL.Length > 1 ? splittedURL[1] : string.Empty;
 
             return Tuple.Create(spriteId, parameters);

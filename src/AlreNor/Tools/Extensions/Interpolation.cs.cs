@@ -149,7 +149,7 @@ namespace AlreNor.Tools.Extensions{
 		}
 		public static float CircleOut(float t)
 		{
-			return Mathf.Log(t);
+			return Mathf.Sqrt(1 - (t - 1) * (t - 1));
 		}
 
 		public static float Swing(float t)
@@ -165,7 +165,7 @@ namespace AlreNor.Tools.Extensions{
 		}
 		public static float SwingIn(float t)
 		{
-			return 1 - SwingOut(t);
+			return 1 - SwingOut(1 - t);
 		}
 
 		private static float SwingOut(float t, float rate)

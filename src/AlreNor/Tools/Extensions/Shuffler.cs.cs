@@ -15,6 +15,7 @@ public class Shuffler<T>: IEnumerable
     private readonly List<T> pool = new List<T>();
 
     private T last;
+    private bool hasLast;
     private int PoolCount => pool.Count;
     private System.Random random = new System.Random();
 
@@ -66,7 +67,10 @@ public class Shuffler<T>: IEnumerable
         pool.RemoveAt(index);
 
         if (IsPoolEmpty())
+        {
             last = value;
+            hasLast = true;
+        }
 
         return value;
     }
@@ -75,7 +79,7 @@ public class Shuffler<T>: IEnumerable
     {
         pool.Clear();
         pool.AddRange(allItems);
-        if (PoolCount > 1)
+        if (PoolCount > 1 && hasLast)
             RemoveLastFromPool();
     }
 

@@ -98,7 +98,7 @@ namespace AlreNor.Tools.NET
             UnityWebRequest www = UnityWebRequest.Post(url, form);
             try
             {
-                www.timeout = requestTimeout;
+                www.timeout = (int)Math.Ceiling(requestTimeout / 1000.0);
                 yield return www.SendWebRequest();
 
                 if (www.isNetworkError || www.isHttpError)

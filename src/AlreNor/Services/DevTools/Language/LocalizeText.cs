@@ -95,11 +95,11 @@ namespace AlreNor.Services.DevTools.Language {
         void FillDictionary(JSONObject js, string upperKey = null) {
             foreach (string key in js.Keys) {
                 JSONObject j = js[key].AsObject;
+                string newKey = (!string.IsNullOrEmpty(upperKey) ? (upperKey + "_") : string.Empty) + key;
                 if (j[0].IsObject) {
-                    FillDictionary(j, key);
+                    FillDictionary(j, newKey);
                     continue;
                 }
-                string newKey = (!string.IsNullOrEmpty(upperKey) ? (upperKey + "_") : string.Empty) + key;
 
                 _translates.Add(newKey, new WordTranslation(j));
             }

@@ -119,7 +119,7 @@
 				foreach (var key in _sharedData.Keys)
 				{
 					keylist += " "+key;
-					keys.Add(key);
+					keys = System.Linq.Enumerable.ToArray(keys.Add(key));
 				}
 				AlreNor.Services.UI.UltimateConsole.ShellLog.Log(keylist);
 				return keys;

@@ -42,6 +42,9 @@ namespace AlreNor.Services.ExternalServices.Analytics
                 parameters = new Dictionary<string, object>();
             }
 
+            // A copy: AnalyticsCenter hands the same dictionary to every provider, and the changes
+            // below are for Facebook only.
+            parameters = new Dictionary<string, object>(parameters);
             if (split.Length > 1)
             {
                 for (int i = 1; i < split.Length; i++)
@@ -55,9 +58,6 @@ namespace AlreNor.Services.ExternalServices.Analytics
                 }
             }
 
-            // Removing 'value' here, and adding the split parts above, changes the dictionary that
-            // AnalyticsCenter hands to every provider, so providers called later see these
-            // changes.
             if (parameters.ContainsKey("value"))
             {
                 // This unboxing cast needs a boxed float, which AnalyticsCenter.SendEvent always

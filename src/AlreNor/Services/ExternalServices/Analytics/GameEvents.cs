@@ -205,7 +205,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 		public static void AchievementUnlocked(string achievement, int value)
 		{
 			Init();
-			AnalyticsCenter.SendEvent("achievement unlocked", new Dictionary<string, object>()
+			AnalyticsCenter.SendEvent("achievement unlocked", value, new Dictionary<string, object>()
 			{
 						{ "name", achievement },
 						{ "value", value },
@@ -305,11 +305,11 @@ namespace AlreNor.Services.ExternalServices.Analytics
 			{
 				sessionCount = jsonEventsCache["sessionCount"].AsInt;
 
-				// Example: a cached count of 4 becomes 5, is sent, and is written back at once.
+				// Example: a cached count of 4 becomes 5, is sent, and is written back once the
+				// counters below are loaded.
 				sessionCount++;
 
 				SessionCountEvent();
-				Save();
 			}
 
 
@@ -340,6 +340,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 					numberOfAttempt[key] = jsonnumberOfAttempt[key];
 				}
 			}
+			Save();
 
 		}
 

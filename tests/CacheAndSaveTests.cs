@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Threading;
+using AlreNor.Services.CustomUserData;
+using AlreNor.Services.DevTools.Cache;
+using UnityEngine;
+using UnityHost;
+using Xunit;
+
+namespace Tests
+{
+	// Job 22: the local cache with lifetimes (DataCache) and the game save (DataSave) over PlayerPrefs.
+	public class CacheAndSaveTests : GameTest
+	{
+		[Fact]
+		public void SavedValuesAreReadBackAfterARestart()
+		{
+			DataSave.Set("money", 120);
+			DataSave.Set("challenge_history", new List<string> { "coin", "flip" });
+			Assert.Contains("\"value\"", PlayerPrefs.GetString("Game_user_data_money", null));
+
+			Restart();
+
+			Assert.True(DataSave.Exist("money"));
+			Assert.Equal(120, DataSave.Get<int>("money"));
+			Assert.Equal(new List<string> { "coin", "flip" }, DataSave.Get<List<string>>("challenge_history"));
+			DataSave.Clear("money");
+			Assert.False(DataSave.Exist("money"));
+		}
+
+		[Fact]
+		public void AMissingKeyThrowsUnlessADefaultIsGiven()
+		{
+			Assert.Throws<UndefinedKeyException>(() => DataSave.Get<int>("wincount"));
+			Assert.Equal(3, DataSave.Get("wincount", 3));
+		}
+
+		[Fact]
+		public void AValueWithALifetimeRunsOutAndOneWithoutStays()
+		{
+			DataCache.CacheValue("offer", 5, 50);
+			DataCache.CacheValue("level", 6);
+			Assert.Equal(5, DataCache.GetValue("offer").AsInt);
+
+			Thread.Sleep(80);
+
+			Assert.Null(DataCache.GetValue("offer"));
+			Assert.Equal(6, DataCache.GetValue("level").AsInt);
+		}
+
+		[Fact]
+		public void LogoutPurgeRemovesOnlyKeysNotKeptEvenAfterARestart()
+		{
+			DataCache.CacheValue("UserSession", 1);
+			DataCache.CacheValue("settings", 2, keepOnLogout: true);
+			Restart();
+
+			DataCache.RemoveAll();
+
+			Assert.False(DataCache.HasDataKey("UserSession"));
+			Assert.Equal(2, DataCache.GetValue("settings").AsInt);
+		}
+
+		[Fact]
+		public void AWriteFromAnotherThreadReachesPlayerPrefsOnTheNextUpdate()
+		{
+			var worker = new Thread(() => DataCache.CacheValue("score", 3));
+			worker.Start();
+			worker.Join();
+			Assert.False(PlayerPrefs.HasKey("Game_score"));
+
+			Host.Step();
+
+			Assert.True(PlayerPrefs.HasKey("Game_score"));
+		}
+	}
+}

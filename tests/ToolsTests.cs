@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AlreNor.Tools.Class;
+using AlreNor.Tools.Extensions;
+using AlreNor.Tools.Facebook;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityHost;
+using Xunit;
+
+namespace Tests
+{
+	// Job 35: the Facebook wrapper. Job 36: the toolkit's tools (random draws, tweens, easings, retries,
+	// observable values, XML, drag threshold).
+	public class ToolsTests : GameTest
+	{
+		[Fact]
+		public void ACancelledLoginLeavesThePlayerLoggedOut()
+		{
+			FbWraper.Init();
+
+			Assert.Equal("User cancelled login", Tk.AwaitError(FbWraper.Instance.LogIn()).Message);
+			Assert.False(FB.IsLoggedIn);
+			var graph = new FBDelegate("me/friends");
+			graph.StartCall();
+			Assert.Contains("Not logged in", Tk.AwaitError(graph.ResultPromise).Message);
+			FbWraper.Instance.Logout();
+			Assert.Equal(1, Tk.Logged("Facebook: logged out"));
+		}
+
+		[Fact]
+		public void WeightedDrawsFollowTheWeights()
+		{
+			UnityEngine.Random.InitState(7);
+			var chest = new WeightedRandomizer<string> { { 0, "never" }, { 1, "coins" }, { 3, "skin" } };
+
+			var draws = Enumerable.Range(0, 4000).Select(i => chest.RandomElement()).ToList();
+
+			Assert.DoesNotContain("never", draws);
+			Assert.InRange(draws.Count(d => d == "skin") / 4000f, 0.72f, 0.78f);
+			Assert.Throws<Exception>(() => new WeightedRandomizer<int>().RandomElement());
+		}
+
+		[Fact]
+		public void AShufflerYieldsEveryItemEachRoundAndNeverOneTwiceInARow()
+		{
+			var names = new Shuffler<string>(new[] { "Ann", "Bob", "Cid" }, new System.Random(3));
+			var numbers = new Shuffler<int>(new[] { 0, 1, 2 }, new System.Random(3));
+
+			Assert.Equal(new[] { "Ann", "Bob", "Cid" }, names.Cast<string>().OrderBy(n => n));
+			Assert.Equal(new[] { 0, 1, 2 }, numbers.Cast<int>().OrderBy(n => n));
+			string last = null;
+			for (int i = 0; i < 50; i++)
+			{
+				string next = names.GetNext();
+				Assert.NotEqual(last, next);
+				last = next;
+			}
+		}
+
+		[Fact]
+		public void ACountUpStepsInRealTimeAndEndsOnItsTarget()
+		{
+			var steps = new List<int>();
+			int finished = 0;
+			Vector3 position = Vector3.zero;
+			0.IncrementTo(10, 1f, steps.Add, () => finished++);
+			Vector3.zero.IncrementTo(new Vector3(2f, 0f, 0f), 0.5f, v => position = v);
+
+			Host.RunSeconds(0.5f);
+			Assert.InRange(steps.Last(), 4, 5);
+			Host.RunSeconds(0.6f);
+
+			Assert.Equal(1, finished);
+			Assert.Equal(10, steps.Last());
+			Assert.Equal(steps.OrderBy(s => s), steps);
+			Assert.Equal(new Vector3(2f, 0f, 0f), position);
+		}
+
+		[Fact]
+		public void EveryEasingCurveRunsFromZeroToOne()
+		{
+			foreach (var curve in Interpolation.Interpolations)
+			{
+				Assert.True(Math.Abs(curve.Value(0f)) < 1e-4, curve.Key + " at 0: " + curve.Value(0f));
+				Assert.True(Math.Abs(curve.Value(1f) - 1f) < 1e-4, curve.Key + " at 1: " + curve.Value(1f));
+			}
+		}
+
+		[Fact]
+		public void RetriesComeAfterGrowingDelaysUpToTheMaximum()
+		{
+			var attempts = new List<float>();
+			ExponentialBackOff backOff = null;
+			backOff = new ExponentialBackOff(attempt => { attempts.Add(Time.time); backOff.Failed(); }, 1f, 2f, 3);
+
+			backOff.Start();
+			Host.RunSeconds(10f);
+
+			Assert.Equal(3, attempts.Count);
+			Assert.InRange(attempts[1] - attempts[0], 1f, 1.1f);
+			Assert.InRange(attempts[2] - attempts[1], 2f, 2.1f);
+			Assert.True(backOff.HasFailed);
+		}
+
+		[Fact]
+		public void AnObservableValueReportsEverySet()
+		{
+			var lives = new ObservableProperty<int>(3);
+			var changes = new List<(int, int)>();
+			lives.OnValueChanged += (before, now) => changes.Add((before, now));
+
+			lives.Value = 2;
+			lives.Value = 2;
+
+			Assert.Equal(new[] { (3, 2), (2, 2) }, changes);
+			Assert.Equal(2, (int)lives);
+		}
+
+		public class Profile
+		{
+			public string Name;
+			public int Level;
+		}
+
+		[Fact]
+		public void XmlRoundTripsAndUnreadableTextGivesNull()
+		{
+			var back = new Profile { Name = "Ann", Level = 4 }.XmlSerialize().XmlDeserialize<Profile>();
+
+			Assert.Equal(("Ann", 4), (back.Name, back.Level));
+			Assert.Null("<Profile><Name>".XmlDeserialize<Profile>());
+		}
+
+		[Fact]
+		public void TheDragThresholdFollowsTheScreenDpi()
+		{
+			Host.SetScreen(1080, 1920, 420f);
+			EventSystem events = null;
+			Host.Build(() =>
+			{
+				var go = new GameObject("EventSystem");
+				events = go.AddComponent<EventSystem>();
+				go.AddComponent<AdaptDpiDragThreshold>();
+			});
+
+			Assert.Equal(34, events.pixelDragThreshold);
+		}
+	}
+}
