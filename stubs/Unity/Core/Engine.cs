@@ -257,7 +257,7 @@ namespace UnityHost
                         AddComponent(go, needed);
                 }
             }
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = (Component)New(type);
             Attach(go, component);
             var mb = component as MonoBehaviour;
             if (mb != null)
@@ -970,7 +970,19 @@ namespace UnityHost
         {
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(type, true);
-            return RuntimeHelpers.GetUninitializedObject(type);
+            // No parameterless constructor (a component whose class has only constructors with arguments): made
+            // anyway, as Unity does, with the nearest base class's parameterless constructor run.
+            var made = RuntimeHelpers.GetUninitializedObject(type);
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+            {
+                var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (ctor != null)
+                {
+                    ctor.Invoke(made, null);
+                    break;
+                }
+            }
+            return made;
         }
 
         static readonly Dictionary<Type, FieldInfo[]> serializedFields = new Dictionary<Type, FieldInfo[]>();

@@ -53,7 +53,7 @@ namespace AlreNor.Services.GamingCloud
             _initPromise = StreamingAssets.GetObject(FILE_PATH)
             .Then(json => {
                     Application = new Application(json);
-                    return (!isAdmin) ? Promise<Application>.Resolved(Application) : GetOne(Application.Slug);
+                    return (!isAdmin || !MemberController.IsSessionOpen()) ? Promise<Application>.Resolved(Application) : GetOne(Application.Slug);
                 }).Catch(error => {
                     return Promise<Application>.Rejected(new Exception("No application was selected"));
                 });

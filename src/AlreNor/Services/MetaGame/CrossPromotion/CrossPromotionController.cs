@@ -79,7 +79,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                         r -= list[index].Weight;
                     }
 
-                    if (index < 0 || index >= list.Count)
+                    if (index < 0 || index >= list.Count || r > 0)
                     {
                         return Promise<CrossPromotionModel>.Rejected(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "No app to promote."));
                     }

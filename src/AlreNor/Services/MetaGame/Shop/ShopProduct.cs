@@ -463,7 +463,7 @@ namespace AlreNor.Services.MetaGame.Shop
             {
                 if (!localGameFields.Contains(str) || !keepUserData)
                 {
-                    PropertyInfo property = shopProduct.GetType().GetProperty(str);
+                    PropertyInfo property = typeof(ShopProduct).GetProperty(str);
                     if (!(property == (PropertyInfo)null))
                     {
                         object obj = property.GetValue((object)shopProduct, (object[])null);

@@ -1,0 +1,37 @@
+using AlreNor.Services.DevTools.Request;
+using AlreNor.Services.MetaGame;
+using AlreNor.Services.MetaGame.Money;
+using AlreNor.Services.MetaGame.Shop;
+using Xunit;
+
+namespace Tests
+{
+	public class AccountTests : MetaGameTest
+	{
+		// Job 48: with no session the player plays on the local profile, created on first use, its wallets kept on the device.
+		[Fact]
+		public void LocalProfileKeepsItsWalletsAcrossSessions()
+		{
+			var me = Await(Account.GetProfile());
+			Assert.Equal("LOCAL", me.Id);
+			Assert.False(Session.Instance.IsOpen);
+			Await(MoneyController.Earn(CURRENCY.PREMIUM, 7));
+
+			Restart();
+
+			Assert.Equal(7, Account.GetMyLocalProfile().GetWallet(CURRENCY.PREMIUM).Amount);
+		}
+
+		// The build is offline: every login is refused, and the SDK goes on with the local profile, session closed.
+		[Fact]
+		public void LoginsAreRefusedAndTheSdkFallsBackToTheLocalProfile()
+		{
+			Assert.Equal("OFFLINE SELECTED", AwaitError(Account.Login("rider@example.com", "secret")).Message);
+			Assert.Equal("OFFLINE SELECTED", AwaitError(Account.CreateAnonymous()).Message);
+
+			Assert.Same(LoginResponse.InvalidResponse, Await(SDK.Init()));
+			Assert.False(Session.Instance.IsOpen);
+			Assert.Contains("not logged in", AwaitError(Account.ReloadMyself(true)).Message);
+		}
+	}
+}

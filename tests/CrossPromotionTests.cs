@@ -1,0 +1,97 @@
+using System.Linq;
+using AlreNor.Libs.JSON;
+using AlreNor.Services.DevTools;
+using AlreNor.Services.DevTools.Cache;
+using AlreNor.Services.MetaGame.CrossPromotion;
+using AlreNor.Services.MetaGame.HubApps;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+using Xunit;
+
+namespace Tests
+{
+	public class CrossPromotionTests : MetaGameTest
+	{
+		// An app of the cross-promotion server's list, its popup media and icon at cdn.example.
+		internal static string AppJson(string slug, int weight) =>
+			@"{""name"": """ + slug + @""", ""slug"": """ + slug + @""", ""androidAppId"": ""com.example." + slug + @""", ""iosAppId"": ""1"",
+				""weight"": " + weight + @", ""icon_url"": ""https://cdn.example/icons/" + slug + @".png"",
+				""organization"": {""name"": ""Example"", ""slug"": ""example""},
+				""cross_promotion"": {""links"": {""android"": ""https://store.example/" + slug + @"""}, ""impression_tracking_links"": {},
+					""medias"": {""popup"": {""url"": ""https://cdn.example/promo/" + slug + @".png"", ""width"": 900, ""height"": 1500}}}}";
+
+		// The popup list as the server sent it, kept a week on the device.
+		static void ServeApps(params string[] apps)
+		{
+			DataCache.CacheJSONArray("CROSS_PROMOTION_APPS_popup_android", JSON.Parse("[" + string.Join(",", apps) + "]").AsArray, 7, TIME_UNIT.Days);
+		}
+
+		// An image downloaded earlier: Media keeps it under the url without scheme, query and extension.
+		internal static void CacheImage(string url)
+		{
+			var id = url.Split("://")[1];
+			id = id.Remove(id.LastIndexOf('.'));
+			var texture = new Texture2D(2, 2);
+			DataCache.CacheOne(id, new CachedImage("", Sprite.Create(texture, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f))), -1);
+		}
+
+		internal static int Logged(string text) => Host.Logs.Count(line => line.StartsWith(text));
+
+		// Job 47: the popup shows the promoted app (weighted; weight 0 is never shown); a click is counted and opens
+		// the app's link with the tracking query.
+		[Fact]
+		public void PopupShowsWeightedAppAndClickOpensItsLink()
+		{
+			ServeApps(AppJson("paused", 0), AppJson("rival", 3));
+			CacheImage("https://cdn.example/promo/rival.png");
+			CrossPromotionPopUp popup = null;
+			GameObject panel = null;
+			Host.Build(() =>
+			{
+				var go = new GameObject("CrossPromo", typeof(RectTransform), typeof(CrossPromotionPopUp));
+				panel = new GameObject("Panel");
+				popup = Inspector.Set(go.GetComponent<CrossPromotionPopUp>(), "AdsType", CROSSPROMOTION_TYPE.POPUP,
+					"Image", go.GetComponent<Image>(), "Button", go.GetComponent<Button>(), "Panel", panel, "CrossButton", new GameObject("Close"));
+			});
+
+			Assert.True(Host.RunUntil(() => popup.GetComponent<Image>().enabled, 5));
+			Assert.True(panel.activeSelf);
+			popup.GetComponent<Button>().Click();
+			Host.RunUntil(() => Logged("Analytics.CustomEvent CROSSPROMO_CLICKED {APP_NAME=rival") > 0, 5);
+
+			Assert.StartsWith("https://store.example/rival?", Host.OpenedUrls.Single());
+			Assert.Contains("advertising_id=", Host.OpenedUrls.Single());
+			Assert.Equal(1, Logged("Analytics.CustomEvent CROSSPROMO_CLICKED {APP_NAME=rival"));
+		}
+
+		// Weight 0 takes an app out of the rotation: with only such apps there is nothing to promote.
+		[Fact]
+		public void OnlyWeightZeroAppsPromoteNothing()
+		{
+			ServeApps(AppJson("paused", 0), AppJson("stopped", 0));
+
+			Assert.Contains("No app to promote", AwaitError(CrossPromotionController.GetPromotion(CROSSPROMOTION_TYPE.POPUP)).Message);
+		}
+
+		// Job 51: a hub app line shows the app's icon; a click is counted as HUB_APP_CLICKED and opens the app's link.
+		[Fact]
+		public void HubAppLineClickOpensTheApp()
+		{
+			var rival = new CrossPromotionModel();
+			Assert.True(rival.InitWithCheck(JSON.Parse(AppJson("rival", 3)).AsObject));
+			CacheImage("https://cdn.example/icons/rival.png");
+			var line = new GameObject("AppLine", typeof(Image), typeof(Button)).AddComponent<AppLineBehaviour>();
+			Inspector.Set(line, "Icon", line.GetComponent<Image>(), "button", line.GetComponent<Button>());
+
+			line.Init(rival);
+			Host.Step();
+			Assert.NotNull(line.GetComponent<Image>().sprite);
+			line.GetComponent<Button>().Click();
+			Host.RunUntil(() => Logged("Analytics.CustomEvent HUB_APP_CLICKED {APP_NAME=rival") > 0, 5);
+
+			Assert.StartsWith("https://store.example/rival?advertising_id=", Host.OpenedUrls.Single());
+			Assert.Equal(1, Logged("Analytics.CustomEvent HUB_APP_CLICKED {APP_NAME=rival"));
+		}
+	}
+}
