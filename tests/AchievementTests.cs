@@ -1,8 +1,6 @@
 using System.Linq;
-using AlreNor.Libs.JSON;
 using AlreNor.Services.GameTools.OfflineShop;
 using AlreNor.Services.MetaGame.Achievements;
-using AlreNor.Services.MetaGame.Achievements.Model;
 using AlreNor.Services.MetaGame.Shop;
 using UnityEngine;
 using Xunit;
@@ -11,14 +9,7 @@ namespace Tests
 {
 	public class AchievementTests : MetaGameTest
 	{
-		// The catalogue as the server sends it, kept on the device: "races" pays the "pro" skin at 3, a chest at 5.
-		public AchievementTests()
-		{
-			new AchievementsCatalogue(JSON.Parse(@"{""races"": {""name"": ""Racer"", ""description"": ""Finish races"", ""user_value"": 0,
-				""thresholds"": [
-					{""xp"": 20, ""value"": 5, ""prize"": {""category_id"": ""chests"", ""product_id"": ""wooden_chest"", ""quantity"": 1}},
-					{""xp"": 10, ""value"": 3, ""prize"": {""category_id"": ""skins"", ""product_id"": ""pro"", ""quantity"": 1}}]}}").AsObject).Save();
-		}
+		// The catalogue is the shipped Assets/StreamingAssets/achievements.json: "races" pays the "pro" skin at 3, a chest at 5.
 
 		static int Owned(string category, string id) => Await(ShopController.GetProduct(category, id)).Quantity;
 

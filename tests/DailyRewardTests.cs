@@ -1,7 +1,4 @@
 using System;
-using System.Linq;
-using AlreNor.Libs.JSON;
-using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.DailyRewards;
 using AlreNor.Services.MetaGame.DailyRewards.Model;
@@ -13,14 +10,7 @@ namespace Tests
 {
 	public class DailyRewardTests : MetaGameTest
 	{
-		// The reward list as the server sent it (application.json's rewards), kept on the device for 3 hours.
-		public DailyRewardTests()
-		{
-			var rewards = JSON.Parse(@"[
-				{""category_id"": ""chests"", ""product_id"": ""wooden_chest"", ""quantity"": 1},
-				{""category_id"": ""skins"", ""product_id"": ""pro"", ""quantity"": 1}]").AsArray;
-			DataCache.CacheList("DAILY_REWARD", Enumerable.Range(0, rewards.Count).Select(i => new DailyRewardProduct(rewards[i].AsObject)).ToList(), 3, TIME_UNIT.Hours);
-		}
+		// The reward list is the shipped Assets/StreamingAssets/daily_rewards.json (a wooden chest, then the "pro" skin).
 
 		static int Owned(string category, string id) => Await(ShopController.GetProduct(category, id)).Quantity;
 
