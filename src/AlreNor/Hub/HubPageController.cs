@@ -58,7 +58,7 @@ namespace AlreNor.Hub
             if (IndexPage != i)
             {
                 IndexPage = i;
-                if (i == 2 || i == 3)
+                if ((i == 2 || i == 3) && stack == 0)
                     stack++;
                 UpdateHUB();
             }

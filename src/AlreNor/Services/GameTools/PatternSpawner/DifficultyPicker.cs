@@ -34,7 +34,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
             {
                 parameters.Remove(PatternSpawnerManager.INDEX_KEY);
             }
-            parameters.Add(PatternSpawnerManager.INDEX_KEY, level.GetRandomIndex());
+            parameters.Add(PatternSpawnerManager.INDEX_KEY, level != null ? level.GetRandomIndex() : 0);
             return this.GetSpecificPattern(parameters);
 
 

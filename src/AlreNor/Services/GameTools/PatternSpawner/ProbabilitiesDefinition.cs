@@ -19,7 +19,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                 weight += df.Weight;
             }
 
-            int rnd = Random.Range(0, weight + 1);
+            int rnd = Random.Range(1, weight + 1);
             foreach (ProbabiltyDefinition df in Probabilities)
             {
                rnd -= df.Weight;

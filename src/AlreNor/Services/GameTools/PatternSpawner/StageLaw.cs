@@ -73,9 +73,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                 level = DebugLevel.LevelIndex;
 
             }
-            level = level >= 0 ? (level < LevelDefinitions.Count ? level : LevelDefinitions.Count - 1) : (0);
-
-            return LevelDefinitions[level].Patterns.Count;
+            return GetCurrentLevelDefinition(level).Patterns.Count;
 
         }
 

@@ -95,7 +95,7 @@ namespace AlreNor.Services.GameTools.Pooling
             var type = typeof(T);
             foreach (var prefab in prefabs)
             {
-                if (prefab.GetType().IsAssignableFrom(type))
+                if (type.IsAssignableFrom(prefab.GetType()))
                 {
                     return this.Spawn(prefab as T, position, rotation, parent);
                 }

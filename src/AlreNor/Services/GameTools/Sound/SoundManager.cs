@@ -234,7 +234,7 @@ namespace AlreNor.Services.GameTools.Sound
         {
             foreach (List<AlreNorAudioSource> alreNorAudioSources in _activeSounds.Values)
             {
-                foreach (AlreNorAudioSource alreNorAudioSource in alreNorAudioSources)
+                foreach (AlreNorAudioSource alreNorAudioSource in alreNorAudioSources.ToArray())
                 {
                     Stop(alreNorAudioSource);
                 }
@@ -266,7 +266,7 @@ namespace AlreNor.Services.GameTools.Sound
             List<AlreNorAudioSource> audios = new List<AlreNorAudioSource>();
             foreach (List<AlreNorAudioSource> alreNorAudioSources in _activeSounds.Values)
             {
-                foreach (AlreNorAudioSource alreNorAudioSource in alreNorAudioSources)
+                foreach (AlreNorAudioSource alreNorAudioSource in alreNorAudioSources.ToArray())
                 {
                     if (filter(alreNorAudioSource))
                     {

@@ -1,0 +1,25 @@
+using AlreNor.Services.CustomUserData;
+using Xunit;
+
+namespace Tests
+{
+	// Job 56: the obsolete save modules.
+	public class SaveModuleTests : GameTest
+	{
+		[Fact]
+		public void Job56_a_score_module_saves_itself_and_a_later_session_restores_it()
+		{
+			var scores = new ScoreSaveModule();
+			scores.SetBestScore(42, "weekly");
+			scores.Score = 7;
+			Restart();
+
+			var restored = new ScoreSaveModule();
+			restored.Restore(nameof(ScoreSaveModule));
+
+			Assert.Equal(7, restored.Score);
+			Assert.Equal(42, restored.GetBestScore("weekly"));
+			Assert.Equal(0, restored.GetBestScore());
+		}
+	}
+}
