@@ -1,36 +1,52 @@
-using System;
 using System.Linq;
-using Gameplay.Player;
+using Gameplay;
 using UnityEngine;
 using UnityHost;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
+	// Job 1: start a race from the start menu.
 	public class RaceTests : GameSceneTest
 	{
-		readonly ITestOutputHelper output;
-		public RaceTests(ITestOutputHelper output) { this.output = output; }
+		[Fact]
+		public void StartButtonSetsEveryRiderOffAndSwapsTheMenuForTheHud()
+		{
+			var starts = Record<bool>("gamestart");
+			Assert.All(Bots.Append(Rider), s => Assert.False(s.IsRacing));
+
+			StartRace();
+
+			Assert.Equal(new[] { true }, starts);
+			Assert.All(Bots.Append(Rider), s =>
+			{
+				Assert.True(s.IsRacing);
+				Assert.False(s.GetComponent<Rigidbody>().isKinematic);
+				Assert.True(s.GetComponent<Rigidbody>().useGravity);
+			});
+			Assert.False(Named("StartMenu").activeSelf);
+			Assert.True(Named("InGameCanvas").activeSelf);
+			Assert.Same(Rider.GetComponentInChildren<CameraTarget>(), Find<GameCamera>().cameraTarget);
+			Assert.False(ButtonNamed("SpeedUpgrade").interactable);
+			float z = Rider.transform.position.z;
+			Host.RunSeconds(1f);
+			Assert.True(Rider.transform.position.z > z + 10f);
+			Assert.False(Named("UpgradeMenu").activeSelf);
+		}
 
 		[Fact]
-		public void Probe()
+		public void StartButtonDoesNothingInTheMenusFirstHalfSecond()
 		{
-			var sw = System.Diagnostics.Stopwatch.StartNew();
-			output.WriteLine("load " + sw.ElapsedMilliseconds);
+			Host.LoadScene(1);
+			Host.Frames(5);
+
 			StartRace();
-			for (int i = 0; i < 12; i++)
-			{
-				Host.RunSeconds(0.5f);
-				var r = Rider;
-				output.WriteLine($"t={Time.time:F1} rider {(r==null?"null":r.transform.position.ToString()+" v "+r.GetComponent<Rigidbody>().velocity+" air "+r.IsInAir+" dead "+r.IsDead)} rank {UI.InGame.RankIndicator.LastPlayerRank} prog {UI.InGame.RaceProgressIndicator.CurrentProgress:F2}");
-				foreach (var b in Snowboarder.FindContenders()) output.WriteLine($"   bot {b.name} {b.transform.position} dead {b.IsDead} max {b.ForwardMaximumSpeed}");
-				var crown = UnityEngine.Object.FindObjectOfType<Crown>();
-				output.WriteLine("   crown " + crown.transform.position + " first " + UI.InGame.RankIndicator.GetFirst()?.GetComponentInChildren<CrownSlot>().transform.position);
-			}
-			output.WriteLine("ms " + sw.ElapsedMilliseconds);
-			foreach (var l in Host.Logs.Where(l => l.Contains("Exception"))) output.WriteLine(l);
-			foreach (var e in Host.Exceptions) output.WriteLine(e.ToString());
+
+			Assert.False(Rider.IsRacing);
+			Assert.True(Named("StartMenu").activeSelf);
+			Host.RunSeconds(0.5f);
+			StartRace();
+			Assert.True(Rider.IsRacing);
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace Gameplay.Player
         {
             return (ShouldSnap
                 ? target.transform.position
-                : Vector3.SmoothDamp(transform.position, target.transform.position, ref velocity, smoothTime / Mathf.Clamp(TargetDistance, 0.5f, 1f))) + new Vector3(0, heightOffset, 0);
+                : Vector3.SmoothDamp(transform.position - new Vector3(0, heightOffset, 0), target.transform.position, ref velocity, smoothTime / Mathf.Clamp(TargetDistance, 0.5f, 1f))) + new Vector3(0, heightOffset, 0);
         }
     }
 }

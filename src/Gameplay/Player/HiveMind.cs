@@ -243,6 +243,7 @@ namespace Gameplay.Player
                 instance.name = name;
                 instance.gameObject.SetActive(true);
                 instance.Race();
+                contenders.Add(instance);
                 Cheat(instance);
             }
         }

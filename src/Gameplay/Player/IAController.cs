@@ -55,10 +55,10 @@ namespace Gameplay.Player
             left = 0;
             right = 0;
 
-            left += TestAttraction(true) * 2;
+            left -= TestAttraction(true) * 2;
             left += TestAvoidance(true);
 
-            right -= TestAttraction(false) * 2;
+            right += TestAttraction(false) * 2;
             right -= TestAvoidance(false);
 
             total = right + left + ComputeDecisionForce();
