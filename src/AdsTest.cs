@@ -32,7 +32,7 @@ public class AdsTest : MonoBehaviour
         Sequence.Create().AddAction(() =>
         {
             AdsCenter.Instance.ShowLoadingScreen();
-        }); 
+        }).Run();
            
     }
 

@@ -67,7 +67,7 @@ namespace Challenges
                          });
             eventListenerCenter.SubscribeUntilDestroy<bool>("victory", gameObject, a =>
                                      {
-                                         if (RankIndicator.IsPlayerLeading())
+                                         if (a && RankIndicator.IsPlayerLeading())
                                          {
                                              ProgressChallenge(ChallengeType.FinishFirst);
                                          }

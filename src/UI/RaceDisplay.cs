@@ -11,7 +11,7 @@ namespace UI
 		{
 		    Awake();
 			GetComponent<Text>().text =
-				left < 1
+				left == 1
 				? "race"
 				: "races";
 		}

@@ -48,8 +48,8 @@ namespace UI.Upgrade
                 MoneyChanged();
                 moneyRain.gameObject.SetActive(true);
                 HasCollectedMoney = false;
-                UpdateMaxUpgradePrice();
             }
+            UpdateMaxUpgradePrice();
         }
 
         void UpdateMaxUpgradePrice()

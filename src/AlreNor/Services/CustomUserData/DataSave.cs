@@ -73,7 +73,7 @@ namespace AlreNor.Services.CustomUserData {
 			if (!ExistInRam(key) && ExistInCache(key)) {
 				RetrieveFromCache(key);
 			}
-			if (ExistInRam(key)) {
+			if (ExistInRam(key) || ExistInCache(key)) {
 				return JsonConvert.DeserializeObject<T>(_Instance._cachedData[key]);
 			}
             throw new UndefinedKeyException(key);
