@@ -16,7 +16,7 @@ namespace Tests
 		static int Sent(string text) => Tk.Logged("Analytics.CustomEvent " + text);
 
 		[Fact]
-		public void Job18_a_race_is_logged_from_its_start_to_its_win()
+		public void Job18ARaceIsLoggedFromItsStartToItsWin()
 		{
 			StartRace();
 			Assert.Equal(1, Sent("skin played default {"));
@@ -31,7 +31,7 @@ namespace Tests
 
 		// Falls log their cause and don't count as wins; the fifth win asks for a review, the sixth doesn't.
 		[Fact]
-		public void Every_fifth_win_asks_for_a_review()
+		public void EveryFifthWinAsksForAReview()
 		{
 			DataSave.Set("wincount", 3);
 			StartRace();
@@ -51,7 +51,7 @@ namespace Tests
 
 		// Past level 500 only every 50th level's result is sent.
 		[Fact]
-		public void Past_level_500_only_every_fiftieth_result_is_sent()
+		public void PastLevel500OnlyEveryFiftiethResultIsSent()
 		{
 			StartRace();
 			DataSave.Set("current_level", 501);

@@ -15,7 +15,7 @@ namespace Tests
 	public class BackOfficeTests : MetaGameTest
 	{
 		[Fact]
-		public void Job52_the_selected_application_names_a_starting_pack_of_the_admin_catalogue()
+		public void Job52TheSelectedApplicationNamesAStartingPackOfTheAdminCatalogue()
 		{
 			var app = Await(ApplicationController.GetSelectedApplication(false));
 			string packId = app.ModulesConfig["shop"]["starting_inventory"];
@@ -26,7 +26,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Each_environment_keeps_its_own_member_session_and_logging_out_closes_them()
+		public void EachEnvironmentKeepsItsOwnMemberSessionAndLoggingOutClosesThem()
 		{
 			MemberController.SESSIONS[ENV.STAGE].Open(new JSONObject { { "id", "stage-id" }, { "token", "s" } });
 			MemberController.SESSIONS[ENV.PRODUCTION].Open(new JSONObject { { "id", "prod-id" }, { "token", "p" } });
@@ -41,7 +41,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Admin_routes_need_a_member_session_and_a_login_the_server_cannot_answer_opens_none()
+		public void AdminRoutesNeedAMemberSessionAndALoginTheServerCannotAnswerOpensNone()
 		{
 			var refused = AwaitError(OrganizationController.Create("Studio", "studio"));
 			Await(ApplicationController.GetSelectedApplication(false));

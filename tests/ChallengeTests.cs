@@ -23,7 +23,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job15_a_won_race_completes_the_first_challenge_pays_it_and_brings_a_new_one()
+		public void Job15AWonRaceCompletesTheFirstChallengePaysItAndBringsANewOne()
 		{
 			DataSave.Set("money", 0);
 			Assert.Equal("Survivor", TextOf("ChallengeTitle"));
@@ -54,7 +54,7 @@ namespace Tests
 
 		// "Finish first" counts a race the leader finishes, not one the leader falls in.
 		[Fact]
-		public void A_fall_in_the_lead_is_no_first_place()
+		public void AFallInTheLeadIsNoFirstPlace()
 		{
 			Resume(new Challenge { title = "Champion", type = ChallengeType.FinishFirst, goal = 2, reward = 100 });
 			StartRace();
@@ -70,7 +70,7 @@ namespace Tests
 
 		// Progress is saved as it goes; a "without dying" challenge starts over at a fall.
 		[Fact]
-		public void Progress_is_kept_until_a_fall_undoes_a_without_dying_challenge()
+		public void ProgressIsKeptUntilAFallUndoesAWithoutDyingChallenge()
 		{
 			Resume(new Challenge { title = "Coin hunter", type = ChallengeType.CoinCollect, goal = 8, isWithoutDying = true, reward = 100 });
 			Assert.Equal("Collect 8 coins without dying", TextOf("ChallengeDescription"));
@@ -87,7 +87,7 @@ namespace Tests
 		// Every type done before: the least done comes next (the oldest among equals), its goal raised by a step a completion,
 		// its reward the price of the next Earning upgrade.
 		[Fact]
-		public void The_next_challenge_is_the_least_and_longest_ago_done_and_harder_each_time()
+		public void TheNextChallengeIsTheLeastAndLongestAgoDoneAndHarderEachTime()
 		{
 			var now = DateTime.UtcNow;
 			DataSave.Set("challenge_history", new[]

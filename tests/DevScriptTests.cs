@@ -26,7 +26,7 @@ namespace Tests
 		static Text NewText(string name) => new GameObject(name, typeof(Text)).GetComponent<Text>();
 
 		[Fact]
-		public void Job21_the_ads_screens_start_the_ads_show_readiness_toggle_the_banner_and_show_ads()
+		public void Job21TheAdsScreensStartTheAdsShowReadinessToggleTheBannerAndShowAds()
 		{
 			MoPubAndroid.IsGdprApplicable = false;
 			Host.Build(() => Inspector.Set(new GameObject("Ads").AddComponent<MoPubProvider>(), "iPhone",
@@ -62,7 +62,7 @@ namespace Tests
 
 		// EventTest listens only to the events its filter lets through.
 		[Fact]
-		public void The_event_demo_shows_only_the_message_meant_to_be_shown()
+		public void TheEventDemoShowsOnlyTheMessageMeantToBeShown()
 		{
 			ButtonScript buttons = null;
 			Host.Build(() =>
@@ -82,7 +82,7 @@ namespace Tests
 
 		// The save demo logs what it reads (a key saved as null reads as null) and writes its delayed keys later.
 		[Fact]
-		public void The_save_demo_reads_back_and_writes_later()
+		public void TheSaveDemoReadsBackAndWritesLater()
 		{
 			Screen<datacacheTest>();
 			Host.Step();
@@ -98,7 +98,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_names_demo_draws_a_name_and_lists_it_as_used()
+		public void TheNamesDemoDrawsANameAndListsItAsUsed()
 		{
 			var demo = Screen<RandomNamesTest>("availableNamesText", NewText("Available"), "usedNamesText", NewText("Used"),
 				"currentNameText", NewText("Current"));
@@ -135,7 +135,7 @@ namespace Tests
 
 		// The debug controller chains its chooser's patterns from its start mark; despawning clears them and starts over.
 		[Fact]
-		public void The_level_controllers_chain_patterns_from_their_mark_and_clear_them()
+		public void TheLevelControllersChainPatternsFromTheirMarkAndClearThem()
 		{
 			var chooser = Inspector.Set(ScriptableObject.CreateInstance<DebugChooser>(), "DebugMode", 1,
 				"DebugLevel", new List<PatternDescriptor> { Pattern("a"), Pattern("b") });
@@ -157,7 +157,7 @@ namespace Tests
 
 		// The infinite controller raises the score by 10 a pattern: 0 gets the scripted start, 10 the easy deck, 20 the hard one.
 		[Fact]
-		public void The_infinite_controller_asks_for_harder_patterns_as_the_score_grows()
+		public void TheInfiniteControllerAsksForHarderPatternsAsTheScoreGrows()
 		{
 			object Config(int until, string deck) => Inspector.New("ProceduralInfiniteConfig", "UntilScore", until, "Probabilities",
 				Inspector.List("ProceduralInfiniteWeight", Inspector.New("ProceduralInfiniteWeight", "DeckName", deck, "Weight", 1f)));

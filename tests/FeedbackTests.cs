@@ -10,7 +10,7 @@ namespace Tests
 	public class FeedbackTests : GameSceneTest
 	{
 		[Fact]
-		public void Job20_the_menu_music_gives_way_to_the_race_music_and_a_waiting_sound_plays_alongside()
+		public void Job20TheMenuMusicGivesWayToTheRaceMusicAndAWaitingSoundPlaysAlongside()
 		{
 			var music = Object.FindObjectsOfType<AudioSource>().Single();
 			Assert.Equal(("start", true, true), (music.clip.name, music.loop, music.isPlaying));
@@ -26,7 +26,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Every_feedback_but_none_vibrates()
+		public void EveryFeedbackButNoneVibrates()
 		{
 			FeedbackBehaviour feedback = null;
 			Host.Build(() => feedback = new GameObject("Feedback").AddComponent<FeedbackBehaviour>());
@@ -45,7 +45,7 @@ namespace Tests
 
 		// One trigger lives across the scenes; the copy each new race scene brings is dropped.
 		[Fact]
-		public void One_low_memory_trigger_outlives_the_scenes()
+		public void OneLowMemoryTriggerOutlivesTheScenes()
 		{
 			var trigger = Find<LowMemoryTrigger>();
 			Load(2);
@@ -57,7 +57,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_image_effects_run_on_each_frame_the_camera_renders()
+		public void TheImageEffectsRunOnEachFrameTheCameraRenders()
 		{
 			Camera camera = null;
 			Dissolve dissolve = null;

@@ -80,7 +80,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job53_the_hub_button_opens_the_landscape_hub_on_its_first_page()
+		public void Job53TheHubButtonOpensTheLandscapeHubOnItsFirstPage()
 		{
 			var main = OpenHub();
 
@@ -92,7 +92,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Back_from_the_profile_reached_through_the_login_page_one_close_then_closes_the_hub()
+		public void BackFromTheProfileReachedThroughTheLoginPageOneCloseThenClosesTheHub()
 		{
 			OpenHub();
 			pageController.SwitchPage(2);

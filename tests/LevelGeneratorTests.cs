@@ -68,7 +68,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job37_a_procedural_level_spawns_its_deck_patterns_end_to_start()
+		public void Job37AProceduralLevelSpawnsItsDeckPatternsEndToStart()
 		{
 			var easy = new[] { Pattern("easy0", 12f), Pattern("easy1", 12f) };
 			var hard = new[] { Pattern("hard0"), Pattern("hard1") };
@@ -87,7 +87,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void A_random_procedural_pick_is_replayed_by_later_sessions()
+		public void ARandomProceduralPickIsReplayedByLaterSessions()
 		{
 			Func<string> session = () =>
 			{
@@ -105,7 +105,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Deck_names_match_in_any_case_a_list_picks_one_of_them_and_an_unknown_name_throws()
+		public void DeckNamesMatchInAnyCaseAListPicksOneOfThemAndAnUnknownNameThrows()
 		{
 			var picker = Decks(("Easy", new[] { Pattern("e") }), ("Medium", new[] { Pattern("m") }), ("Hard", new[] { Pattern("h") }));
 			var chooser = Stages(new[] { Scripted(Pattern("intro")) },
@@ -120,7 +120,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Procedural_ranges_count_from_the_scripted_ones_when_asked_and_past_the_last_range_take_the_last()
+		public void ProceduralRangesCountFromTheScriptedOnesWhenAskedAndPastTheLastRangeTakeTheLast()
 		{
 			var picker = Decks(("a", new[] { Pattern("a") }), ("b", new[] { Pattern("b") }));
 			var chooser = Stages(new[] { Scripted(Pattern("intro"), Pattern("intro2")) },
@@ -135,7 +135,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_infinite_chooser_plays_its_scripted_patterns_then_decks_by_score()
+		public void TheInfiniteChooserPlaysItsScriptedPatternsThenDecksByScore()
 		{
 			var low = Inspector.New("ProceduralInfiniteConfig", "UntilScore", 100,
 				"Probabilities", Inspector.List("ProceduralInfiniteWeight", Inspector.New("ProceduralInfiniteWeight", "DeckName", "easy", "Weight", 1f)));
@@ -153,7 +153,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_debug_chooser_cycles_its_level()
+		public void TheDebugChooserCyclesItsLevel()
 		{
 			var chooser = Inspector.Set(ScriptableObject.CreateInstance<DebugChooser>(),
 				"DebugMode", 1, "DebugLevel", new List<PatternDescriptor> { Pattern("a"), Pattern("b") });

@@ -19,7 +19,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job55_a_bar_shows_an_achievements_next_threshold_and_the_log_carries_its_tag()
+		public void Job55ABarShowsAnAchievementsNextThresholdAndTheLogCarriesItsTag()
 		{
 			var achievement = new Achievement(JSONNode.Parse("{\"user_value\":4,\"thresholds\":[{\"xp\":1,\"value\":10},{\"xp\":1,\"value\":3}]}").AsObject, "runs", true);
 			ProgressBarComponent bar = null;
@@ -39,7 +39,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void A_disabled_tag_silences_plain_logs_only()
+		public void ADisabledTagSilencesPlainLogsOnly()
 		{
 			ShellLog.CreateTagScriptableObject();
 			ShellLog.consoleTagEnablerObject.EnableTag(ShellLog.LogSource.Web, false);

@@ -25,7 +25,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job12_the_box_gives_a_new_skin_which_the_race_then_rides_with_a_badge()
+		public void Job12TheBoxGivesANewSkinWhichTheRaceThenRidesWithABadge()
 		{
 			Load(3);
 			string skin = ShopMenu.CurrentSkin;
@@ -58,7 +58,7 @@ namespace Tests
 		// With every skin owned the box pays five times the dearest upgrade (each costs 100 at level 0), from the first
 		// start of the game on.
 		[Fact]
-		public void With_every_skin_owned_the_box_pays_money()
+		public void WithEverySkinOwnedTheBoxPaysMoney()
 		{
 			ShopController.AddSkin("pro");
 			ShopController.AddSkin("ninja");

@@ -21,7 +21,7 @@ namespace Tests
 		static string Icon(string frame) => Named(frame).GetComponentInChildren<Image>().sprite?.name;
 
 		[Fact]
-		public void Job13_the_roulette_lands_on_the_special_mode_and_a_tap_goes_to_the_race()
+		public void Job13TheRouletteLandsOnTheSpecialModeAndATapGoesToTheRace()
 		{
 			Enter(7);
 			Assert.Equal("From race 5", TextOf("RaceNumber"));
@@ -42,7 +42,7 @@ namespace Tests
 
 		// Left alone, the roulette stops by itself after its idle time (3 s).
 		[Fact]
-		public void Untouched_the_roulette_stops_by_itself()
+		public void UntouchedTheRouletteStopsByItself()
 		{
 			Enter(3);
 			Host.RunUntil(() => Icon("cadre3BgWin") != null, 2f);
@@ -53,7 +53,7 @@ namespace Tests
 
 		// A regular race goes straight on, and the counters read in the right number.
 		[Fact]
-		public void Before_a_regular_race_no_roulette_and_the_counters_agree()
+		public void BeforeARegularRaceNoRouletteAndTheCountersAgree()
 		{
 			Enter(2);
 			Assert.Equal("1", TextOf("RacesLeft"));

@@ -75,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job38_a_stage_spawns_its_patterns_end_to_start_cloning_one_already_out()
+		public void Job38AStageSpawnsItsPatternsEndToStartCloningOneAlreadyOut()
 		{
 			Slope ramp = null;
 			Host.Build(() => ramp = NewSlope("ramp"));
@@ -98,7 +98,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_length_of_a_stage_is_that_of_the_range_holding_it()
+		public void TheLengthOfAStageIsThatOfTheRangeHoldingIt()
 		{
 			Slope ramp = null;
 			Host.Build(() => ramp = NewSlope("ramp"));
@@ -109,7 +109,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_score_law_picks_by_threshold_and_weight_and_rejects_a_score_past_the_last_threshold()
+		public void TheScoreLawPicksByThresholdAndWeightAndRejectsAScorePastTheLastThreshold()
 		{
 			Slope never = null, easy = null, hard = null;
 			Host.Build(() => { never = NewSlope("never"); easy = NewSlope("easy"); hard = NewSlope("hard"); });

@@ -27,7 +27,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job39_a_despawned_object_comes_back_from_the_pool_one_frame_later()
+		public void Job39ADespawnedObjectComesBackFromThePoolOneFrameLater()
 		{
 			var prefab = Host.Prefab("Coin", typeof(Coin)).GetComponent<Coin>();
 			var pool = PoolingManager.Instance;
@@ -47,7 +47,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_pool_preloads_its_prefabs_and_spawns_by_type()
+		public void ThePoolPreloadsItsPrefabsAndSpawnsByType()
 		{
 			var coinPrefab = Host.Prefab("Coin", typeof(Coin)).GetComponent<Coin>();
 			var gemPrefab = Host.Prefab("Gem", typeof(Gem)).GetComponent<Gem>();
@@ -97,7 +97,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job40_a_clip_plays_on_its_own_object_until_it_ends()
+		public void Job40AClipPlaysOnItsOwnObjectUntilItEnds()
 		{
 			var jump = SoundManagerComponent.Play("sfx", "jump");
 			SoundManagerComponent.ChangeSnapshot("calm");
@@ -110,7 +110,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Muting_the_effects_mutes_playing_and_later_effects_but_not_the_music()
+		public void MutingTheEffectsMutesPlayingAndLaterEffectsButNotTheMusic()
 		{
 			var jump = SoundManagerComponent.Play("sfx", "jump");
 			var theme = SoundManagerComponent.Play("music");
@@ -127,7 +127,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Stopping_by_filter_and_flushing_stop_every_source_they_reach()
+		public void StoppingByFilterAndFlushingStopEverySourceTheyReach()
 		{
 			var jump = SoundManagerComponent.Play("sfx", "jump");
 			var land = SoundManagerComponent.Play("sfx", "land");
@@ -143,7 +143,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void An_unknown_category_or_mixer_plays_nothing_and_an_unknown_clip_id_throws()
+		public void AnUnknownCategoryOrMixerPlaysNothingAndAnUnknownClipIdThrows()
 		{
 			Assert.Null(SoundManagerComponent.Play("voices"));
 			Assert.Null(SoundManagerComponent.Play("sfx", "jump", null, "master"));

@@ -7,7 +7,7 @@ namespace Tests
 	public class SaveModuleTests : GameTest
 	{
 		[Fact]
-		public void Job56_a_score_module_saves_itself_and_a_later_session_restores_it()
+		public void Job56AScoreModuleSavesItselfAndALaterSessionRestoresIt()
 		{
 			var scores = new ScoreSaveModule();
 			scores.SetBestScore(42, "weekly");

@@ -9,7 +9,7 @@ namespace Tests
 	public class SdkControllerTests : GameSceneTest
 	{
 		[Fact]
-		public void Job19_splash_at_start_interstitial_at_the_end_and_videos_answer_their_caller()
+		public void Job19SplashAtStartInterstitialAtTheEndAndVideosAnswerTheirCaller()
 		{
 			Assert.Equal(1, Tk.Logged("ASCSDK: splash shown"));
 			StartRace();
@@ -26,7 +26,7 @@ namespace Tests
 
 		// The back key quits through the game's own exit (the SDK has none), once it is released.
 		[Fact]
-		public void The_back_key_exits_when_released()
+		public void TheBackKeyExitsWhenReleased()
 		{
 			bool exited = false;
 			Host.PressKey(KeyCode.Escape);

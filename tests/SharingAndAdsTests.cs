@@ -21,7 +21,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job16_the_end_menu_shares_the_race_photo_with_a_message()
+		public void Job16TheEndMenuSharesTheRacePhotoWithAMessage()
 		{
 			FinishRace();
 
@@ -38,7 +38,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job17_ads_start_with_a_banner_which_a_plain_collect_hides_and_no_buy_buttons()
+		public void Job17AdsStartWithABannerWhichAPlainCollectHidesAndNoBuyButtons()
 		{
 			Assert.True(AdsCenter.IsInitialized);
 			Assert.Equal(1, Tk.Logged("MoPub: banner BANNER_ID created"));

@@ -18,7 +18,7 @@ namespace Tests
 		static SkinButton SkinButton(string label) => SkinButtons.Single(b => b.GetComponentInChildren<Text>().text == label);
 
 		[Fact]
-		public void Job11_the_shop_lists_the_skins_and_rides_an_owned_one()
+		public void Job11TheShopListsTheSkinsAndRidesAnOwnedOne()
 		{
 			ShopController.AddSkin("pro");
 			Load(1);
@@ -49,7 +49,7 @@ namespace Tests
 
 		// Once the race is on, the shop neither moves the camera nor changes the skin.
 		[Fact]
-		public void The_shop_is_closed_during_a_race()
+		public void TheShopIsClosedDuringARace()
 		{
 			ShopController.AddSkin("pro");
 			Load(1);
@@ -64,7 +64,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_banner_counts_the_races_to_the_special_one_and_hails_it_on_its_day()
+		public void TheBannerCountsTheRacesToTheSpecialOneAndHailsItOnItsDay()
 		{
 			Assert.Contains(">3</size></color> <size=24> 场比赛后是", TextOf("ShopBanner"));
 			Assert.True(Named("ShopBannerIcon").activeSelf);

@@ -36,7 +36,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job54_menu_game_and_end_screens_follow_play_lose_and_home()
+		public void Job54MenuGameAndEndScreensFollowPlayLoseAndHome()
 		{
 			BuildPages();
 			Assert.True(Shows(PAGE_STATUS.MENU, menu));
@@ -51,7 +51,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void The_scene_loader_starts_the_hub_scene_it_loads()
+		public void TheSceneLoaderStartsTheHubSceneItLoads()
 		{
 			HubPageController hub = null;
 			Animator animator = null;

@@ -17,7 +17,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job14_after_three_hours_away_the_player_collects_three_hours_of_earnings()
+		public void Job14AfterThreeHoursAwayThePlayerCollectsThreeHoursOfEarnings()
 		{
 			Assert.False(Named("WelcomeBack").activeSelf);
 			ComeBackAfter(3);
@@ -33,7 +33,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void A_video_doubles_the_reward()
+		public void AVideoDoublesTheReward()
 		{
 			ComeBackAfter(3);
 
@@ -47,7 +47,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Under_an_hour_nothing_and_the_hours_stop_counting_at_six()
+		public void UnderAnHourNothingAndTheHoursStopCountingAtSix()
 		{
 			ComeBackAfter(0.5);
 			Assert.False(Named("WelcomeBack").activeSelf);
