@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AlreNor.Services.GameTools.OfflineShop;
 using AlreNor.Services.MetaGame.Achievements;
@@ -12,6 +13,18 @@ namespace Tests
 		// The catalogue is the shipped Assets/StreamingAssets/achievements.json: "races" pays the "pro" skin at 3, a chest at 5.
 
 		static int Owned(string category, string id) => Await(ShopController.GetProduct(category, id)).Quantity;
+
+		// Job 44: values sent together reach the server, which keeps them for this player.
+		[Fact]
+		public void ValuesSentTogetherAreKeptByTheServer()
+		{
+			using (var server = StartServer())
+			{
+				AchievementsController.SetMultipleUserValues(new Dictionary<string, int> { { "races", 3 } });
+
+				Assert.Equal(3, (int)KeptForPlayer(server, "achievement_values")["races"]);
+			}
+		}
 
 		// Job 44: reaching a threshold grants its prize.
 		[Fact]

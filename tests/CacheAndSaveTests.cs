@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using System.Threading;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools.Cache;
+using AlreNor.Services.MetaGame;
 using UnityEngine;
 using UnityHost;
 using Xunit;
@@ -25,6 +27,21 @@ namespace Tests
 			Assert.Equal(new List<string> { "coin", "flip" }, DataSave.Get<List<string>>("challenge_history"));
 			DataSave.Clear("money");
 			Assert.False(DataSave.Exist("money"));
+		}
+
+		// Pull brings the values that the server keeps for this player into the save.
+		[Fact]
+		public void PullBringsTheServersValuesIntoTheSave()
+		{
+			using (var server = StartServer())
+			{
+				server.State["players"]["snowboard-race/" + Session.Instance.DeviceId] = JsonNode.Parse(@"{""custom_user_data"": {""best"": 42, ""skins"": [""pro""]}}");
+
+				Tk.Await(DataSave.Pull(), 60);
+
+				Assert.Equal(42, DataSave.Get<int>("best"));
+				Assert.Equal(new List<string> { "pro" }, DataSave.Get<List<string>>("skins"));
+			}
 		}
 
 		[Fact]

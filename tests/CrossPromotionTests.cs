@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
@@ -63,6 +66,33 @@ namespace Tests
 			Assert.StartsWith("https://store.example/rival?", Host.OpenedUrls.Single());
 			Assert.Contains("advertising_id=", Host.OpenedUrls.Single());
 			Assert.Equal(1, Logged("Analytics.CustomEvent CROSSPROMO_CLICKED {APP_NAME=rival"));
+		}
+
+		// Job 47: the manager preloads the server's video promotion: its media is downloaded and a player prepared on it.
+		[Fact]
+		public void TheServersVideoPromotionIsDownloadedAndPrepared()
+		{
+			using (StartServer())
+			{
+				new GameObject("CrossPromo").AddComponent<CrossPromotionManager>().PreloadTypes = new List<CROSSPROMOTION_TYPE> { CROSSPROMOTION_TYPE.VIDEO_SQUARE_404_434 };
+				var players = CrossPromotionManager.CrossPromotionVideoPlayer;
+
+				Assert.True(Host.RunUntil(() => { Thread.Sleep(1); return players.ContainsKey("ski-jump_video_square_404_434"); }, 60));
+				string video = players["ski-jump_video_square_404_434"].url;
+				Assert.StartsWith(SaveFolder, video);
+				Assert.True(new FileInfo(video).Length > 0);
+			}
+		}
+
+		// Job 51: the hub lists the server's other apps, and knows this game among them.
+		[Fact]
+		public void TheHubListsTheServersOtherApps()
+		{
+			using (StartServer())
+			{
+				Assert.Equal("ski-jump", Await(GlobalAppManager.GetOtherApps()).Single().Slug);
+				Assert.Equal("snowboard-race", Await(GlobalAppManager.GetThisApp()).Slug);
+			}
 		}
 
 		// Weight 0 takes an app out of the rotation: with only such apps there is nothing to promote.

@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools;
@@ -45,38 +43,41 @@ namespace Tests
 			Assert.Equal("old", Tk.Await(DataLoader.GetList<Application>("/application/get", "application", cacheKey: "APPS"))[0].Slug);
 		}
 
+		// A public route reaches the server stand-in, and its answer is cached.
 		[Fact]
 		public void APublicRouteReachesTheServerAndItsAnswerIsCached()
 		{
-			using (var server = new LocalServer("{\"status\":1,\"data\":{\"apps\":[{\"slug\":\"a\"},{\"slug\":\"b\"}]}}"))
+			using (StartServer())
 			{
-				var apps = Tk.Await(DataLoader.GetList<Application>("/public/apps", "apps", new JSONObject { { "page", 2 } }, "APPS"), 30);
+				var apps = Tk.Await(DataLoader.GetList<Application>("/public/cross_promotion/get/config", "applications", new JSONObject { { "format", "popup" } }, "APPS"), 60);
 
-				Assert.Equal(new[] { "a", "b" }, new[] { apps[0].Slug, apps[1].Slug });
-				Assert.Equal("/snowboard-race/public/apps", server.Path);
-				Assert.Contains("page=2", server.Form);
-				Assert.Contains("language=en", server.Form);
-				Assert.Equal("b", DataCache.GetList<Application>("APPS")[1].Slug);
+				Assert.Equal("ski-jump", apps.Single().Slug);
+				Assert.Equal("ski-jump", DataCache.GetList<Application>("APPS").Single().Slug);
 			}
 		}
 
 		[Fact]
 		public void AFailedAnswerRejectsWithTheServersError()
 		{
-			using (new LocalServer("{\"status\":0,\"errors\":[{\"code\":703,\"message\":\"Not enough coins\"}]}"))
+			using (StartServer())
 			{
-				var error = Assert.IsType<AlreNorError>(Tk.AwaitError(RequestHandler.Post("/public/buy"), 30));
+				var error = Assert.IsType<AlreNorError>(Tk.AwaitError(RequestHandler.Post("/public/buy"), 60));
 
-				Assert.Equal(ERROR_STATUS.NOT_ENOUGH_COINS, error.Code);
-				Assert.Equal("Not enough coins", error.Message);
+				Assert.Equal(ERROR_STATUS.PAGE_NOT_FOUND, error.Code);
+				Assert.Equal("No route /public/buy", error.Message);
 			}
 		}
 
+		// A server that takes the request and never answers (with a 1 s timeout).
 		[Fact]
 		public void ASilentServerTimesOutAfterTheSettingsTimeout()
 		{
-			using (new LocalServer(null))
-				Assert.Equal("Request timeout", Tk.AwaitError(RequestHandler.Post("/public/ranks"), 60).Message);
+			var silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			UseServerPort(((IPEndPoint)silent.LocalEndpoint).Port, 1000);
+
+			Assert.Equal("Request timeout", Tk.AwaitError(RequestHandler.Post("/public/ranks"), 60).Message);
+			silent.Stop();
 		}
 
 		[Fact]
@@ -107,50 +108,6 @@ namespace Tests
 		{
 			var sprite = Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.zero);
 			return new JSONArray { new CachedImage("type=large", sprite).ToJSON() }.ToString();
-		}
-
-		// The game server on this machine, at the port the workspace settings name (with a 1 s timeout): answers
-		// every request with the given JSON (none: never answers) and keeps the path and form of the last one.
-		sealed class LocalServer : IDisposable
-		{
-			readonly HttpListener listener = new HttpListener();
-			readonly string answer;
-			public string Path, Form;
-
-			public LocalServer(string answer)
-			{
-				this.answer = answer;
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-				listener.Start();
-				listener.BeginGetContext(Answer, null);
-				DataCache.CacheOne(WorkspaceSettings.CACHE_KEY, new WorkspaceSettings(JSON.Parse(
-					"{\"environment\":\"PRODUCTION\",\"port\":" + port + ",\"request_timeout\":1000,\"urls\":{\"PRODUCTION\":\"http://127.0.0.1\"}}").AsObject));
-			}
-
-			void Answer(IAsyncResult result)
-			{
-				HttpListenerContext context;
-				try { context = listener.EndGetContext(result); }
-				catch (Exception) { return; }
-				listener.BeginGetContext(Answer, null);
-				using (var reader = new StreamReader(context.Request.InputStream))
-					Form = WebUtility.UrlDecode(reader.ReadToEnd());
-				Path = context.Request.Url.AbsolutePath;
-				if (answer == null)
-					return;
-				var bytes = Encoding.UTF8.GetBytes(answer);
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				context.Response.Close();
-			}
-
-			public void Dispose()
-			{
-				listener.Close();
-			}
 		}
 	}
 }

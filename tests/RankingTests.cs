@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AlreNor.Libs.JSON;
 using AlreNor.Services.DevTools.Cache;
+using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.Ranking;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,14 +46,29 @@ namespace Tests
 			Assert.Equal("420", fields.Score.text);
 		}
 
-		// A new score makes the kept leaderboards stale: they are dropped and asked again (here the server is away).
+		// A sent score reaches the server; the kept leaderboards are stale and dropped.
 		[Fact]
-		public void SendingAScoreDropsTheKeptLeaderboards()
+		public void ASentScoreReachesTheServerAndDropsTheKeptLeaderboards()
 		{
-			Ranks.Send(500);
+			using (var server = StartServer())
+			{
+				Await(Ranks.Send(500));
 
-			Assert.Null(DataCache.GetJSONArray("RANKS_default_mixed"));
-			AwaitError(Ranks.GetRanks());
+				Assert.Equal(500, (int)KeptForPlayer(server, "scores")["default"]);
+				Assert.Null(DataCache.GetJSONArray("RANKS_default_mixed"));
+			}
+		}
+
+		// A facebook friend reaches the server's list of this player's friends.
+		[Fact]
+		public void AFacebookFriendIsAddedOnTheServer()
+		{
+			using (var server = StartServer())
+			{
+				Await(Friendship.AddFacebookFriend("42", false));
+
+				Assert.Equal("42", (string)KeptForPlayer(server, "facebook_ids")[0]);
+			}
 		}
 	}
 }

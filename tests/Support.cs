@@ -2,7 +2,11 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text.Json.Nodes;
+using AlreNor.Libs.JSON;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
@@ -15,6 +19,7 @@ using AlreNor.Services.GamingCloud;
 using AlreNor.Services.MetaGame;
 using AlreNor.Tools.Facebook;
 using AlreNor.Tools.Unity;
+using ServerStandIn;
 using UnityHost;
 using Xunit;
 
@@ -60,6 +65,7 @@ namespace Tests
 			ClearStatic(typeof(EventListenerCenter), "Pools");
 			ClearStatic(typeof(MainThreadExecutor), "UpdateActions");
 			ClearStatic(typeof(MainThreadExecutor), "LateUpdateActions");
+			ClearStatic(typeof(AlreNor.Services.MetaGame.CrossPromotion.CrossPromotionManager), "CrossPromotionVideoPlayer");
 			SetStatic(typeof(AdsCenter), "<Instance>k__BackingField", null);
 			SetStatic(typeof(AdsCenter), "_initPromise", null);
 			SetStatic(typeof(AnalyticsCenter), "_instance", null);
@@ -85,6 +91,8 @@ namespace Tests
 					field.SetValue(null, null);
 			}
 			UnityEngine.Analytics.Analytics.enabled = true;
+			foreach (var environment in MemberController.SESSIONS.Keys.ToList())
+				MemberController.SESSIONS[environment] = new MemberSession(environment);
 		}
 
 		static void SetStatic(Type type, string name, object value)
@@ -103,6 +111,38 @@ namespace Tests
 			Host.Reset();
 			DataCache.ClearLists();
 			try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
+		}
+
+		// The server stand-in (stubs/Server) on a free port of this machine.
+		protected static GameServer StartServer()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var server = new GameServer(RepoRoot(), port);
+			server.Start();
+			UseServerPort(port);
+			return server;
+		}
+
+		// What the server stand-in keeps for this device's player under the key, once it is there.
+		protected static JsonNode KeptForPlayer(GameServer server, string key)
+		{
+			Func<JsonNode> kept = () => { lock (server.State) return server.State["players"]["snowboard-race/" + Session.Instance.DeviceId]?[key]; };
+			Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return kept() != null; }, 60f);
+			return kept();
+		}
+
+		// The workspace settings with another port, kept through a member's login (which clears the other cached data).
+		protected static void UseServerPort(int port, int? requestTimeout = null)
+		{
+			var settings = Tk.Await(WorkspaceSettings.Get()).ToJSON();
+			settings["port"] = port;
+			if (requestTimeout != null)
+				settings["request_timeout"] = requestTimeout.Value;
+			DataCache.RemoveOne(WorkspaceSettings.CACHE_KEY);
+			DataCache.CacheOne(WorkspaceSettings.CACHE_KEY, new WorkspaceSettings(settings), keepOnLogout: true);
 		}
 
 		// Above the test binaries, or (when they are built elsewhere, --artifacts-path) above this source file.

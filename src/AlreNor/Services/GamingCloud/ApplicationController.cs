@@ -84,7 +84,7 @@ namespace AlreNor.Services.GamingCloud
                 Application.UpdateUnitySetting();
                 JSONObject param = Application.ToJSON();
                 param.Remove("iosAppId");
-                return DataLoader.GetOne<Application>("/admin/application/update", "application", param, file: file);
+                return DataLoader.GetOne<Application>("/admin/application/update", "application", param, adminUse: true, file: file);
             }).Then(application =>
             {
                 Application.Init(application.ToJSON());

@@ -35,6 +35,7 @@ namespace AlreNor.Services.MetaGame.Achievements
                 route: "/admin/application/module/update",
                 dataKey: null,
                 parameters: achievementsJson,
+                adminUse: true,
                 nbCacheTime: 3,
                 timeUnit: TIME_UNIT.Hours).Then(category =>
                 {

@@ -27,7 +27,7 @@ namespace AlreNor.Services.MetaGame.DailyRewards
         public static IPromise<DailyRewardConfig>Update(JSONObject dailyRewardsJson)
         {
             return DataLoader.GetOne<JSONObjectClass>("/admin/application/module/update", null,
-                dailyRewardsJson)
+                dailyRewardsJson, adminUse: true)
                 .Then(dailyRewards =>
                 {
                     return Get(forceReset: true);

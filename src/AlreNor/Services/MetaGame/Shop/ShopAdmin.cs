@@ -40,7 +40,8 @@ namespace AlreNor.Services.MetaGame.Shop
 			return DataLoader.GetOne<ShopCategory>(
 				"/admin/shop/category/create",
 				"category",
-				categoryJSON)
+				categoryJSON,
+				adminUse: true)
 				.Then(category =>
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
@@ -56,7 +57,8 @@ namespace AlreNor.Services.MetaGame.Shop
 			return DataLoader.GetOne<ShopCategory>(
 				"/admin/shop/category/update",
 				"category",
-				categoryJSON)
+				categoryJSON,
+				adminUse: true)
 				.Then(category =>
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
@@ -75,6 +77,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 url,
                 rootObj,
                 productJSON,
+                adminUse: true,
                 file: file)
 				.Then(product =>
 				{
@@ -93,6 +96,7 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
 				rootObj,
 				productJSON,
+				adminUse: true,
 				file: file)
 				.Then(product =>
 				{
@@ -119,6 +123,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 "/admin/shop/product/asset/add",
 				"product",
 				requestJSON,
+				adminUse: true,
 				file: file)
                 .Then(newProduct =>
                 {
@@ -153,6 +158,7 @@ namespace AlreNor.Services.MetaGame.Shop
 				"/admin/shop/product/asset/update",
 				"product",
 				requestJSON,
+				adminUse: true,
 				file: file)
 				.Then(newProduct =>
 				{
@@ -184,7 +190,8 @@ namespace AlreNor.Services.MetaGame.Shop
 			return DataLoader.GetOne<ShopProduct>(
 				"/admin/shop/product/asset/remove",
 				"product",
-				requestJSON)
+				requestJSON,
+				adminUse: true)
 				.Then(newProduct =>
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
@@ -208,6 +215,7 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
                 rootObj,
 				product,
+				adminUse: true,
 				file: file)
                 .Then(productPack =>
                 {
@@ -228,6 +236,7 @@ namespace AlreNor.Services.MetaGame.Shop
 				url,
                 rootObj,
 				product,
+				adminUse: true,
 				file: file)
                 .Then(productPack =>
                 {
