@@ -37,7 +37,8 @@ namespace Example
         {
             Host.Reset();
             Host.AssetsPath = Path.Combine(RepoRoot(), "Assets");
-            Host.PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Host.PersistentDataPath = Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
                 "UnityStandIn", Host.ProductName);
             Host.SetLayer(Scenes.PlayerLayer, "Player");
             Host.SetLayer(Scenes.ObstacleLayer, "Obstacle");

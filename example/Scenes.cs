@@ -96,6 +96,7 @@ namespace Example
             var shopAnchor = Root("ShopCameraAnchor", new Vector3(3f, 2f, -2f), typeof(CameraAnchor));
             var shopTarget = Root("ShopCameraTarget", new Vector3(0f, 1.5f, 0f), typeof(CameraTarget));
             var cameraObject = Root("Main Camera", new Vector3(0f, 4f, -8f), typeof(Camera), typeof(GameCamera));
+            cameraObject.tag = "MainCamera";
             var gameCamera = cameraObject.GetComponent<GameCamera>();
             gameCamera.positionSmoothing = 0.1f;
             gameCamera.RotationSmoothing = 0.1f;
@@ -339,6 +340,7 @@ namespace Example
             // The menus' clips call AnimationTrigger when they have played in.
             Controller(finish.GetComponent<Animator>(), a => "Show", "Show", "AnimationTrigger", "SpecialWin", "AnimationTrigger",
                 "SpecialLoose", "AnimationTrigger");
+            Shows(finish.GetComponent<Animator>(), "SpecialLoose", finish.GetComponentInChildren<RewardedReplayRaceButton>(true).gameObject);
             Controller(fall.GetComponent<Animator>(), a => "Show", "Show", "AnimationTrigger");
         }
 
@@ -435,6 +437,7 @@ namespace Example
             public Dictionary<string, string> EventAtEnd;
             public string State;
             public float Last;
+            public readonly Dictionary<string, GameObject> Shown = new Dictionary<string, GameObject>();
         }
 
         static readonly List<AnimatorController> controllers = new List<AnimatorController>();
@@ -447,6 +450,12 @@ namespace Example
             for (int i = 0; i + 1 < stateEvents.Length; i += 2)
                 events[stateEvents[i]] = stateEvents[i + 1];
             controllers.Add(new AnimatorController { Animator = animator, Entry = entry, EventAtEnd = events });
+        }
+
+        // A state whose clip also shows an object of the menu as it starts (its activation curve).
+        static void Shows(Animator animator, string state, GameObject shown)
+        {
+            controllers.Find(c => c.Animator == animator).Shown[state] = shown;
         }
 
         static void RunControllers()
@@ -475,6 +484,8 @@ namespace Example
                 {
                     c.State = state;
                     c.Last = -1f;
+                    if (state != null && c.Shown.TryGetValue(state, out GameObject shown))
+                        shown.SetActive(true);
                 }
                 if (state == null)
                     continue;

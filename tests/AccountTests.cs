@@ -33,5 +33,15 @@ namespace Tests
 			Assert.False(Session.Instance.IsOpen);
 			Assert.Contains("not logged in", AwaitError(Account.ReloadMyself(true)).Message);
 		}
+
+		// The player's own profile, offline, takes an update.
+		[Fact]
+		public void TheOwnLocalProfileTakesAnUpdate()
+		{
+			var json = Account.GetMyLocalProfile().ToJSON();
+			json["username"] = "Rider";
+
+			Assert.Equal("Rider", Await(Account.UpdateUserData(new SelfUser(json))).UserName);
+		}
 	}
 }

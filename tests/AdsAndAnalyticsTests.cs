@@ -103,6 +103,18 @@ namespace Tests
 			Assert.Equal(2, DataCache.GetJSONObject("EVENTS_CACHEKEY")["lastStageCleared"]["main"].AsInt);
 		}
 
+		// A transaction as the first call starts the centre; Tenjin takes it, and the events sent to it.
+		[Fact]
+		public void TransactionsAndEventsReachTenjin()
+		{
+			AnalyticsCenter.SendTransaction("pro_skin", "EUR", 1, 0.99);
+			AnalyticsCenter.SendEvent("level up", 3f, AnalyticsCenter.PROVIDERS.TENJIN);
+			Host.RunSeconds(0.5f);
+
+			Assert.Equal(1, Tk.Logged("Tenjin transaction: productId=pro_skin currencyCode=EUR quantity=1"));
+			Assert.Equal(1, Tk.Logged("Tenjin event: level up value=3"));
+		}
+
 		[Fact]
 		public void AnEventsValueAndKeyPartsReachEveryProvider()
 		{

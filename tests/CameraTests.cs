@@ -10,6 +10,13 @@ namespace Tests
 	// Job 7: the camera follows the rider; the crown sits over the leader.
 	public class CameraTests : GameSceneTest
 	{
+		// The scene's camera is its main camera, which the hub and the cross-promotion scene look for.
+		[Fact]
+		public void TheGameCameraIsTheMainCamera()
+		{
+			Assert.Same(Find<GameCamera>().Camera, Camera.main);
+		}
+
 		[Fact]
 		public void CameraFollowsTheRidersAnchorAndWidensInTheAir()
 		{

@@ -141,5 +141,20 @@ namespace Tests
 			Assert.Equal(4, LevelBuilder.CurrentLevelIndex);
 			Assert.Equal(money, DataSave.Get("money", 0));
 		}
+
+		// A special race lost offers a rewarded replay: after the video the same special race starts again.
+		[Fact]
+		public void ASpecialRaceLostCanBeReplayedAfterAVideo()
+		{
+			LoadWith(1000, 3);
+			Fall();
+
+			ButtonNamed("ReplayButton").Click();
+			Host.RunSeconds(0.2f);
+
+			Assert.Equal(1, ActiveScene);
+			Assert.Equal(3, LevelBuilder.CurrentLevelIndex);
+			Assert.True(LevelBuilder.IsSpecialLevel);
+		}
 	}
 }

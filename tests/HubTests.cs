@@ -105,5 +105,29 @@ namespace Tests
 			Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Close"));
 			Assert.True(Host.RunUntil(() => controller == null, 1f));
 		}
+
+		// The profile page of a player without a slug yet (the local profile): typing one starts its check.
+		[Fact]
+		public void TypingASlugOnAProfileWithoutOneStartsItsCheck()
+		{
+			InputField Field(string name)
+			{
+				var field = new GameObject(name).AddComponent<InputField>();
+				field.textComponent = field.gameObject.AddComponent<Text>();
+				return field;
+			}
+			var slug = Field("Slug");
+			var error = Inspector.Set(new GameObject("Error").AddComponent<ErrorObject>(), "text", new GameObject("ErrorText").AddComponent<Text>());
+			var page = Inspector.Set(new GameObject("Profile").AddComponent<ProfilePage>(), "Slug", slug, "FirstName", Field("FirstName"),
+				"LastName", Field("LastName"), "ErrorFields", error, "MainBack", new GameObject("MainBack"), "ProfileIcon", new GameObject("ProfileIcon"),
+				"ProfileBack", new GameObject("ProfileBack"), "Footer", new GameObject("Footer"), "delayBetweenSlugCheck", 0.5f);
+			page.OnDisplay();
+			Host.Frames(2);
+
+			slug.text = "rider";
+			page.CheckSlug();
+
+			Assert.True((bool)Inspector.Get(page, "coroutineLoading"));
+		}
 	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Gameplay;
 using UnityEngine;
@@ -47,6 +49,28 @@ namespace Tests
 			Host.RunSeconds(0.5f);
 			StartRace();
 			Assert.True(Rider.IsRacing);
+		}
+
+		// The start keeps the save in the machine's local data folder, made there when a new machine has none yet.
+		[Fact]
+		public void TheStartSavesIntoTheLocalDataFolderOfANewMachine()
+		{
+			string data = Path.Combine(SaveFolder, "new-machine");
+			string before = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+			var input = Console.In;
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+			Console.SetIn(new StringReader("quit\n"));
+			try
+			{
+				Example.Program.Main();
+			}
+			finally
+			{
+				Console.SetIn(input);
+				Environment.SetEnvironmentVariable("XDG_DATA_HOME", before);
+			}
+
+			Assert.True(File.Exists(Path.Combine(data, "UnityStandIn", "Game", "PlayerPrefs.json")));
 		}
 	}
 }

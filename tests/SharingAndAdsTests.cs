@@ -51,5 +51,20 @@ namespace Tests
 
 			Assert.Equal(1, Tk.Logged("MoPub: banner BANNER_ID hidden"));
 		}
+
+		// Job 17: the start menu's privacy button opens the ads centre's consent settings again, once the consent
+		// asked at the start is answered.
+		[Fact]
+		public void ThePrivacyButtonOpensTheConsentSettings()
+		{
+			ButtonNamed("Accept").Click();
+			Host.RunSeconds(0.5f);
+
+			ButtonNamed("PrivacyButton").Click();
+			Host.RunSeconds(0.5f);
+
+			Assert.Equal(1, Tk.Logged("Analytics.CustomEvent GDPR popup show {custom=True, location=settings"));
+			Assert.True(ButtonNamed("Accept").isActiveAndEnabled);
+		}
 	}
 }

@@ -85,6 +85,7 @@ namespace Tests
 			ClearStatic(typeof(MoPubAndroid), "loadedAds");
 			ClearStatic(typeof(MoPubAndroid), "banners");
 			MoPubAndroid.IsGdprApplicable = null;
+			SetStatic(typeof(Facebook.Unity.FB), "currentToken", null);
 			foreach (var field in typeof(MoPubManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			{
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType))

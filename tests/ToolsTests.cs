@@ -1,9 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using AlreNor.Tools.AssetBundles;
 using AlreNor.Tools.Class;
 using AlreNor.Tools.Extensions;
 using AlreNor.Tools.Facebook;
+using AlreNor.Tools.Unity;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,18 +19,45 @@ namespace Tests
 	// observable values, XML, drag threshold).
 	public class ToolsTests : GameTest
 	{
+		// A login signs in the Facebook account, whose graph answers until the player logs out.
 		[Fact]
-		public void ACancelledLoginLeavesThePlayerLoggedOut()
+		public void ALoginReadsTheAccountUntilTheLogout()
 		{
 			FbWraper.Init();
 
-			Assert.Equal("User cancelled login", Tk.AwaitError(FbWraper.Instance.LogIn()).Message);
-			Assert.False(FB.IsLoggedIn);
-			var graph = new FBDelegate("me/friends");
+			var me = Tk.Await(FbWraper.Instance.LogIn());
+
+			Assert.True(FB.IsLoggedIn);
+			Assert.NotNull((string)me["id"]);
+			Assert.NotNull((string)me["access_token"]);
+			var friends = new FBDelegate("/me/friends?fields=id");
+			friends.StartCall();
+			Assert.Equal(0, Tk.Await(friends.ResultPromise)["data"].Count);
+			FbWraper.Instance.Logout();
+			var graph = new FBDelegate("me");
 			graph.StartCall();
 			Assert.Contains("Not logged in", Tk.AwaitError(graph.ResultPromise).Message);
-			FbWraper.Instance.Logout();
-			Assert.Equal(1, Tk.Logged("Facebook: logged out"));
+		}
+
+		// A bundle load yielded in a coroutine finishes with the asset out of the bundle.
+		[Fact]
+		public void AYieldedBundleLoadFinishesWithTheAsset()
+		{
+			var board = new Texture2D(2, 2) { name = "board" };
+			MediaHost.RegisterAssetBundle("skins.assetbundle", board);
+			var load = new AssetBundleLoadAssetOperationFull("skins.assetbundle", "board", typeof(Texture2D));
+			bool done = false;
+
+			MainThreadExecutor.ExecuteCoroutine(Yield(load, () => done = true));
+
+			Assert.True(Host.RunUntil(() => done, 2f));
+			Assert.Same(board, load.GetAsset<Texture2D>());
+		}
+
+		static IEnumerator Yield(IEnumerator step, Action then)
+		{
+			yield return step;
+			then();
 		}
 
 		[Fact]

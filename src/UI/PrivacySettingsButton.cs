@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using AlreNor.Services.DevTools.EventListener;
+using AlreNor.Services.ExternalServices.Ads;
 
 namespace UI
 {
@@ -19,6 +20,7 @@ namespace UI
 
         void OnClicked()
         {
+            AdsCenter.Instance.ShowGDPRPopUp(true);
         }
     }
 }

@@ -1,9 +1,11 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): a sign-in service, not rebuilt. Initialisation is
-// local, app events are logged to the console, a login answers as cancelled, so nobody is ever logged in and
-// Graph calls answer "Not logged in".
+// local and app events are logged to the console. A login signs in the stand-in's one local account (an id and a
+// token that it makes) until LogOut; Graph calls answer the fields asked of that account ("me": its id and name;
+// "me/friends": no one), and "Not logged in" without a login.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -45,6 +47,10 @@ namespace Facebook.Unity
     public static class FB
     {
         private static AccessToken currentToken;
+        private static readonly Dictionary<string, object> account = new Dictionary<string, object>
+        {
+            { "id", new System.Random().Next(100000000, 999999999).ToString() }, { "name", "Local Player" }
+        };
 
         public static bool IsInitialized { get; private set; }
 
@@ -73,8 +79,9 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            Debug.Log("Facebook: login asked for " + string.Join(", ", permissions) + ", cancelled");
-            callback(new LoginResult(null));
+            currentToken = new AccessToken(Guid.NewGuid().ToString("N"));
+            Debug.Log("Facebook: login asked for " + string.Join(", ", permissions) + ", logged in as " + account["id"]);
+            callback(new LoginResult(currentToken));
         }
 
         public static void LogOut()
@@ -85,7 +92,18 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, Dictionary<string, string> formData)
         {
-            callback(new GraphResult(null, "Not logged in", null));
+            string[] parts = query.Split('?');
+            string path = parts[0].Trim('/');
+            var fields = parts.Length > 1 && parts[1].StartsWith("fields=")
+                ? parts[1].Substring("fields=".Length).Split(',').Select(f => f.Trim()).ToList()
+                : account.Keys.ToList();
+            Dictionary<string, object> result = null;
+            if (path == "me")
+                result = account.Where(p => fields.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
+            else if (path == "me/friends")
+                result = new Dictionary<string, object> { { "data", new List<object>() } };
+            string error = !IsLoggedIn ? "Not logged in" : result == null ? "Unknown path " + path : null;
+            callback(error != null ? new GraphResult(null, error, null) : new GraphResult(JsonConvert.SerializeObject(result), null, result));
         }
 
         private class LoginResult : ILoginResult

@@ -127,7 +127,7 @@ namespace AlreNor.Hub
             if (!enabledCheck || Slug.text.Length < 3)
                 return;
             ErrorFields.Reset(defaultColor);
-            if (mySelf.Slug.Equals(Slug.text))
+            if (string.Equals(mySelf.Slug, Slug.text))
             {
                 Slug.textComponent.color = defaultColor;
             }

@@ -141,7 +141,7 @@ namespace AlreNor.Services.MetaGame
 
         public static IPromise<SelfUser> UpdateUserData(SelfUser userData)
         {
-            if (!userData.Id.Equals(Session.Instance.Id))
+            if (!userData.Id.Equals(Session.Instance.IsOpen ? Session.Instance.Id : "LOCAL"))
             {
                 return Promise<SelfUser>.Rejected(new Exception("Cannot update another user than yourself"));
             }

@@ -152,7 +152,7 @@ namespace AlreNor.Services.MetaGame
 
             foreach (string attribute in properties)
             {
-                PropertyInfo propertyInfo = GetType().GetProperty(attribute);
+                PropertyInfo propertyInfo = typeof(User).GetProperty(attribute);
                 if (propertyInfo == null) continue;
 
                 object currentValue = propertyInfo.GetValue(this, null);

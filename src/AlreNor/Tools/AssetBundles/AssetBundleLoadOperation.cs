@@ -1,6 +1,6 @@
 /*
- * Base for bundle load steps that can be yielded from a coroutine. MoveNext stays true until
- * IsDone, and Current is null, so each step waits one frame.
+ * Base for bundle load steps that can be yielded from a coroutine. MoveNext advances the step
+ * (Update) and stays true until IsDone, and Current is null, so each step waits one frame.
  */
 #region
 
@@ -26,6 +26,7 @@ namespace AlreNor.Tools.AssetBundles
 
         public bool MoveNext()
         {
+            Update();
             return !IsDone();
         }
 

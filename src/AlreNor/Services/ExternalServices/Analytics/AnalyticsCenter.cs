@@ -85,6 +85,8 @@ namespace AlreNor.Services.ExternalServices.Analytics
             string transactionId = null, string receipt = null, string signature = null, PROVIDERS providersMask = PROVIDERS.UNITY | PROVIDERS.FACEBOOK | PROVIDERS.WEB_GL | PROVIDERS.ANSWERS | PROVIDERS.GAME_ANALYTICS | PROVIDERS.FIREBASE)
         {
             //TRANSACTIONS
+            if (_instance == null)
+                Init();
             _instance.tenjinProvider.TenjinInstance.Transaction(productId, currencyCode, quantity, unitPrice, null, receipt, signature);
 
             Dictionary<string, object> parameters = new Dictionary<string, object>()

@@ -27,6 +27,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
 		void IAnalyticsProvider.Init()
 		{
+			TenjinInstance = Tenjin.getInstance(API_KEY);
 		}
 
 		/// <summary>
