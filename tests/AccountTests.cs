@@ -34,14 +34,23 @@ namespace Tests
 			Assert.Contains("not logged in", AwaitError(Account.ReloadMyself(true)).Message);
 		}
 
-		// The player's own profile, offline, takes an update.
+		// The player's own profile, offline, takes an update, kept on the device.
 		[Fact]
 		public void TheOwnLocalProfileTakesAnUpdate()
 		{
 			var json = Account.GetMyLocalProfile().ToJSON();
 			json["username"] = "Rider";
+			json["firstname"] = "Zoe";
+			json["slug"] = "zoe-m";
+			json["gender"] = "2";
+			json["language"] = "fr";
 
 			Assert.Equal("Rider", Await(Account.UpdateUserData(new SelfUser(json))).UserName);
+
+			Restart();
+
+			var kept = Account.GetMyLocalProfile();
+			Assert.Equal(new object[] { "Rider", "Zoe", "zoe-m", 2, "fr" }, new object[] { kept.UserName, kept.FirstName, kept.Slug, kept.Gender, kept.Language });
 		}
 	}
 }

@@ -99,7 +99,7 @@ namespace AlreNor.Services.MetaGame
             jsonObject.Add("name", _name);
             jsonObject.Add("page_index", _pageIndex);
             jsonObject.SafeAccumulate("birthdate", Birthdate)
-                .SafeAccumulate("gender", _genderText)
+                .SafeAccumulate("gender", Gender)
                 .SafeAccumulate("facebook_id", FacebookId)
                 .SafeAccumulate("isFacebook", IsFacebookOpponent)
 				.SafeAccumulate("updated_username", UpdatedUserName);
