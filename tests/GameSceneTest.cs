@@ -72,6 +72,16 @@ namespace Tests
 
 		protected static Transform FinishLine => Object.FindObjectsOfType<BoxCollider>().First(c => c.CompareTag("Finish")).transform;
 
+		// A tap in the middle of the screen.
+		protected static void Tap()
+		{
+			Host.SetMousePosition(new Vector3(540f, 960f, 0f));
+			Host.Press();
+			Host.Step();
+			Host.Release();
+			Host.Step();
+		}
+
 		protected static void StartRace()
 		{
 			ButtonNamed("StartButton").Click();

@@ -15,15 +15,6 @@ namespace Tests
 	// Job 12: the loot box scene (3): LootBoxContent picks the prize, LootBox opens on a tap and leaves on a later one.
 	public class LootBoxTests : GameSceneTest
 	{
-		static void Tap()
-		{
-			Host.SetMousePosition(new Vector3(540f, 960f, 0f));
-			Host.Press();
-			Host.Step();
-			Host.Release();
-			Host.Step();
-		}
-
 		[Fact]
 		public void Job12TheBoxGivesANewSkinWhichTheRaceThenRidesWithABadge()
 		{

@@ -65,14 +65,5 @@ namespace Tests
 			Assert.Equal("2", TextOf("RacesLeft"));
 			Assert.Equal("races", TextOf("RacesWord"));
 		}
-
-		static void Tap()
-		{
-			Host.SetMousePosition(new Vector3(540f, 960f, 0f));
-			Host.Press();
-			Host.Step();
-			Host.Release();
-			Host.Step();
-		}
 	}
 }
