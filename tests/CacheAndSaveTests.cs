@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Threading.Tasks;
 using AlreNor.Services.CustomUserData;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.MetaGame;
@@ -27,6 +29,9 @@ namespace Tests
 			Assert.Equal(new List<string> { "coin", "flip" }, DataSave.Get<List<string>>("challenge_history"));
 			DataSave.Clear("money");
 			Assert.False(DataSave.Exist("money"));
+			DataSave.Set("wincount", 1);
+			DataSave.ClearCache();
+			Assert.False(DataSave.Exist("challenge_history"));
 		}
 
 		// Pull brings the values that the server keeps for this player into the save.
@@ -88,6 +93,16 @@ namespace Tests
 			Host.Step();
 
 			Assert.True(PlayerPrefs.HasKey("Game_score"));
+		}
+
+		// Two threads cache at once: every value is there to read.
+		[Fact]
+		public void ValuesCachedFromTwoThreadsAtOnceAreAllKept()
+		{
+			var writes = Task.WhenAll(new[] { "a", "b" }.Select(name => Task.Factory.StartNew(() => { for (int i = 0; i < 20000; i++) DataCache.CacheValue(name + i, i); }, TaskCreationOptions.LongRunning)));
+			SpinWait.SpinUntil(() => writes.IsCompleted, 60000);
+
+			Assert.Equal(0, Enumerable.Range(0, 20000).Count(i => DataCache.GetValue("a" + i) == null || DataCache.GetValue("b" + i) == null));
 		}
 	}
 }

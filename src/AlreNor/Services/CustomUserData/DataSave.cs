@@ -37,6 +37,9 @@ namespace AlreNor.Services.CustomUserData {
 			SetPushEnabled = true;
 			MAX_SET_PUSH = DEFAULT_MAX_SET_PUSH;
 			MAX_TIME_PUSH= DEFAULT_MAX_TIME_PUSH;
+			var keys = DataCache.GetJSONArray(CACHE_KEY);
+			if (keys != null)
+				_cachedKey.AddRange(keys.Children.Select(key => key.AsString));
 		}
 
 		public static T Set<T>(string key, T data) {

@@ -279,9 +279,10 @@ namespace AlreNor.Services.DevTools.Cache {
 		public static void CacheJSONArray(string key, JSONArray array, long time = -1, TIME_UNIT timeUnit = TIME_UNIT.Milliseconds, bool keepOnLogout = false, WorkspaceSettings.ENVIRONMENT? environment = null) {
 			CheckIfInitialized();
 
-			_cacheData[GetCacheKey(key, environment)] = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+			var cachedData = new CachedData(array, time * (long)timeUnit, GetTimeStamp());
+			lock (_cacheData) _cacheData[GetCacheKey(key, environment)] = cachedData;
 			ExecuteOnMainThread(() => {
-				StoreData(key, _cacheData[GetCacheKey(key, environment)].ToString(), environment);
+				StoreData(key, cachedData.ToString(), environment);
 				if (!keepOnLogout && !_keysToRemove.Contains(key)) {
 					_keysToRemove.Add(key);
 					StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
@@ -312,34 +313,36 @@ namespace AlreNor.Services.DevTools.Cache {
 		public static JSONArray GetJSONArray(string key, out CachedData cachedData, bool forceReset = false, WorkspaceSettings.ENVIRONMENT? environment = null) {
 			CheckIfInitialized();
 
-			cachedData = null;
-			JSONNode data;
-			if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
-				cachedData = _cacheData[GetCacheKey(key, environment)];
-				if(cachedData == null) {
-					RemoveOne(key, environment);
+			lock (_cacheData) {
+				cachedData = null;
+				JSONNode data;
+				if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
+					cachedData = _cacheData[GetCacheKey(key, environment)];
+					if(cachedData == null) {
+						RemoveOne(key, environment);
+						return null;
+					}
+					return cachedData.IsValid(out data) ? JSON.Parse(data.ToString()).AsArray : null;
+				}
+
+				if(!HasDataKey(key, environment)) {
 					return null;
 				}
-				return cachedData.IsValid(out data) ? JSON.Parse(data.ToString()).AsArray : null;
-			}
-
-			if(!HasDataKey(key, environment)) {
+				var cachedDataString = GetData(key, environment);
+				if (string.IsNullOrEmpty(cachedDataString)) {
+					return null;
+				}
+				try {
+					var parsedData = JSONNode.Parse(cachedDataString).AsObject;
+					cachedData = new CachedData(parsedData);
+					_cacheData[GetCacheKey(key, environment)] = cachedData;
+					return _cacheData[GetCacheKey(key, environment)].IsValid(out data) ? data.AsArray : null;
+				} catch (Exception e) {
+					ShellLog.LogError("Error : " + e.Message);
+				}
+				RemoveOne(key, environment);
 				return null;
 			}
-			var cachedDataString = GetData(key, environment);
-			if (string.IsNullOrEmpty(cachedDataString)) {
-				return null;
-			}
-			try {
-				var parsedData = JSONNode.Parse(cachedDataString).AsObject;
-				cachedData = new CachedData(parsedData);
-				_cacheData[GetCacheKey(key, environment)] = cachedData;
-				return _cacheData[GetCacheKey(key, environment)].IsValid(out data) ? data.AsArray : null;
-			} catch (Exception e) {
-				ShellLog.LogError("Error : " + e.Message);
-			}
-			RemoveOne(key, environment);
-			return null;
 		}
 
 		/// <summary>
@@ -348,7 +351,7 @@ namespace AlreNor.Services.DevTools.Cache {
 		public static void ClearLists() {
 			CheckIfInitialized();
 
-			_cacheData.Clear();
+			lock (_cacheData) _cacheData.Clear();
 		}
 
 		/// <summary>
@@ -376,29 +379,31 @@ namespace AlreNor.Services.DevTools.Cache {
 		public static void RemoveOne (string key, WorkspaceSettings.ENVIRONMENT? environment = null) {
 			CheckIfInitialized();
 
-			if (!HasDataKey(key, environment)){
-				return;
-			}
-
-			//Removing from list
-			for (var i = _keysToRemove.Count-1; i >= 0; i--) {
-				try{
-					if (_keysToRemove[i].AsString.Equals(key)) {
-						_keysToRemove.Remove(i);
-						break;
-					}
-				}catch (Exception e){
-					ShellLog.LogError(e.GetBaseException());
+			lock (_cacheData) {
+				if (!HasDataKey(key, environment)){
+					return;
 				}
-			}
 
-			if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
-				_cacheData.Remove(GetCacheKey(key, environment));
+				//Removing from list
+				for (var i = _keysToRemove.Count-1; i >= 0; i--) {
+					try{
+						if (_keysToRemove[i].AsString.Equals(key)) {
+							_keysToRemove.Remove(i);
+							break;
+						}
+					}catch (Exception e){
+						ShellLog.LogError(e.GetBaseException());
+					}
+				}
+
+				if (_cacheData.ContainsKey(GetCacheKey(key, environment))) {
+					_cacheData.Remove(GetCacheKey(key, environment));
+				}
+				ExecuteOnMainThread(() => {
+					DeleteKey(key, environment);
+					StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
+				});
 			}
-			ExecuteOnMainThread(() => {
-				DeleteKey(key, environment);
-				StoreData(KEY_FOR_KEYS, _keysToRemove.ToString(), environment);
-			});
 		}
 
 		/******************************************
@@ -471,8 +476,10 @@ namespace AlreNor.Services.DevTools.Cache {
 		/// Checks if cache if initialize, if not, initialize it.
 		/// </summary>
 		private static void CheckIfInitialized () {
-			if (!IsInitiliazed) {
-				Initialize();
+			lock (_cacheData) {
+				if (!IsInitiliazed) {
+					Initialize();
+				}
 			}
 		}
 
@@ -482,10 +489,10 @@ namespace AlreNor.Services.DevTools.Cache {
 		/// <param name="action">Action.</param>
 		private static void ExecuteOnMainThread (Action action) {
 			if (Equals(MainThread, Thread.CurrentThread)) {
-				action();
+				lock (_cacheData) action();
 				return;
 			}
-			MainThreadExecutor.ExecuteInUpdate(action);
+			MainThreadExecutor.ExecuteInUpdate(() => { lock (_cacheData) action(); });
 		}
 	}
 }
