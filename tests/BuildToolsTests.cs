@@ -38,11 +38,13 @@ namespace Tests
 			symbols.AddIndependentSymbols(new[] { "ADS", "IAP" });
 			symbols.RemoveIndependentSymbols(new[] { "IAP" });
 			symbols.SetDependentSymbol("store", "GOOGLE_PLAY");
+			symbols.AddIndependentSymbol("GDPR");
 			Restart();
 
 			var again = Tk.Await(SymbolsManager.Get());
 
 			Assert.True(again.ContainsIndependentSymbol("ADS"));
+			Assert.True(again.ContainsIndependentSymbol("GDPR"));
 			Assert.False(again.ContainsIndependentSymbol("IAP"));
 			Assert.Equal("GOOGLE_PLAY", again.GetDependentSymbol("store"));
 		}
@@ -51,7 +53,7 @@ namespace Tests
 		public void ABuildTeamWritesTheFastlaneFilesOfTheSelectedApplication()
 		{
 			DataCache.CacheOne("APPLICATION", new Application(JSON.Parse(
-				"{\"name\":\"Snowboard Race\",\"slug\":\"snowboard-race\",\"androidAppId\":\"com.studio.snowboard\",\"keystoreName\":\"snow\"}").AsObject));
+				"{\"name\":\"Snowboard Race\",\"slug\":\"snowboard-race\",\"androidAppId\":\"com.studio.snowboard\",\"keystoreName\":\"snow\",\"keystorePass\":\"hunter2\"}").AsObject));
 			var team = BuildTeam.FindBuildTeam("Nora Vale");
 			string folder = Directory.GetCurrentDirectory();
 			Directory.SetCurrentDirectory(SaveFolder);
@@ -69,6 +71,7 @@ namespace Tests
 			Assert.Contains("git_branch:\"nora\"", fastfile);
 			Assert.Contains("package_name: 'com.studio.snowboard'", fastfile);
 			Assert.Contains("\"android.injected.signing.key.alias\" => \"snow\"", fastfile);
+			Assert.DoesNotContain("hunter2", fastfile);
 			Assert.Equal("app_identifier(\"com.studio.snowboard\")\napple_id(\"nora.vale@mail.example\")\nitc_team_id(\"YOUR_ITC_TEAM_ID_1\")\nteam_id(\"YOUR_TEAM_ID_1\")\n",
 				File.ReadAllText(Path.Combine(SaveFolder, "fastlane", "Appfile")));
 			Assert.EndsWith("SplashScreens/SolvoTra.png", team.SplashScreen.PortraitPath);

@@ -68,6 +68,19 @@ namespace Tests
 			}
 		}
 
+		// A pooled request to a public route is sent when the pool is flushed (here the server refuses it).
+		[Fact]
+		public void AFlushSendsAPooledPublicRequest()
+		{
+			using (StartServer())
+			{
+				var pool = new RequestsPool();
+				pool.AddRequest(new APIRequest("/public/buy"));
+
+				Assert.Equal("No route /public/buy", Tk.AwaitError(pool.Flush(), 60).Message);
+			}
+		}
+
 		// A server that takes the request and never answers (with a 1 s timeout).
 		[Fact]
 		public void ASilentServerTimesOutAfterTheSettingsTimeout()
@@ -92,6 +105,19 @@ namespace Tests
 			Assert.Equal(4, sprite.texture.width);
 			Assert.Same(sprite, Media.GetLocalSprite("https://cdn.example/skins/pro.png"));
 			Assert.StartsWith("Not allowed to download distant image", Tk.AwaitError(Media.GetSprite("https://cdn.example/skins/cat.png")).Message);
+		}
+
+		// A bundle whose download failed is downloaded again when it is asked for again; a form file made from a
+		// texture without a name carries a PNG.
+		[Fact]
+		public void AFailedBundleDownloadIsTriedAgainAndATextureFormFileIsAPng()
+		{
+			const string url = "http://127.0.0.1:1/media/skins/board.assetbundle";
+			Tk.AwaitError(Media.GetAssetBundle(url), 60);
+			var bundle = MediaHost.RegisterAssetBundle(url);
+
+			Assert.Same(bundle, Tk.Await(Media.GetAssetBundle(url), 60));
+			Assert.Equal("image/png", new FormFile(new Texture2D(2, 2)).MimeType);
 		}
 
 		[Fact]

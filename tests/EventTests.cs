@@ -75,6 +75,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AHandlerSubscribedTwiceIsCalledOnce()
+		{
+			var seen = new List<int>();
+			EventListenerCenter.Default.GetNotification<int>("money").Subscribe(seen.Add);
+			EventListenerCenter.Default.GetNotification<int>("money").Subscribe(seen.Add);
+			EventListenerCenter.Default.SubscribeUntilDestroy<int>("money", owner, seen.Add);
+
+			EventListenerCenter.Default.Trigger("money", 5);
+
+			Assert.Equal(new[] { 5 }, seen);
+		}
+
+		[Fact]
 		public void EachListenerGetsItsOwnCopyOfACloneableValue()
 		{
 			var reward = new Reward { Amount = 5 };
@@ -101,6 +114,19 @@ namespace Tests
 
 			EventListenerCenter.Default.Trigger("money", 1);
 			Assert.Throws<Exception>(() => EventListenerCenter.Default.Trigger("money", "one"));
+		}
+
+		// Each handler leaves while the event runs: the next one is still called, the last one too.
+		[Fact]
+		public void HandlersThatUnlistenThemselvesDoNotStopTheEvent()
+		{
+			int first = 0, second = 0, firstId = 0, secondId = 0;
+			firstId = EventDispatcher.Listen<int>(ownerRef, "money", v => first += EventDispatcher.Unlisten("money", firstId));
+			secondId = EventDispatcher.Listen<int>(ownerRef, "money", v => second += EventDispatcher.Unlisten("money", secondId));
+
+			EventDispatcher.Trigger("money", 1);
+
+			Assert.Equal((1, 1), (first, second));
 		}
 
 		class Reward : ICloneable

@@ -32,10 +32,11 @@ namespace Tests
 
 			bar.Init(achievement.GetNextThreshold());
 			ShellLog.Log(ShellLog.LogSource.Shop, "opened", 3);
+			ShellLog.Log(ShellLog.LogSource.Shop, "closed", null, 3);
 
 			Assert.Equal(0.4f, bar.ProgressContent.fillAmount, 4);
 			Assert.Equal("4 / 10", bar.ProgressText.text);
-			Assert.Equal(new[] { "[shop] opened 3" }, Host.Logs);
+			Assert.Equal(new[] { "[shop] opened 3", "[shop] closed  3" }, Host.Logs);
 		}
 
 		[Fact]

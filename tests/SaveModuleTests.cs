@@ -10,8 +10,8 @@ namespace Tests
 		public void Job56AScoreModuleSavesItselfAndALaterSessionRestoresIt()
 		{
 			var scores = new ScoreSaveModule();
-			scores.SetBestScore(42, "weekly");
 			scores.Score = 7;
+			scores.SetBestScore(42, "weekly");
 			Restart();
 
 			var restored = new ScoreSaveModule();

@@ -156,6 +156,7 @@ namespace AlreNor.Services.CustomUserData {
             if (this.bestScores.ContainsKey(rankId))
                 this.bestScores.Remove(rankId);
             this.bestScores.Add(rankId, score);
+            this.Save();
         }
 
         public int GetBestScore (string rankId = "default") {

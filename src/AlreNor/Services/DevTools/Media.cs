@@ -256,7 +256,7 @@ namespace AlreNor.Services.DevTools
                     CacheAssetBundle(assetKey, assetId, assetBundle);
                     cachedFromInternet = true;
                     return assetBundle;
-                });
+                }).Catch(error => ASSET_BUNDLE_PROMISES.Remove(assetKey));
 
                 return data;
             };

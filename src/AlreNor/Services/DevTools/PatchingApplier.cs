@@ -20,6 +20,7 @@ namespace AlreNor.Services.DevTools
             if (registeredPatches.ContainsKey(version))
             {
                 ShellLog.LogWarning(PATCH_ALREADY_EXIST);
+                return;
             }
             registeredPatches.Add(version, patch);
         }

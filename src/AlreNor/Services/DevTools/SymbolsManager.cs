@@ -145,6 +145,7 @@
 					_independentSymbols.Add (symbol);
 				if (!isActive && _independentSymbols.Contains (symbol))
 					_independentSymbols.Remove (symbol);
+				Save ();
 			}
 
 			public void AffectIndependentSymbols (Dictionary<string, bool> symbols) {

@@ -58,20 +58,23 @@ namespace AlreNor.Services.DevTools.Event
                 return;
             }
 
-            for (int i = 0; i < _listener[eventName].Count; i++)
+            var handlers = _listener[eventName];
+            for (int i = 0; i < handlers.Count; i++)
             {
-                var handler = (Handler<T>)_listener[eventName][i];
+                var handler = (Handler<T>)handlers[i];
 
                 if (handler.Listener.IsDisposed())
                 {
                     i--;
-                    _listener[eventName].Remove(handler);
+                    handlers.Remove(handler);
                     continue;
                 }
 
                 var newValue = GetValue(eventValue);
 
                 handler.HandlerAction(newValue);
+                if (i < handlers.Count && handlers[i] != handler)
+                    i--;
             }
         }
 

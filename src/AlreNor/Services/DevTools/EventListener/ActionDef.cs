@@ -7,6 +7,7 @@ namespace AlreNor.Services.DevTools.EventListener
     {
         internal Action<T, T> Action { get; private set; }
         internal Func<T, T, bool> Filter;
+        internal Delegate Source;
         private bool TargetSet = false;
         internal UnityEngine.Object Target { get; private set; }
 
@@ -25,6 +26,7 @@ namespace AlreNor.Services.DevTools.EventListener
                 }
             });
             Filter = filter;
+            Source = action;
         }
 
         internal ActionDef(Action<T> action, Func<T, bool> filter = null) : this((newValue, oldValue) => action(newValue), filter != null ? (newValue, oldValue) => filter(newValue) : (Func<T, T, bool>)null) { }

@@ -29,7 +29,7 @@ namespace AlreNor.Services.DevTools.EventListener
         }
 
         public void SubscribeUntilDestroy<T>(string key, GameObject target, Action<T, T> action, Func<T, T, bool> filter = null) => GetNotification<T>(key).Subscribe(action, filter).TakeUntilDestroy(target);
-        public void SubscribeUntilDestroy<T>(string key, GameObject target, Action<T> action, Func<T, bool> filter = null) => SubscribeUntilDestroy<T>(key, target, (newValue, oldValue) => action(newValue), filter != null ? (newValue, oldValue) => filter(newValue) : (Func<T, T, bool>)null);
+        public void SubscribeUntilDestroy<T>(string key, GameObject target, Action<T> action, Func<T, bool> filter = null) => GetNotification<T>(key).Subscribe(action, filter).TakeUntilDestroy(target);
 
         public void SetValueAndForceNotify<T>(string key, T value) => Trigger(key, value);
 

@@ -12,7 +12,9 @@ namespace AlreNor.Services.DevTools.EventListener
 
         public ActionDef<T> Subscribe(Action<T> action, Func<T, bool> filter = null)
         {
-            return Subscribe((v, oldV) => action(v), filter != null ? (v, oldV) => filter(v) : (Func<T, T, bool>)null);
+            var actionDef = Contains(action) ?? Subscribe((v, oldV) => action(v), filter != null ? (v, oldV) => filter(v) : (Func<T, T, bool>)null);
+            actionDef.Source = action;
+            return actionDef;
         }
 
         public ActionDef<T> Subscribe(Action<T, T> action, Func<T, T, bool> filter = null)
@@ -34,13 +36,13 @@ namespace AlreNor.Services.DevTools.EventListener
             NotifyAll();
         }
 
-        private ActionDef<T> Contains(Action<T, T> action)
+        private ActionDef<T> Contains(Delegate action)
         {
             if (_actions == null)
                 _actions = new List<ActionDef<T>>();
             foreach (var ad in _actions)
             {
-                if (ad.Action.Equals(action))
+                if (ad.Source.Equals(action))
                     return ad;
             }
 

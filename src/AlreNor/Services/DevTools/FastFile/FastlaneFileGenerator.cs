@@ -50,7 +50,7 @@ namespace AlreNor.Services.DevTools.FastFile
                 .AppendLine("\t\t\t\t\"android.injected.signing.store.file\" => \"/Users/buildagent/.jenkins/workspace/AndroidKeyStore/GameKeystore.keystore\",")
                 .AppendLine("\t\t\t\t\"android.injected.signing.store.password\" => \"<KEYSTORE_PASSWORD>\",")
                 .AppendLine("\t\t\t\t\"android.injected.signing.key.alias\" => \"" + app.KeyStoreName + "\",")
-                .AppendLine("\t\t\t\t\"android.injected.signing.key.password\" => \"" + app.KeyStorePass + "\"")
+                .AppendLine("\t\t\t\t\"android.injected.signing.key.password\" => ENV[\"KEYSTORE_KEY_PASSWORD\"]")
                 .AppendLine("\t\t\t}")
                 .AppendLine("\t\t)")
                 .AppendLine("\t\tupload_to_play_store(")

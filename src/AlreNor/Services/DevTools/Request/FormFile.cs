@@ -11,7 +11,7 @@
 			public string Name { get; private set; }
 			public string MimeType { get; private set; } 
 
-			public FormFile(Texture2D texture, string name = null) : this(texture.GetBytes(), name) {}
+			public FormFile(Texture2D texture, string name = null) : this(texture.GetBytes(), name, "image/png") {}
 			
 			public FormFile(string path, string name = null){
 				Path = path;

@@ -35,7 +35,7 @@ namespace AlreNor.Services.DevTools.Request {
             }
 
             APIRequest req = _pooledRequests[0];
-            if (!req.UseAdmin) {
+            if (!req.UseAdmin && !req.Route.Contains("public")) {
                 _pooledRequests.RemoveAt(0);
                 DataCache.CacheList(CACHE_KEY, _pooledRequests, -1);
                 return Flush(isSDKInit);

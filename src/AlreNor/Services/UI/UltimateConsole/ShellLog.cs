@@ -81,7 +81,7 @@ namespace AlreNor.Services.UI.UltimateConsole
 
 			foreach (object element in objs)
 			{
-				message += " " + element.ToString ();
+				message += " " + element?.ToString ();
 			}
 
 			string tagToUse = !String.IsNullOrEmpty (customTag) ? customTag : sourceTag.ToString ().ToLower ();
@@ -116,7 +116,7 @@ namespace AlreNor.Services.UI.UltimateConsole
 
 		public static void CreateTagScriptableObject()
 		{
-			consoleTagEnablerObject = new ConsoleTagEnablerObject ();
+			consoleTagEnablerObject = ScriptableObject.CreateInstance<ConsoleTagEnablerObject> ();
 		}
 
 		public static void LogError(Exception e)
