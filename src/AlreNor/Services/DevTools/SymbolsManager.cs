@@ -123,11 +123,13 @@
 			public void AddIndependentSymbol (string symbol)
 			{
 				AffectIndependentSymbol (symbol, true);
+				Save ();
 			}
 
 			public void RemoveIndependentSymbol (string symbol)
 			{
 				AffectIndependentSymbol (symbol, false);
+				Save ();
 			}
 
 			public void AddIndependentSymbols (IEnumerable<string> symbols)
@@ -145,7 +147,6 @@
 					_independentSymbols.Add (symbol);
 				if (!isActive && _independentSymbols.Contains (symbol))
 					_independentSymbols.Remove (symbol);
-				Save ();
 			}
 
 			public void AffectIndependentSymbols (Dictionary<string, bool> symbols) {
