@@ -87,6 +87,28 @@ namespace Tests
 			Assert.Equal(1, Tk.Logged("Analytics.CustomEvent GDPR popup consent"));
 		}
 
+		// No ad units are active, so the SDK never starts: the start fails, and each ad gives up and takes its loading screen away.
+		[Fact]
+		public void AdsThatCannotStartFailAndTakeTheLoadingScreenAway()
+		{
+			MoPubProvider provider = null;
+			GameObject canvas = null;
+			Host.Build(() => { provider = new GameObject("Ads").AddComponent<MoPubProvider>(); canvas = new GameObject("Canvas"); });
+			AdsCenter.SetLoadingScreen(Host.Prefab("Loading"), canvas.transform);
+			bool failed = false;
+			AdsCenter.Init().Catch(e => failed = true);
+			Assert.True(Host.RunUntil(() => failed, 10f));
+			Assert.IsType<InactivePlatformException>(Tk.AwaitError(provider.LoadRewarded()));
+			Assert.IsType<InactivePlatformException>(Tk.AwaitError(provider.DisplayInterstitial()));
+
+			Tk.AwaitError(AdsCenter.Instance.DisplayInterstitial());
+			Host.Step();
+			Assert.Equal(0, canvas.transform.childCount);
+			Tk.AwaitError(AdsCenter.Instance.DisplayRewarded());
+			Host.Step();
+			Assert.Equal(0, canvas.transform.childCount);
+		}
+
 		[Fact]
 		public void GameEventsReachEveryProvider()
 		{

@@ -252,7 +252,7 @@ namespace AlreNor.Services.ExternalServices.Ads
                 }).Then(_=>
                 {
                     _initPromise.Resolve();
-                });
+                }).Catch(err => _initPromise.Reject(err));
             }
             else
             {
@@ -465,7 +465,7 @@ namespace AlreNor.Services.ExternalServices.Ads
                     timeoutSequence.Run();
                     return result;
                 }
-            }).Catch(err => CrossPromotionController.GetInterstitial())
+            }).Catch(err => { DestroyLoadingScreen(); return CrossPromotionController.GetInterstitial(); })
             .Then(shown =>
             {
                 if (shown)
@@ -606,7 +606,7 @@ namespace AlreNor.Services.ExternalServices.Ads
                     timeoutSequence.Run();
                     return result;
                 }
-            }).Then(shown =>
+            }).Catch(err => { DestroyLoadingScreen(); return Promise<ActionToken>.Rejected(err); }).Then(shown =>
             {
                 if(shown != null)
                 {

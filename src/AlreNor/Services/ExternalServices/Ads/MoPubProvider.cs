@@ -238,6 +238,8 @@ namespace AlreNor.Services.ExternalServices.Ads
                 return interPromise;
             }
 
+            if (_choosenMoPubPlateform == null)
+                return Promise<bool>.Rejected(new InactivePlatformException());
             interPromise = new Promise<bool>();
             wasShowingBanner = showingBanner;
             if (wasShowingBanner)
@@ -248,9 +250,9 @@ namespace AlreNor.Services.ExternalServices.Ads
 
         public IPromise<bool> LoadInterstitial(bool fromExpo = false, int nbRepeat = 1)
         {
-            if (!_choosenMoPubPlateform.isActive)
+            if (_choosenMoPubPlateform == null || !_choosenMoPubPlateform.isActive)
             {
-               Promise<bool>.Rejected(new InactivePlatformException());
+               return Promise<bool>.Rejected(new InactivePlatformException());
             }
             
             if (_loadingInterstitialPromise != null)
@@ -342,7 +344,7 @@ namespace AlreNor.Services.ExternalServices.Ads
      
         public void DisplayBanner()
         {
-            if (!showingBanner)
+            if (!showingBanner && _choosenMoPubPlateform != null)
             {
                 MoPubAndroid.CreateBanner(_choosenMoPubPlateform.bannerIds[0], _choosenMoPubPlateform.bannerPosition);
                 showingBanner = true;
@@ -399,6 +401,8 @@ namespace AlreNor.Services.ExternalServices.Ads
                 return rewardedPromise;
             }
 
+            if (_choosenMoPubPlateform == null)
+                return Promise<string>.Rejected(new InactivePlatformException());
             rewardedPromise = new Promise<string>();
             
             wasShowingBanner = showingBanner;
@@ -412,7 +416,7 @@ namespace AlreNor.Services.ExternalServices.Ads
         
         public IPromise<bool> LoadRewarded(bool fromExpo = false, int nbRepeat = 1)
         {
-            if (!_choosenMoPubPlateform.isActive)
+            if (_choosenMoPubPlateform == null || !_choosenMoPubPlateform.isActive)
             {
                 return Promise<bool>.Rejected(new InactivePlatformException());
             }

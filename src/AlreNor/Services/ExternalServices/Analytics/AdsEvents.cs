@@ -256,7 +256,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
         private static void AdsEvent(string baseKey, AD_TYPE type, float value=1, string location = null, Dictionary<string, object> parameters = null)
         {
             // The enum name is lowercased, so AD_TYPE.Rewarded yields 'rewarded'.
-            string eventKey = baseKey + " " + type.ToString().ToLower();
+            string eventKey = baseKey + " " + type.ToString().ToLowerInvariant();
             // A fresh dictionary keeps the caller's parameters apart from the 'value' entry that
             // AnalyticsCenter adds later.
             Dictionary<string, object> eventParameters = new Dictionary<string, object>();
