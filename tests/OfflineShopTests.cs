@@ -75,5 +75,23 @@ namespace Tests
 			Assert.Equal("pro", shop.selected.product.ProductId);
 			Assert.False(shop.GetSkinWithId("default").product.Activated);
 		}
+
+		// Skins with no look can't be selected: selecting one fails, and so does a tap on its cell while nothing is selected.
+		[Fact]
+		public void ASkinWithoutALookFailsToBeSelected()
+		{
+			SkinShop shop = null;
+			Host.Build(() => shop = Inspector.Set(new GameObject("SkinShop").AddComponent<SkinShop>(), "SkinScriptables", new List<PlayerSkinScriptable>()));
+			shop.Init();
+			Assert.True(Host.RunUntil(() => shop.skins != null, 5));
+			Await(ShopController.UnlockShopProduct("skins", "pro"));
+
+			Assert.Equal("Scriptable not ready for pro", AwaitError(shop.SelectSkinWithId("pro")).Message);
+			var cell = new GameObject("Cell").AddComponent<TestCell>();
+			cell.skin = shop.GetSkinWithId("pro");
+			cell.Select();
+			Assert.True(Host.RunUntil(() => Tk.Logged("Scriptable not ready for pro") == 1, 5));
+			Assert.Null(shop.selected);
+		}
 	}
 }

@@ -127,5 +127,25 @@ namespace Tests
 			manager.SpawnPattern(new Dictionary<string, object> { { "score", 500f } }).Catch(e => error = e.Message);
 			Assert.Equal("No difficulty level founded for difficulty : 0", error);
 		}
+
+		// With its debug setting on, each part takes the debug value in place of a parameter it is not given.
+		[Fact]
+		public void DebugSettingsStandInForMissingParameters()
+		{
+			Slope easy = null, hard = null;
+			Host.Build(() => { easy = NewSlope("easy"); hard = NewSlope("hard"); });
+			var manager = Manager(LAW_TYPE.RANDOM_PROBA, new[] { UpToScore(10f, Probability(1, 1)), UpToScore(100f, Probability(2, 1)) },
+				new[] { Stages(0, 4, (1, 0)), Stages(5, 9, (2, 0)) }, new Dictionary<int, Slope[]> { { 1, new[] { easy } }, { 2, new[] { hard } } });
+			Inspector.Set(Inspector.Get(Inspector.Get(manager, "firstLaw"), "DebugProbability"), "IsActive", true, "DebugScore", 50f);
+			Inspector.Set(Inspector.Get(Inspector.Get(manager, "secondLaw"), "DebugLevel"), "IsActive", true, "LevelIndex", 7);
+
+			Assert.Same(hard, Spawn(manager, "position", Vector3.zero));
+			manager.Reset();
+			Inspector.Set(manager, "selectedLaw", LAW_TYPE.LEVEL);
+			Assert.Same(hard, Spawn(manager, "position", Vector3.zero));
+			var picker = (DifficultyPicker)Inspector.Get(manager, "DifficultyPicker");
+			Inspector.Set(Inspector.Get(picker, "DebugPattern"), "IsActive", true, "DifficultyTag", 1);
+			Assert.Same(easy, Tk.Await(picker.GetRandomPattern(new Dictionary<string, object>())));
+		}
 	}
 }

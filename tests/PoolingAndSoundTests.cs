@@ -44,6 +44,13 @@ namespace Tests
 			Assert.Equal(new Vector3(0f, 2f, 0f), again.transform.position);
 			Assert.Same(pool.transform, again.transform.parent);
 			Assert.Equal((2, 1), (coin.Spawns, coin.Despawns));
+
+			// Despawned twice, the coin is in the pool twice but goes out to one caller only.
+			coin.Despawn();
+			coin.Despawn();
+			Assert.True(Host.RunUntil(() => !coin.IsSpawned, 1f));
+			Assert.Same(coin, pool.Spawn(prefab));
+			Assert.NotSame(coin, pool.Spawn(prefab));
 		}
 
 		[Fact]
@@ -140,6 +147,27 @@ namespace Tests
 			Assert.True(theme.IsStopped);
 			Host.Step();
 			Assert.True(jump == null && land == null && theme == null);
+		}
+
+		[Fact]
+		public void AnEffectChangedToMusicIsStoppedWithTheMusic()
+		{
+			var jump = SoundManagerComponent.Play("sfx", "jump");
+			SoundManagerComponent.ChangeAudioOn(jump, "music");
+
+			SoundManagerComponent.Stop(source => source.Clip.Type == SoundType.Music);
+			Assert.True(jump.IsStopped);
+		}
+
+		[Fact]
+		public void ASourceStoppedBeforeItEverPlayedStillEnds()
+		{
+			bool ended = false;
+			var source = new GameObject("Fall").AddComponent<AlreNorAudioSource>();
+			source.Init(new IdentifiedAudioClip(AudioClip.Create("fall", 22050, 1, 44100, false), "fall", SoundType.FX), null, null, s => ended = true);
+
+			source.Stop();
+			Assert.True(ended);
 		}
 
 		[Fact]

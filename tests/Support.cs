@@ -63,6 +63,7 @@ namespace Tests
 			ClearStatic(typeof(PatchingApplier), "registeredPatches");
 			ClearStatic(typeof(EventDispatcher), "_listener");
 			ClearStatic(typeof(EventListenerCenter), "Pools");
+			ClearStatic(typeof(AlreNor.Services.GameTools.Sound.SoundManager), "_activeSounds");
 			ClearStatic(typeof(MainThreadExecutor), "UpdateActions");
 			ClearStatic(typeof(MainThreadExecutor), "LateUpdateActions");
 			ClearStatic(typeof(AlreNor.Services.MetaGame.CrossPromotion.CrossPromotionManager), "CrossPromotionVideoPlayer");

@@ -117,7 +117,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
 
         public void Select()
         {
-            if (ShopManager<TCell, TSkin>.Instance.selected.product.ProductId == skin.product.ProductId)
+            if (ShopManager<TCell, TSkin>.Instance.selected != null && ShopManager<TCell, TSkin>.Instance.selected.product.ProductId == skin.product.ProductId)
             {
                 OnSelectedClicked();
                 return;

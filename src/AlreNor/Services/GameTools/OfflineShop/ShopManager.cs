@@ -437,7 +437,7 @@ namespace AlreNor.Services.GameTools.OfflineShop
 
         private IEnumerator SubWaitForInit(Action a)
         {
-            while (product == null || scriptable == null)
+            while (product == null)
                 yield return null;
 
             a();

@@ -21,7 +21,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                 return Promise<PatternController>.Rejected(new System.SystemException("No " + PatternSpawnerManager.DIFFICULTY_KEY + " key founded."));
             }
 
-            int Difficulty = (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY];
+            int Difficulty = parameters.ContainsKey(PatternSpawnerManager.DIFFICULTY_KEY) ? (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY] : DebugPattern.DifficultyTag;
             PatternControllerLevelList level = null;
             foreach (PatternControllerLevelList difficulty in Difficulties)
             {
@@ -53,8 +53,8 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                     return Promise<PatternController>.Rejected(new System.SystemException("No " + PatternSpawnerManager.INDEX_KEY + " key founded."));
                 }
             }
-            int Difficulty =(int)parameters[PatternSpawnerManager.DIFFICULTY_KEY] ;
-            int Index = (int)parameters[PatternSpawnerManager.INDEX_KEY]; 
+            int Difficulty = parameters.ContainsKey(PatternSpawnerManager.DIFFICULTY_KEY) ? (int)parameters[PatternSpawnerManager.DIFFICULTY_KEY] : DebugPattern.DifficultyTag;
+            int Index = parameters.ContainsKey(PatternSpawnerManager.INDEX_KEY) ? (int)parameters[PatternSpawnerManager.INDEX_KEY] : DebugPattern.PatternIndex;
 
             if (DebugPattern.IsActive)
             {

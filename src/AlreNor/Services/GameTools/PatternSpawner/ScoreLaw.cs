@@ -19,7 +19,7 @@ namespace AlreNor.Services.GameTools.PatternSpawner
             {
                 return Promise<PatternController>.Rejected(new System.SystemException("No " + PatternSpawnerManager.SCORE_KEY + " founded in parameters."));
             }
-            float Score = (float)parameters[PatternSpawnerManager.SCORE_KEY];
+            float Score = parameters.ContainsKey(PatternSpawnerManager.SCORE_KEY) ? (float)parameters[PatternSpawnerManager.SCORE_KEY] : DebugProbability.DebugScore;
 
             if (DebugProbability.IsActive)
             {

@@ -32,8 +32,8 @@ namespace AlreNor.Services.GameTools.PatternSpawner
                 }
             }
 
-            int Level = (int)parameters[PatternSpawnerManager.LEVEL_KEY];
-            int Index = (int)parameters[PatternSpawnerManager.PATTERN_KEY];
+            int Level = parameters.ContainsKey(PatternSpawnerManager.LEVEL_KEY) ? (int)parameters[PatternSpawnerManager.LEVEL_KEY] : DebugLevel.LevelIndex;
+            int Index = parameters.ContainsKey(PatternSpawnerManager.PATTERN_KEY) ? (int)parameters[PatternSpawnerManager.PATTERN_KEY] : 0;
 
             if (DebugLevel.IsActive)
             {

@@ -139,7 +139,7 @@ namespace AlreNor.Services.GameTools.Pooling
                         obj = queue.Dequeue() as T;
                     }
                 }
-                if (obj != null)
+                if (obj != null && !obj.IsSpawned)
                 {
                     obj.transform.SetParent(null);
                     obj.transform.position = position;

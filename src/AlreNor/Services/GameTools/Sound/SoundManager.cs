@@ -253,6 +253,9 @@ namespace AlreNor.Services.GameTools.Sound
             if (audioSource.Clip.Type != newAudio.Type)
             {
                 _activeSounds[audioSource.Clip.Type].Remove(audioSource);
+                if (!_activeSounds.ContainsKey(newAudio.Type)) {
+                    _activeSounds.Add(newAudio.Type, new List<AlreNorAudioSource>());
+                }
                 _activeSounds[newAudio.Type].Add(audioSource);
             }
             audioSource.Replace(newAudio);

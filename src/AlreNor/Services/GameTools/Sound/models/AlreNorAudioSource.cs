@@ -78,7 +78,7 @@ namespace AlreNor.Services.GameTools.Sound.models
             {
                 IsStopped = true;
                 SoundManager.Stop(this);
-                _stopSequence.StopNow();
+                _stopSequence?.StopNow();
                 AudioSource.Stop();
                 if (OnEnd != null)
                 {
