@@ -1,3 +1,5 @@
+using AlreNor.Libs.JSON;
+using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.DevTools.Request;
 using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.Money;
@@ -51,6 +53,25 @@ namespace Tests
 
 			var kept = Account.GetMyLocalProfile();
 			Assert.Equal(new object[] { "Rider", "Zoe", "zoe-m", 2, "fr" }, new object[] { kept.UserName, kept.FirstName, kept.Slug, kept.Gender, kept.Language });
+
+			// An update where only a wallet differs is kept too.
+			json = kept.ToJSON();
+			json["coins"] = 40;
+			Await(Account.UpdateUserData(new SelfUser(json)));
+			Restart();
+			Assert.Equal(40, Account.GetMyLocalProfile().GetWallet(CURRENCY.COINS).Amount);
+		}
+
+		// Another player's profile takes fresher data from a plain User, kept on the device.
+		[Fact]
+		public void AnotherPlayersProfileTakesFresherData()
+		{
+			var json = new JSONObject { { "id", "u2" }, { "username", "Old" } };
+			var user = new User(json);
+			json["username"] = "New";
+
+			Assert.True(user.Update(new User(json)));
+			Assert.Equal("New", DataCache.GetOne<User>("UserAccount_u2").UserName);
 		}
 	}
 }

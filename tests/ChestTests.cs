@@ -1,4 +1,5 @@
 using System.Linq;
+using AlreNor.Libs.JSON;
 using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.Chest;
 using AlreNor.Services.MetaGame.Money;
@@ -53,8 +54,22 @@ namespace Tests
 			chest = ChestController.GetMine().UserChests[0];
 			Assert.True(chest.IsActivated);
 			Await(ChestController.AccelerateOne(chest));
+			Assert.Equal(System.TimeSpan.Zero, chest.GetTimeBeforeUnlockFree());
 			Assert.Single(Await(ChestController.ClaimOne(chest)));
 			Assert.Equal(3, ChestController.GetMine().UserChests.Count);
+		}
+
+		// A chest of the server holding products keeps them on the device.
+		[Fact]
+		public void AChestKeepsItsProductsOnTheDevice()
+		{
+			var chest = Await(ChestController.GetChest("wooden_chest")).ToJSON();
+			chest.Add("products", new JSONArray { new JSONObject { { "category_id", "skins" }, { "product_id", "pro" }, { "quantity", 1 } } });
+			new UserChestsSlot(new JSONObject { { "user_chests", new JSONArray { chest } } }).Save();
+
+			Restart();
+
+			Assert.Equal("pro", ChestController.GetMine().UserChests.Single().Products.Single().ProductId);
 		}
 
 		[Fact]

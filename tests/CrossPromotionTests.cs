@@ -7,8 +7,10 @@ using AlreNor.Services.DevTools;
 using AlreNor.Services.DevTools.Cache;
 using AlreNor.Services.MetaGame.CrossPromotion;
 using AlreNor.Services.MetaGame.HubApps;
+using AlreNor.Tools.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using UnityHost;
 using Xunit;
 
@@ -82,6 +84,41 @@ namespace Tests
 				Assert.StartsWith(SaveFolder, video);
 				Assert.True(new FileInfo(video).Length > 0);
 			}
+		}
+
+		// Job 47: a video promotion asked for before it is ready is fetched, prepared, then shown.
+		[Fact]
+		public void AVideoPromotionNotReadyYetIsShownOnceReady()
+		{
+			using (StartServer())
+			{
+				var manager = new GameObject("CrossPromo").AddComponent<CrossPromotionManager>();
+				manager.PreloadTypes = new List<CROSSPROMOTION_TYPE>();
+
+				Assert.Equal("ski-jump", Await(manager.CheckAndDisplayCrossPromo(CROSSPROMOTION_TYPE.VIDEO_SQUARE_404_434)).Slug);
+				Assert.True(CrossPromotionManager.CrossPromotionVideoPlayer["ski-jump_video_square_404_434"].isPlaying);
+			}
+		}
+
+		class OtherScene : ASceneController
+		{
+			public override void InitScene() { }
+		}
+
+		// Job 47: an interstitial whose scene holds no interstitial is not shown, and the game's time runs again.
+		[Fact]
+		public void AnInterstitialThatCannotShowGivesTheTimeBack()
+		{
+			new GameObject("CrossPromo").AddComponent<CrossPromotionManager>().PreloadTypes = new List<CROSSPROMOTION_TYPE>();
+			Host.RegisterScene(4, "CrossPromoInterstitial", () => new GameObject("Root").AddComponent<OtherScene>());
+			Host.Step();
+			var rival = new CrossPromotionModel();
+			rival.InitWithCheck(JSON.Parse(AppJson("rival", 1)).AsObject);
+			CrossPromotionController.promotions = new Dictionary<string, CrossPromotionModel> { { "video_interstitial_320_570", rival } };
+			CrossPromotionManager.CrossPromotionVideoPlayer["rival_video_interstitial_320_570"] = new GameObject("Video").AddComponent<VideoPlayer>();
+
+			Assert.False(Await(CrossPromotionController.GetInterstitial()));
+			Assert.Equal(1f, Time.timeScale);
 		}
 
 		// Job 51: the hub lists the server's other apps, and knows this game among them.

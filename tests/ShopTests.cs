@@ -4,6 +4,7 @@ using AlreNor.Services.MetaGame;
 using AlreNor.Services.MetaGame.Money;
 using AlreNor.Services.MetaGame.Money.Unity;
 using AlreNor.Services.MetaGame.Shop;
+using AlreNor.Template.Inventory;
 using AlreNor.Template.Shop;
 using UnityEngine;
 using UnityEngine.UI;
@@ -133,6 +134,31 @@ namespace Tests
 			Assert.Equal(1, chest.Quantity);
 			Assert.Contains("more products than owned", AwaitError(ShopController.UseProduct(chest, 2)).Message);
 			Assert.Equal(1, chest.Quantity);
+		}
+
+		// A product loaded without assets takes one.
+		[Fact]
+		public void AProductWithoutAssetsTakesOne()
+		{
+			Assert.True(Product("skins", "pro").AddAsset("icon", new ShopProductAsset()));
+		}
+
+		// An inventory item of a multi-ownership category, refused while not owned, still answers the next click.
+		[Fact]
+		public void ARefusedInventoryClickLeavesTheItemClickable()
+		{
+			var chest = Product("chests", "wooden_chest");
+			var shelves = Inspector.Set(new GameObject("Shelves").AddComponent<CustomInventoryShelvesComponent>(),
+				"ShelvesContainer", new GameObject("Shelf"), "DefaultInventoryShelfPrefab", new GameObject("ShelfPrefab"));
+			var item = Inspector.Set(new GameObject("Item").AddComponent<CustomInventoryProductComponent>(),
+				"Master", shelves, "SelectedOverlay", new GameObject("Selected").AddComponent<Image>(), "<Product>k__BackingField", chest);
+
+			item.OnClick();
+			Await(ShopController.AddShopProductQuantity("chests", "wooden_chest", 1));
+			item.OnClick();
+			Host.Frames(2);
+
+			Assert.True(chest.Activated);
 		}
 	}
 }

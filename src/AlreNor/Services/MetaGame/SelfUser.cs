@@ -141,6 +141,7 @@ namespace AlreNor.Services.MetaGame
 
 			foreach (KeyValuePair<CURRENCY, Wallet> kvp in otherSelfUser.Wallets)
 			{
+				hasBeenModified |= Wallets [kvp.Key].Amount != kvp.Value.Amount;
 				Wallets [kvp.Key].SetBalance (kvp.Value.Amount);
 			}
 

@@ -128,7 +128,7 @@ namespace AlreNor.Services.MetaGame
 
         public bool Update(JSONBasedClass other, bool doSave)
         {
-            SelfUser otherUser = other as SelfUser;
+            User otherUser = other as User;
             if (otherUser == null)
             {
                 return false;

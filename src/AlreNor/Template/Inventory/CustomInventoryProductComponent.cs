@@ -73,12 +73,12 @@ namespace AlreNor.Template.Inventory
 
 		public void OnClick() {
 			if (Product.IsOwned || Product.Category.MultiOwnership) {
-				// _clicked ignores repeat clicks until ActivateProduct resolves.
+				// _clicked ignores repeat clicks until ActivateProduct settles.
 				if (!_clicked) {
 					_clicked = true;
 					Master.Refresh(Product.Category);
 					SetSelected();
-					ShopController.ActivateProduct(Product).Then(a =>
+					ShopController.ActivateProduct(Product).Finally(() =>
 						{
 							_clicked = false;
 						}

@@ -306,6 +306,10 @@ namespace AlreNor.Services.MetaGame.Achievements
 			{
 				List<ShopProduct> products = new List<ShopProduct>();
 				List<IPromise> promises = new List<IPromise>();
+				foreach (ShopProduct product in result.Data["products"].AsArray.ConvertIntoList<ShopProduct>())
+				{
+					products.Add(product);
+				}
 				foreach (KeyValuePair<string, int> sentAchievement in achievements)
 				{
 					promises.Add(GetOne(sentAchievement.Key).Then(achievement =>
@@ -317,11 +321,6 @@ namespace AlreNor.Services.MetaGame.Achievements
 						{
 							achievement.UpdateUserValueAndCheckReward(result.Data["achievements"].AsObject[sentAchievement.Key].AsInt, false);
 							achievement.Save(false);
-						}
-
-						foreach (ShopProduct product in result.Data["products"].AsArray.ConvertIntoList<ShopProduct>())
-						{
-							products.Add(product);
 						}
 					}));
 				}

@@ -69,6 +69,8 @@ namespace AlreNor.Services.MetaGame.Chest
             json.Add("user_category_product_ownership_id", UserCategoryProductOwnerShipId);
             json.Add("user_category_activated_id", UserCategoryActivatedId);
             json.Add("activatedAt", ActivatedAt);
+            if (Products != null)
+                json.Add("products", Products.ConvertIntoJSONArray());
 
             return json;
         }
@@ -105,7 +107,7 @@ namespace AlreNor.Services.MetaGame.Chest
         /// <returns></returns>
         public TimeSpan GetTimeBeforeUnlockFree()
         {
-            return TimeSpan.FromMilliseconds(ActivationTime);
+            return TimeSpan.FromMilliseconds(GetTimeRemaining());
         }
         
         /// <summary>

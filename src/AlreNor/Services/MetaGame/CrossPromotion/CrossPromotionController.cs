@@ -121,6 +121,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 })
                 .Catch((err) =>
                 {
+                    Time.timeScale = 1;
                     return Promise<bool>.Resolved(false);
                 });
         }

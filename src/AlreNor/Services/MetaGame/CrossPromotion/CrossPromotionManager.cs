@@ -239,8 +239,13 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 return DisplayCrossPromo(crossPromotionType);
             }
 
-            //Cross Promo doesnt exist: we try to init the CP then display
+            //Cross Promo doesnt exist: we try to init the CP, wait for its video player, then display
             return Init(crossPromotionType).Then(() =>
+            {
+                Promise<bool> ready = new Promise<bool>();
+                this.Wait(() => IsCrossPromoReady(crossPromotionType), () => ready.Resolve(true));
+                return ready;
+            }).Then(ready =>
             {
                 return DisplayCrossPromo(crossPromotionType);
             });

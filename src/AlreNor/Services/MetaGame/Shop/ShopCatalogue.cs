@@ -106,7 +106,7 @@ namespace AlreNor.Services.MetaGame.Shop
             ShopCatalogue otherCatalogue = other as ShopCatalogue;
             if (otherCatalogue == null)
             {
-                return this;
+                return false;
             }
             foreach (string categoryId in otherCatalogue.Catalogue.Keys)
             {

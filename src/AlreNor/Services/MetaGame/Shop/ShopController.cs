@@ -253,14 +253,6 @@ namespace AlreNor.Services.MetaGame.Shop
       data.Add("category_id", shopProduct.CategoryId);
       data.Add("product_id", shopProduct.ProductId);
 
-      DataLoader.GetOne<ShopProduct>("/shop/product/activate", "product", data).Then(product =>
-      {
-        return ShopSDK.GetCatalogue(false, false, true).Then(catalogue =>
-        {
-          return catalogue.AddProduct(product);
-        });
-      });
-
       IPromise disableOthersIfNeeded = Promise.Resolved();
 
       if (shopProduct.Category.MultiActivations != 1)
@@ -288,6 +280,13 @@ namespace AlreNor.Services.MetaGame.Shop
       return disableOthersIfNeeded.Then(() =>
       {
         shopProduct.Activated = true;
+        DataLoader.GetOne<ShopProduct>("/shop/product/activate", "product", data).Then(product =>
+        {
+          return ShopSDK.GetCatalogue(false, false, true).Then(catalogue =>
+          {
+            return catalogue.AddProduct(product);
+          });
+        });
 
         return GetCatalogue();
       }).Then((ShopCatalogue catalogue) =>
@@ -308,6 +307,7 @@ namespace AlreNor.Services.MetaGame.Shop
         JSONObject data = new JSONObject();
         data.Add("category_id", shopProduct.CategoryId);
         data.Add("product_id", shopProduct.ProductId);
+        data.Add("quantity", quantity);
 
         DataLoader.GetOne<ShopProduct>("/shop/product/use", "product", data).Then(updatedProduct =>
         {

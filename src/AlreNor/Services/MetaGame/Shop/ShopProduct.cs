@@ -81,6 +81,7 @@ namespace AlreNor.Services.MetaGame.Shop
         public ShopProduct()
         {
             this.Prices = new ShopProductPrices();
+            this.Assets = new Dictionary<string, ShopProductAsset>();
             this.AchievementIds = new List<string>();
             this.Released = true;
             this.Tags = new List<string>();

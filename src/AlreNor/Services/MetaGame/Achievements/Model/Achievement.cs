@@ -149,7 +149,7 @@ namespace AlreNor.Services.MetaGame.Achievements.Model
 					continue;
 				var newValue = propertyInfo.GetValue(achievementToUpdateWith, null);
 				var oldValue = propertyInfo.GetValue(this, null);
-				if (newValue == null || newValue == oldValue)
+				if (newValue == null || newValue.Equals(oldValue))
 					continue;
 				hasBeenUpdated = true;
 				propertyInfo.SetValue(this, newValue, null);
