@@ -98,7 +98,9 @@ namespace Tests
 		{
 			Assert.Equal("snowboard-race", (string)Tk.Await(StreamingAssets.GetObject("application.json"))["slug"]);
 			Assert.StartsWith("Cannot find", Tk.AwaitError(StreamingAssets.GetFile("none.json")).Message);
-			Tk.UseStreamingAssets(SaveFolder, ("medias/cdn.example/skins/pro.json", MediaFile(4, 2)));
+			Tk.UseStreamingAssets(SaveFolder, ("medias/cdn.example/skins/pro.json", MediaFile(4, 2)), ("STAGE_old.json", "[]"));
+			StreamingAssets.RemoveFile("old.json", WorkspaceSettings.ENVIRONMENT.STAGE);
+			Assert.StartsWith("Cannot find", Tk.AwaitError(StreamingAssets.GetFile("old.json", WorkspaceSettings.ENVIRONMENT.STAGE)).Message);
 
 			var sprite = Tk.Await(Media.GetSprite("https://cdn.example/skins/pro.png"));
 
@@ -118,6 +120,12 @@ namespace Tests
 
 			Assert.Same(bundle, Tk.Await(Media.GetAssetBundle(url), 60));
 			Assert.Equal("image/png", new FormFile(new Texture2D(2, 2)).MimeType);
+		}
+
+		[Fact]
+		public void AQueryStringEscapesItsValues()
+		{
+			Assert.Equal("https://store.example/app?site_id=Snow%20%26%20Ice%3D1", AlreNor.Tools.NET.WebRequest.BuildQueryString("https://store.example/app", new JSONObject { { "site_id", "Snow & Ice=1" } }));
 		}
 
 		[Fact]

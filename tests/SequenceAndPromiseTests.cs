@@ -97,5 +97,20 @@ namespace Tests
 			foreach (var result in results)
 				Assert.Equal("no fill", Tk.AwaitError(result).Message);
 		}
+
+		[Fact]
+		public void AThrowingHandlerRejectsWhatTheMainThreadHelpersReturn()
+		{
+			var results = new[]
+			{
+				Promise<int>.Resolved(1).ThenInMainThread(v => throw new Exception("bad skin")),
+				Promise<int>.Resolved(1).ThenInMainThread<int, int>(v => throw new Exception("bad skin")),
+				Promise.Resolved().ThenInMainThread<int>(() => throw new Exception("bad skin")),
+				Promise<int>.Rejected(new Exception("no fill")).CatchInMainThread(e => throw new Exception("bad skin"))
+			};
+
+			foreach (var result in results)
+				Assert.Equal("bad skin", Tk.AwaitError(result).Message);
+		}
 	}
 }

@@ -70,6 +70,9 @@ namespace Tests
 
 			Assert.DoesNotContain("never", draws);
 			Assert.InRange(draws.Count(d => d == "skin") / 4000f, 0.72f, 0.78f);
+			// This seed's first draw is the top of the range.
+			UnityEngine.Random.InitState(7597963);
+			Assert.Contains(chest.RandomElement(), new[] { "coins", "skin" });
 			Assert.Throws<Exception>(() => new WeightedRandomizer<int>().RandomElement());
 		}
 
@@ -117,6 +120,19 @@ namespace Tests
 				Assert.True(Math.Abs(curve.Value(0f)) < 1e-4, curve.Key + " at 0: " + curve.Value(0f));
 				Assert.True(Math.Abs(curve.Value(1f) - 1f) < 1e-4, curve.Key + " at 1: " + curve.Value(1f));
 			}
+		}
+
+		[Fact]
+		public void ARescaledSpriteFitsItsBoxWithTheImagesPixels()
+		{
+			var texture = new Texture2D(4, 2);
+			texture.SetPixel(3, 1, Color.red);
+
+			var sprite = Sprite.Create(texture, new Rect(0, 0, 4, 2), Vector2.zero).Rescale(2, 2);
+
+			Assert.Equal(4, texture.width);
+			Assert.Equal(new Rect(0, 0, 2, 1), sprite.rect);
+			Assert.Equal(Color.red, sprite.texture.GetPixel(1, 0));
 		}
 
 		[Fact]

@@ -13,7 +13,7 @@ namespace AlreNor.Tools.Extensions
         public static Sprite Rescale(this Sprite sprite, int width, int height, RESCALE_MODE fit = RESCALE_MODE.FIT)
         {
             var img = sprite.texture.Rescale(width, height, fit);
-            var spriteRect = new Rect(0, 0, width, height);
+            var spriteRect = new Rect(0, 0, Mathf.Min(width, img.width), Mathf.Min(height, img.height));
             return Sprite.Create(img, spriteRect, PIVOT);
         }
 
@@ -23,9 +23,13 @@ namespace AlreNor.Tools.Extensions
             var hScale = height / (float)texture.height;
             var scale = fit == RESCALE_MODE.COVER ? Mathf.Max(wScale, hScale) : Mathf.Min(wScale, hScale);
             var scaled = new Rect(0, 0, texture.width * scale, texture.height * scale);
-            texture.Resize((int)scaled.width, (int)scaled.height);
+            var resized = new Texture2D((int)scaled.width, (int)scaled.height);
+            for (int y = 0; y < resized.height; y++)
+                for (int x = 0; x < resized.width; x++)
+                    resized.SetPixel(x, y, texture.GetPixel((int)((x + .5f) / scale), (int)((y + .5f) / scale)));
+            resized.Apply();
 
-            return texture;
+            return resized;
         }
 
 		public static byte[] GetBytes(this Texture2D texture)

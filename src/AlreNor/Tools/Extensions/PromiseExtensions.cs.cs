@@ -12,7 +12,15 @@ public static class PromiseExtensions
 		promise.Then (v => {
 			MainThreadExecutor.ExecuteInUpdate(()=>
 			{
-				func(v);
+				try
+				{
+					func(v);
+				}
+				catch (Exception e)
+				{
+					prm.Reject(e);
+					return;
+				}
 				prm.Resolve(v);
 			});	
 		}).Catch (err => {
@@ -26,7 +34,7 @@ public static class PromiseExtensions
 		promise.Then (v => {
 			MainThreadExecutor.ExecuteInUpdate(()=>
 			{
-				func(v).Then(r => {
+				Promise<T1>.Resolved(v).Then(func).Then(r => {
 					prm.Resolve(r);
 				}).Catch(err =>
 				{
@@ -42,7 +50,7 @@ public static class PromiseExtensions
 		promise.Then (() => {
 			MainThreadExecutor.ExecuteInUpdate(()=>
 			{
-				func().Then(r => {
+				Promise.Resolved().Then(func).Then(r => {
 					prm.Resolve(r);
 				}).Catch(err =>
 				{
@@ -60,7 +68,15 @@ public static class PromiseExtensions
 		}).Catch (err => {
 			MainThreadExecutor.ExecuteInLateUpdate(()=>
 			{
-				func(err);
+				try
+				{
+					func(err);
+				}
+				catch (Exception e)
+				{
+					prm.Reject(e);
+					return;
+				}
 				prm.Reject(err);
 			});
 		}).Done();

@@ -62,7 +62,8 @@ namespace AlreNor.Tools.Extensions
             // For weights 1 and 3 the sum is 4. A draw of 2.5 is not below 1, so it becomes 1.5,
             // which is below 3, and the second item is chosen. Draws from 1 to 4 all pick it,
             // three times out of four.
-            double weightsSum = UnityEngine.Random.Range(0,GetWeightsSum());
+            // Random.value can be 1: % 1 keeps the draw below the sum.
+            double weightsSum = UnityEngine.Random.value % 1 * GetWeightsSum();
 
             foreach (var entry in pool)
             {
@@ -77,7 +78,7 @@ namespace AlreNor.Tools.Extensions
         {
             // Divides each weight by the sum so the weights add to one; the odds RandomElement
             // gives stay the same.
-            float weightsSum = GetWeightsSum();
+            double weightsSum = GetWeightsSum();
 
             foreach (var entry in pool)
             {
@@ -85,14 +86,14 @@ namespace AlreNor.Tools.Extensions
             }
         }
         
-        private float GetWeightsSum()
+        private double GetWeightsSum()
         {
             double sum = 0;
             foreach (var entry in pool)
             {
                 sum += entry.Weight;
             }
-            return (float) sum;
+            return sum;
         }
 
         public void Add(double weight, T item)

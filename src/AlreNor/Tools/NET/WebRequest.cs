@@ -162,7 +162,7 @@ namespace AlreNor.Tools.NET
             var remainingParam = 1;
             foreach(var key in queryStrings.Keys)
             {
-                queryParameters += key + "=" + (string)queryStrings[key];
+                queryParameters += key + "=" + Uri.EscapeDataString((string)queryStrings[key]);
                 if (queryStrings.Count != remainingParam)
                     queryParameters += "&";
 

@@ -106,7 +106,7 @@ namespace AlreNor.Tools.Unity
                 Directory.CreateDirectory(pathToFolder);
             }
 
-            path = GetStreamingAssetPath(path);
+            path = GetStreamingAssetPath(path, environment);
 
             // Create a new path for the file
             return Application.streamingAssetsPath + "/" + path;
@@ -137,7 +137,7 @@ namespace AlreNor.Tools.Unity
         
         public static void RemoveFile(string path, WorkspaceSettings.ENVIRONMENT? environment = null)
         {
-            path = GetStreamingAssetPath(path);
+            path = GetStreamingAssetPath(path, environment);
 
             string filePath = Application.streamingAssetsPath + "/" + path;
             if (File.Exists(filePath))
