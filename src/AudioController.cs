@@ -61,15 +61,16 @@ public class AudioController
         }
         // When the main source is busy, a clone of its GameObject plays the clip, so the current
         // sound keeps going.
-        if (iswait)
+        if (iswait && audio.isPlaying)
         {
-            if (audio.isPlaying)
+            GameObject o = MonoBehaviour.Instantiate(audio.gameObject);
+            AudioSource source = o.GetComponent<AudioSource>();
+            source.clip = clip;
+            source.loop = isLoop;
+            source.Play();
+            if (!isLoop)
             {
-                GameObject o = MonoBehaviour.Instantiate(audio.gameObject);
-                AudioSource source = o.GetComponent<AudioSource>();
-                source.clip = clip;
-                source.loop = isLoop;
-                source.Play();
+                MonoBehaviour.Destroy(o, clip.length);
             }
         }
         else

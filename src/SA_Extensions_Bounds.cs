@@ -12,8 +12,8 @@ public static class SA_Extensions_Bounds  {
 
 		// An enum value not listed in a switch leaves that coordinate at the center.
 		switch(x) {
-			case SA_VertexX.Left: vertex.x += bounds.extents.x; break;
-			case SA_VertexX.Right: vertex.x -= bounds.extents.x; break;
+			case SA_VertexX.Left: vertex.x -= bounds.extents.x; break;
+			case SA_VertexX.Right: vertex.x += bounds.extents.x; break;
 		}
 
 		switch(y) {

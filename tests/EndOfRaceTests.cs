@@ -105,6 +105,20 @@ namespace Tests
 			Assert.Equal(2, ActiveScene);
 		}
 
+		// A video that fails to play pays the earning without its bonus.
+		[Fact]
+		public void AFailedVideoPaysThePlainEarning()
+		{
+			LoadWith(1000, 0);
+			FinishSecond();
+			int money = DataSave.Get("money", 0);
+			ASCSDKInterface.Instance.VideoFails = true;
+			ButtonNamed("CollectX2Button").Click();
+			Host.Step();
+
+			Assert.Equal(money + 500, DataSave.Get("money", 0));
+		}
+
 		[Fact]
 		public void SpecialRaceWonInTheLeadOpensTheLootBox()
 		{

@@ -23,6 +23,13 @@ namespace Tests
 			Assert.Equal(("success", true), (other.clip.name, other.isPlaying));
 			Assert.Equal("bgm", music.clip.name);
 			Assert.False(AudioController.instance.PlayAudio("applause"));
+
+			// The waiting sound's source goes when it ends; with nothing playing, the main source plays it.
+			Host.RunSeconds(2.5f);
+			Assert.Same(music, Object.FindObjectsOfType<AudioSource>().Single());
+			music.Stop();
+			Assert.True(AudioController.instance.PlayAudio("failed", false, true));
+			Assert.Equal(("failed", true), (music.clip.name, music.isPlaying));
 		}
 
 		[Fact]

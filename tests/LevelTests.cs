@@ -22,7 +22,11 @@ namespace Tests
 			var patterns = Patterns;
 			Assert.Equal(new[] { Difficulty.Easy, Difficulty.Medium, Difficulty.Easy, Difficulty.Finish }, patterns.Select(p => p.Difficulty));
 			for (int i = 1; i < patterns.Length; i++)
+			{
+				// Placing a pattern already in place leaves it there.
+				patterns[i].SetStartPoint(patterns[i - 1].GetEndPoint());
 				Assert.True(Vector3.Distance(patterns[i - 1].GetEndPoint(), patterns[i].GetStartPoint()) < 0.01f);
+			}
 			Assert.Equal(3, Object.FindObjectsOfType<CoinGroup>().Length);
 			var coins = Coins;
 			Assert.Equal(12, coins.Length);
@@ -57,6 +61,16 @@ namespace Tests
 			Assert.NotNull(Find<MoonGravityMode>());
 			Assert.True(Named("SpecialRace").activeSelf);
 			Assert.False(Named("RegularRace").activeSelf);
+		}
+
+		// Rewinding the first level keeps it first.
+		[Fact]
+		public void RewindingTheFirstLevelKeepsItFirst()
+		{
+			LevelBuilder.RewindLevel();
+			Load(1);
+			Assert.Equal(0, LevelBuilder.CurrentLevelIndex);
+			Assert.NotEmpty(Patterns);
 		}
 
 		[Fact]

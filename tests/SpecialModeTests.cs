@@ -40,6 +40,7 @@ namespace Tests
 		public void GiantIsFourTimesBiggerAndSmashesObstacles()
 		{
 			LoadLevel(19);
+			Snowboarder.ResetPlayer();
 			Assert.Equal("巨 人 模 式", TextOf("SpecialRaceName"));
 			Assert.Equal(Vector3.one * 4f, Rider.transform.localScale);
 			Assert.Equal(2f, Rider.minDistanceFromGround);

@@ -86,6 +86,7 @@ namespace Tests
 			ClearStatic(typeof(MoPubAndroid), "loadedAds");
 			ClearStatic(typeof(MoPubAndroid), "banners");
 			MoPubAndroid.IsGdprApplicable = null;
+			SetStatic(typeof(ASCSDKInterface), "instance", null);
 			SetStatic(typeof(Facebook.Unity.FB), "currentToken", null);
 			foreach (var field in typeof(MoPubManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			{

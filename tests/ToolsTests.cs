@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests
 {
 	// Job 35: the Facebook wrapper. Job 36: the toolkit's tools (random draws, tweens, easings, retries,
-	// observable values, XML, drag threshold).
+	// observable values, XML, drag threshold), and the game's bounds vertices.
 	public class ToolsTests : GameTest
 	{
 		// A login signs in the Facebook account, whose graph answers until the player logs out.
@@ -178,6 +178,14 @@ namespace Tests
 
 			Assert.Equal(("Ann", 4), (back.Name, back.Level));
 			Assert.Null("<Profile><Name>".XmlDeserialize<Profile>());
+		}
+
+		[Fact]
+		public void AVertexOfTheBoundsIsOnTheSidesItNames()
+		{
+			var bounds = new Bounds(Vector3.zero, new Vector3(2f, 4f, 6f));
+			Assert.Equal(new Vector3(-1f, 2f, 3f), bounds.GetVertex(SA_VertexX.Left, SA_VertexY.Top, SA_VertexZ.Front));
+			Assert.Equal(new Vector3(1f, -2f, 0f), bounds.GetVertex(SA_VertexX.Right, SA_VertexY.Bottom, SA_VertexZ.Center));
 		}
 
 		[Fact]

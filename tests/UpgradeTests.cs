@@ -52,6 +52,11 @@ namespace Tests
 		[Fact]
 		public void BadgeAndTutorialPointAtAnAffordableUpgrade()
 		{
+			// A new player starts without money: the tutorial waits for the first affordable upgrade.
+			Assert.Equal(0f, UpgradeMenu.Money);
+			Assert.False(Find<UI.TutorialTrigger>().enabled);
+			DataSave.Set("money", 100);
+			Load(1);
 			Assert.True(DataSave.Get("IsTutorialPlayed", false));
 			Assert.True(Find<UI.TutorialTrigger>().enabled);
 			var badge = Named("UpgradeBadgeImage").GetComponent<Image>();

@@ -46,6 +46,20 @@ namespace Tests
 			Assert.Equal(1, MediaHost.Vibrations);
 		}
 
+		// A video that fails to play pays the plain reward, once.
+		[Fact]
+		public void AFailedVideoPaysThePlainRewardAndClosesTheScreen()
+		{
+			ComeBackAfter(3);
+			ASCSDKInterface.Instance.VideoFails = true;
+
+			ButtonNamed("WelcomeBackCollectX2").Click();
+			Host.Step();
+
+			Assert.Equal(300f, UpgradeMenu.Money);
+			Assert.False(Named("WelcomeBack").activeSelf);
+		}
+
 		[Fact]
 		public void UnderAnHourNothingAndTheHoursStopCountingAtSix()
 		{

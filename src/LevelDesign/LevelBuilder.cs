@@ -207,7 +207,7 @@ namespace LevelDesign {
             CurrentLevelIndex++;
         }
 
-        public static void RewindLevel() => CurrentLevelIndex--;
+        public static void RewindLevel() => CurrentLevelIndex = Mathf.Max(0, CurrentLevelIndex - 1);
 
         [UsedImplicitly]
         [Button("WinLevel")]

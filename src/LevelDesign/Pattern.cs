@@ -34,7 +34,7 @@ namespace LevelDesign {
         }
 
         public void SetStartPoint(Vector3 point) {
-            var difference = transform.InverseTransformDirection(GetStartPoint());
+            var difference = GetStartPoint() - transform.position;
             // Moves the pattern so that its computed start lands on point. An unrotated instance
             // at the origin with its start at (0,5,-20) and a target of (0,-30,100) moves to
             // (0,-35,120).

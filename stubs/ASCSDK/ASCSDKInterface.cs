@@ -1,5 +1,6 @@
 // Stand-in for the channel ad SDK (ASCSDKInterface) that src/SDKController.cs calls: no ad network behind it.
-// It always has an ad ready; a shown video plays to its end and reports PLAY_SUCCESS through OnVideoCallBack.
+// It always has an ad ready; a shown video plays to its end and reports PLAY_SUCCESS through OnVideoCallBack,
+// or FAILURE while a test sets VideoFails.
 // It has no exit dialog of its own, so the game's exit runs.
 using System;
 using UnityEngine;
@@ -15,6 +16,8 @@ public class ASCSDKInterface
 
     public Action<CallBackStatus> OnVideoCallBack { get; set; }
 
+    public bool VideoFails { get; set; }
+
     public void Init()
     {
         Debug.Log("ASCSDK: init");
@@ -28,7 +31,7 @@ public class ASCSDKInterface
     public void ShowVideo()
     {
         Debug.Log("ASCSDK: video shown");
-        OnVideoCallBack(CallBackStatus.PLAY_SUCCESS);
+        OnVideoCallBack(VideoFails ? CallBackStatus.FAILURE : CallBackStatus.PLAY_SUCCESS);
     }
 
     public bool GetIntersFlag()

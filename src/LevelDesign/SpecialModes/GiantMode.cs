@@ -1,7 +1,7 @@
 /*
  * Makes the player a giant that smashes through obstacles. Apply scales the player up and disables
- * Player–Obstacle collisions on Awake and again on every reset, and Update destroys any cached
- * obstacle within MinDistance of the player.
+ * Player–Obstacle collisions on Awake and again on every reset to a player not yet scaled up, and
+ * Update destroys any cached obstacle within MinDistance of the player.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,7 @@ namespace LevelDesign.SpecialModes {
 
         private static void Apply() {
             var player = Snowboarder.Player();
+            if (player.transform.localScale == Vector3.one * 4) return;
             player.transform.localScale = Vector3.one * 4;
             // Scales the ground clearance with the body, so a value of 0.5 becomes 2.
             player.minDistanceFromGround *= 4;

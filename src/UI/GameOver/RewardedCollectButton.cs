@@ -76,7 +76,7 @@ namespace UI.GameOver
 
         private void AdFailed()
         {
-            GetComponentInParent<MenuDirector>().Collect(moneyAmount / DisplayCount);
+            GetComponentInParent<MenuDirector>().Collect(moneyAmount / (DisplayCount + 1));
             MenuDirector.ReloadScene(isVictory);
         }
     }

@@ -34,7 +34,7 @@ namespace UI.Upgrade
         }
 
         public static float Money {
-            get { return DataSave.Get<int>("money", 99998989); }
+            get { return DataSave.Get<int>("money", 0); }
             private set { DataSave.Set("money", (int)value); }
         }
 

@@ -40,6 +40,7 @@ namespace UI.WelcomeBack
         private void OnAdFailed(UpgradeMenu upgradeMenu)
         {
             upgradeMenu.Collect((int) (amount / 2f));
+            SendMessageUpwards("OnCollected");
         }
     }
 }
