@@ -24,10 +24,10 @@ namespace AlreNor.Services.Security
         public ActionToken(string actionId, JSONObject data = null)
         {
             JSONObject json = new JSONObject();
-            json.Add("data", (JSONNode)data);
-            json.Add("action_id", (JSONNode)actionId);
-            json.Add("date", (JSONNode)DataCache.GetTimeStamp());
-            json.Add("action_token", (JSONNode)Guid.NewGuid().ToString());
+            json.Add("data", data);
+            json.Add("action_id", actionId);
+            json.Add("date", DataCache.GetTimeStamp());
+            json.Add("action_token", Guid.NewGuid().ToString());
             Init(json);
         }
 
@@ -51,10 +51,10 @@ namespace AlreNor.Services.Security
         public override JSONObject ToJSON()
         {
             JSONObject json = new JSONObject();
-            json.Add("data", (JSONNode)data);
-            json.Add("action_id", (JSONNode)action_id);
-            json.Add("date", (JSONNode)date);
-            json.Add("action_token", (JSONNode)action_token);
+            json.Add("data", data);
+            json.Add("action_id", action_id);
+            json.Add("date", date);
+            json.Add("action_token", action_token);
             return json;
         }
     }
