@@ -93,14 +93,14 @@ namespace AlreNor.Services.DevTools
                 {
                     abGroupToSave.Add(abValues.Key, abValues.Value);
                 }
-                AnalyticsCenter.SendEvent("ABTEST_" + key + "_" + ABTesting.GetLettersArray(myGroup), AnalyticsCenter.PROVIDERS.FIREBASE | AnalyticsCenter.PROVIDERS.FACEBOOK | AnalyticsCenter.PROVIDERS.UNITY | AnalyticsCenter.PROVIDERS.GAME_ANALYTICS | AnalyticsCenter.PROVIDERS.WEB_GL | AnalyticsCenter.PROVIDERS.ANSWERS);
+                AnalyticsCenter.SendEvent("ABTEST_" + key + "_" + ABTesting.GetGroupLetter(myGroup), AnalyticsCenter.PROVIDERS.FIREBASE | AnalyticsCenter.PROVIDERS.FACEBOOK | AnalyticsCenter.PROVIDERS.UNITY | AnalyticsCenter.PROVIDERS.GAME_ANALYTICS | AnalyticsCenter.PROVIDERS.WEB_GL | AnalyticsCenter.PROVIDERS.ANSWERS);
                 DataCache.CacheJSONObject(CACHE_KEY_AB_GROUP, abGroupToSave);
                 return Promise<JSONObject>.Resolved(myConfigs);
             });
 
         }
 
-        private static string GetLettersArray(int index)
+        private static string GetGroupLetter(int index)
         {
             if (index >= 26)
             {

@@ -208,8 +208,8 @@ namespace AlreNor.Services.DevTools
 
             string[] splittedURL = url.Split('?');
 
-            int extension = splittedURL[0].LastIndexOf('.');
-            string spriteId = extension > splittedURL[0].LastIndexOf('/') ? splittedURL[0].Remove(extension) : splittedURL[0];
+            int extensionIndex = splittedURL[0].LastIndexOf('.');
+            string spriteId = extensionIndex > splittedURL[0].LastIndexOf('/') ? splittedURL[0].Remove(extensionIndex) : splittedURL[0];
             string parameters = splittedURL.Length > 1 ? splittedURL[1] : string.Empty;
 
             return Tuple.Create(spriteId, parameters);

@@ -63,14 +63,14 @@ namespace AlreNor.Services.DevTools
             }
         }
 
-        private static IEnumerable<string> GetNeededVersionsPatch(string[] registeredVersions, string actualVersion)
+        private static IEnumerable<string> GetNeededVersionsPatch(string[] registeredVersions, string savedVersion)
         {
             List<string> list = registeredVersions.ToList();
             list.Sort(CompareVersionString);
 
             foreach (var registeredVersion in list)
             {
-                if (CompareVersionString(registeredVersion, actualVersion) > 0)
+                if (CompareVersionString(registeredVersion, savedVersion) > 0)
                 {
                     yield return registeredVersion;
                 }

@@ -28,10 +28,10 @@ namespace AlreNor.Services.DevTools.Cache
 
       public bool IsValid()
       {
-        var date = DataCache.GetTimeStamp();
+        var now = DataCache.GetTimeStamp();
         return Data != null 
             && (_lifetime < 0 
-            || date - _date < _lifetime);
+            || now - _date < _lifetime);
       }
 
       public bool IsValid(out JSONNode data)
