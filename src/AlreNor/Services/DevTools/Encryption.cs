@@ -23,15 +23,15 @@ namespace AlreNor.Services.DevTools
             crypt.Padding = PaddingMode.PKCS7;
             crypt.KeySize = 128;
             crypt.BlockSize = 128;
-            var tmp = Encoding.UTF8.GetBytes(ENCRYPTION_KEY);
+            var keyTextBytes = Encoding.UTF8.GetBytes(ENCRYPTION_KEY);
             var keyBytes = new byte[32];
-            var len = tmp.Length;
+            var len = keyTextBytes.Length;
             if (len > keyBytes.Length)
             {
                 len = keyBytes.Length;
             }
 
-            Array.Copy(tmp, keyBytes, len);
+            Array.Copy(keyTextBytes, keyBytes, len);
 
             crypt.Key = keyBytes;
             crypt.IV = Encoding.UTF8.GetBytes(iv);

@@ -108,13 +108,13 @@ namespace AlreNor.Services.DevTools.Cache
       {
         if (Data == null || Data.AsArray == null || Data.AsArray.Count == 0)
           return default(T);
-        T t;
+        T item;
         if (FromCache)
-          t = Data.AsArray[0].AsObject.ConvertInto<T>(id);
+          item = Data.AsArray[0].AsObject.ConvertInto<T>(id);
         else
-          t = Data.AsArray[0] as T ?? default(T);
-        Data.AsArray[0] = t;
-        return t;
+          item = Data.AsArray[0] as T ?? default(T);
+        Data.AsArray[0] = item;
+        return item;
       }
   }
 }

@@ -92,16 +92,16 @@ namespace AlreNor.Services.DevTools.Language {
             });
         }
 
-        void FillDictionary(JSONObject js, string upperKey = null) {
-            foreach (string key in js.Keys) {
-                JSONObject j = js[key].AsObject;
+        void FillDictionary(JSONObject json, string upperKey = null) {
+            foreach (string key in json.Keys) {
+                JSONObject entry = json[key].AsObject;
                 string newKey = (!string.IsNullOrEmpty(upperKey) ? (upperKey + "_") : string.Empty) + key;
-                if (j[0].IsObject) {
-                    FillDictionary(j, newKey);
+                if (entry[0].IsObject) {
+                    FillDictionary(entry, newKey);
                     continue;
                 }
 
-                _translates.Add(newKey, new WordTranslation(j));
+                _translates.Add(newKey, new WordTranslation(entry));
             }
         }
     }
@@ -203,31 +203,31 @@ namespace AlreNor.Services.DevTools.Language {
             if (!LocalizedTranslate.IsInitialized())
                 return;
 
-            string tmp = LocalizedTranslate.GetLocalized(LocalizedKey);
+            string localized = LocalizedTranslate.GetLocalized(LocalizedKey);
             
 
             if (UsesEndedValue)
             {
-                tmp = string.Format(tmp, EndedValue);
+                localized = string.Format(localized, EndedValue);
             }
 
             switch (CaseType)
             {
                 case TEXTCASE_TYPE.UPPER_CASE:
-                    tmp = tmp.ToUpper();
+                    localized = localized.ToUpper();
                     break;
                 case TEXTCASE_TYPE.LOWER_CASE:
-                    tmp = tmp.ToLower();
+                    localized = localized.ToLower();
                     break;
             }
 
             if (isText)
             {
-                text.text = tmp;
+                text.text = localized;
             }
             else
             {
-                textMesh.text = tmp;
+                textMesh.text = localized;
             }
         }
 

@@ -91,7 +91,7 @@ namespace AlreNor.Services.DevTools.Request {
                     string url = GetURL(route, prodServerUrl, appSlug);
 
                     WebRequest.PostRequest(url, parameters, int.Parse(requestTimeout), file)
-                        .Then(obj => ResolvePromise(url, obj, promise))
+                        .Then(json => ResolvePromise(url, json, promise))
                         .Catch(err => promise.Reject(err));
                 })
                 .Catch(error => promise.Reject(error));
@@ -133,7 +133,7 @@ namespace AlreNor.Services.DevTools.Request {
                     string url = GetURL(route, prodServerUrl, appSlug);
 
                     WebRequest.PostRequest(url, parameters, int.Parse(requestTimeout), file)
-                        .Then(obj => ResolvePromise(url, obj, promise, true))
+                        .Then(json => ResolvePromise(url, json, promise, true))
                         .Catch(err => promise.Reject(err));
                 })
                 .Catch(error => promise.Reject(error));
@@ -172,8 +172,8 @@ namespace AlreNor.Services.DevTools.Request {
             return Promise<APIResponse>.All(promises).Then(results => Promise<Dictionary<WorkspaceSettings.ENVIRONMENT, APIResponse>>.Resolved(dictionaryAPIResponse));
         }
 
-        private static void ResolvePromise(string url, JSONNode obj, Promise<APIResponse> promise, bool isAdmin = false) {
-            APIResponse response = new APIResponse(obj as JSONObject);
+        private static void ResolvePromise(string url, JSONNode json, Promise<APIResponse> promise, bool isAdmin = false) {
+            APIResponse response = new APIResponse(json as JSONObject);
 
             if (response.IsSuccess) {
                 promise.Resolve(response);
