@@ -21,14 +21,14 @@ namespace AlreNor.Hub
         private Text text;
 
        
-        public void SetValue(bool val)
+        public void SetValue(bool selected)
         {
             if (button != null)
-                button.color = val ? ButtonSelect : ButtonUnSelect;
+                button.color = selected ? ButtonSelect : ButtonUnSelect;
             if(icon != null)
-                icon.color = val ? IconSelect : IconUnSelect;
+                icon.color = selected ? IconSelect : IconUnSelect;
             if(text != null)
-                text.color = val ? IconSelect : IconUnSelect;
+                text.color = selected ? IconSelect : IconUnSelect;
         }
     }
 }

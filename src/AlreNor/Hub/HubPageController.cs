@@ -52,13 +52,13 @@ namespace AlreNor.Hub
             UpdateButtons();
         }
 
-        public void SwitchPage(int i)
+        public void SwitchPage(int index)
         {
             
-            if (IndexPage != i)
+            if (IndexPage != index)
             {
-                IndexPage = i;
-                if ((i == 2 || i == 3) && stack == 0)
+                IndexPage = index;
+                if ((index == 2 || index == 3) && stack == 0)
                     stack++;
                 UpdateHUB();
             }
