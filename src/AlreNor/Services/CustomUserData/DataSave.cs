@@ -126,9 +126,9 @@ namespace AlreNor.Services.CustomUserData {
 			}
 		}
 		
-		static string RetrieveFromCache(string cacheKey) {
-			_Instance._cachedData[cacheKey] = (string)DataCache.GetValue(_Instance.DataCacheKey(cacheKey));
-			return _Instance._cachedData[cacheKey];
+		static string RetrieveFromCache(string key) {
+			_Instance._cachedData[key] = (string)DataCache.GetValue(_Instance.DataCacheKey(key));
+			return _Instance._cachedData[key];
 		}
 
 		static bool ExistInCache(string key) {

@@ -44,42 +44,42 @@ namespace AlreNor.Services.CustomUserData {
         }
     }
     public class GlobalSaveModule : DataSaveModule {
-        internal JSONObject obj;
+        internal JSONObject values;
 
         public GlobalSaveModule () : base(-1, TIME_UNIT.Milliseconds, false) {
         }
 
         internal void Set (string key, JSONNode value) {
             if (value != null)
-                this.obj.Add(key, value);
+                this.values.Add(key, value);
         }
 
         internal JSONNode Get (string key, JSONNode defaultValue) {
-            if (!this.obj.Has(key))
+            if (!this.values.Has(key))
                 return defaultValue;
             else
-                return this.obj[key];
+                return this.values[key];
         }
 
         internal bool HasKey (string key) {
-            return this.obj.Has(key);
+            return this.values.Has(key);
         }
 
         internal void DeleteKey (string key) {
             if (key != null)
-                this.obj.Remove(key);
+                this.values.Remove(key);
         }
 
         public override void Reset () {
-            this.obj = new JSONObject();
+            this.values = new JSONObject();
         }
 
         public override void Init (JSONObject json) {
-            this.obj = json;
+            this.values = json;
         }
 
         public override JSONObject ToJSON () {
-            return this.obj;
+            return this.values;
         }
     }
     public class IapSaveModule : DataSaveModule {
