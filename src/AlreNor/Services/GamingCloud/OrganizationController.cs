@@ -17,7 +17,7 @@ namespace AlreNor.Services.GamingCloud
 
 			return RequestHandler.PostAsAdmin("/admin/organization/create", param)
 
-            .Then(json => 
+            .Then(response => 
             {
                 DataCache.RemoveOne("MEMBER_APPLICATIONS");
                 DataCache.RemoveOne("MEMBER_ORGANIZATIONS");
