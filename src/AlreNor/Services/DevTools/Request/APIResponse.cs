@@ -10,8 +10,8 @@
 		/// Errors is the list of errors contains in the Response.
 		/// </summary>
 		public class APIResponse : JSONBasedClass {
-			public static readonly APIResponse SuccessResponse = new APIResponse(new JSONObject { { "status", 1 } });
-			public static readonly APIResponse FailResponse = new APIResponse(new JSONObject { { "status", 0 } });
+			public static readonly APIResponse SuccessResponse = new APIResponse(new JSONObject { { "status", (int)ALRENOR_STATUS.SUCCESS } });
+			public static readonly APIResponse FailResponse = new APIResponse(new JSONObject { { "status", (int)ALRENOR_STATUS.ERROR } });
 			
 			// Properties
 			public ALRENOR_STATUS Status { get; private set; }
