@@ -283,9 +283,9 @@ namespace AlreNor.Services.ExternalServices.Ads
             isInterstitialReady = true;
         }
 
-        void onInterstitialFailedEvent(string errorMsg, string s)
+        void onInterstitialFailedEvent(string adUnitId, string error)
         {
-            Debug.Log("onInterstitialFailedEvent: " + errorMsg);
+            Debug.Log("onInterstitialFailedEvent: " + adUnitId);
 
             if (_loadingInterstitialPromise != null && _loadingInterstitialPromise.CurState == PromiseState.Pending)
             {
@@ -293,7 +293,7 @@ namespace AlreNor.Services.ExternalServices.Ads
             }
 
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Interstitial_LoadFailed, true);
-            AdsEvents.InterstitialFailed(s);
+            AdsEvents.InterstitialFailed(error);
             isInterstitialReady = false;
         }
 
@@ -367,15 +367,15 @@ namespace AlreNor.Services.ExternalServices.Ads
             }
         }
         
-        void onAdLoadedEvent(string s, float arg2)
+        void onAdLoadedEvent(string adUnitId, float height)
         {
-            Debug.Log("onAdLoadedEvent. height: " + arg2);
+            Debug.Log("onAdLoadedEvent. height: " + height);
         }
 
-        void onAdFailedEvent(string errorMsg, string s)
+        void onAdFailedEvent(string adUnitId, string error)
         {
-            Debug.Log("onAdFailedEvent: " + errorMsg);
-            AdsEvents.BannerFailed(s);
+            Debug.Log("onAdFailedEvent: " + adUnitId);
+            AdsEvents.BannerFailed(error);
         }
 
         void onAdClickedEvent(string adUnitId)
@@ -458,9 +458,9 @@ namespace AlreNor.Services.ExternalServices.Ads
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Rewarded_Loaded, true);
         }
 
-        void onRewardedVideoFailedEvent(string errorMsg, string s)
+        void onRewardedVideoFailedEvent(string adUnitId, string error)
         {
-            Debug.Log("onRewardedVideoFailedEvent: " + errorMsg);
+            Debug.Log("onRewardedVideoFailedEvent: " + adUnitId);
             if (_loadingRewardedPromise != null && _loadingRewardedPromise.CurState == PromiseState.Pending)
             {
                 _loadingRewardedPromise.Resolve(false);
@@ -468,7 +468,7 @@ namespace AlreNor.Services.ExternalServices.Ads
 
             rewardedReady = false;
 
-            AdsEvents.RewardedFailed(s);
+            AdsEvents.RewardedFailed(error);
             
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Rewarded_LoadFailed, true);
         }
@@ -500,22 +500,22 @@ namespace AlreNor.Services.ExternalServices.Ads
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Rewarded_Clicked, true);
         }
 
-        void onRewardedVideoFailedToPlayEvent(string errorMsg, string s)
+        void onRewardedVideoFailedToPlayEvent(string adUnitId, string error)
         {
-            Debug.Log("onRewardedVideoFailedToPlayEvent: " + errorMsg);
+            Debug.Log("onRewardedVideoFailedToPlayEvent: " + adUnitId);
             if (rewardedPromise != null && rewardedPromise.CurState == PromiseState.Pending)
             {
                 rewardedPromise.Resolve(null);
             }
             
-            AdsEvents.RewardedFailed(s);
+            AdsEvents.RewardedFailed(error);
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Rewarded_Error, true);
             rewardedReady = false;
         }
 
-        void onRewardedVideoReceivedRewardEvent(string s, string s1, float arg3)
+        void onRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amount)
         {
-            Debug.Log("onRewardedVideoReceivedRewardEvent: " + s + " -> " + s1 + " -> " + arg3);
+            Debug.Log("onRewardedVideoReceivedRewardEvent: " + adUnitId + " -> " + label + " -> " + amount);
             videoReward = Guid.NewGuid().ToString();
             rewardedReady = false;
             EventListenerCenter.Default.SetValueAndForceNotify(AdsCenter.Notif_Rewarded_Reward, true);
