@@ -236,7 +236,7 @@ namespace AlreNor.Services.ExternalServices.Ads
             _maxDelayBetweenInterstitial = maxDelayBetweenInterstitial;
             _lastTimeInterstitial = !enableFirstAds ? 0f : 0f - maxDelayBetweenInterstitial;
             _nbGamesBetweenInterstitial = nbGamesBetweenInterstitial;
-            _nbGamesCount = (int)DataCache.GetValue(NbGamesCountKey, (int)0);
+            _nbGamesCount = (int)DataCache.GetValue(NbGamesCountKey, 0);
             _provider = MoPubProvider.Instance;
             if (_provider != null)
             {
@@ -318,14 +318,14 @@ namespace AlreNor.Services.ExternalServices.Ads
         private IEnumerator WaitUntilInitializedCoroutine(Promise prm)
         {
             WaitForSecondsRealtime waiting = new WaitForSecondsRealtime(0.1f);
-            int cpt = 0;
-            while (_provider != null && !_provider.IsSDKInitialized() && cpt <=  30)
+            int tries = 0;
+            while (_provider != null && !_provider.IsSDKInitialized() && tries <=  30)
             {
                 yield return waiting;
-                cpt++;
+                tries++;
             }
             yield return waiting;
-            if (cpt > 30)
+            if (tries > 30)
             {
                 _hasProviderfailed = true;
                 prm.Reject(new Exception("Provider couldn't be initialized."));
