@@ -56,12 +56,12 @@ namespace AlreNor.Services.ExternalServices.Analytics
             // Tenjin's provider is a component, so it needs a GameObject of its own;
             // DontDestroyOnLoad below keeps that object across scene loads, and tenjinProvider
             // keeps the reference for SendTransaction.
-            GameObject oTenjin = new GameObject("Tenjin");
-            tenjinProvider = oTenjin.AddComponent<TenjinProvider>();
+            GameObject tenjinObject = new GameObject("Tenjin");
+            tenjinProvider = tenjinObject.AddComponent<TenjinProvider>();
             _providers.Add(PROVIDERS.TENJIN, tenjinProvider);
 
 
-            UnityEngine.Object.DontDestroyOnLoad(oTenjin);
+            UnityEngine.Object.DontDestroyOnLoad(tenjinObject);
 
             _providers.Add(PROVIDERS.GAME_ANALYTICS, new GameAnalyticsProvider());
 
@@ -144,12 +144,12 @@ namespace AlreNor.Services.ExternalServices.Analytics
                 else
                 {
                     bool allReady = true;
-                    foreach (IAnalyticsProvider _provider in _instance._providers.Values)
+                    foreach (IAnalyticsProvider provider in _instance._providers.Values)
                     {
                         // Every registered provider must be ready, including ones outside this
                         // event's mask, so a provider that never becomes ready keeps all events
                         // pending.
-                        if (!_provider.IsReady)
+                        if (!provider.IsReady)
                         {
                             allReady = false;
                         }
