@@ -146,15 +146,15 @@ namespace AlreNor.Services.GameTools.OfflineShop
             Action<Mode> HideOrShow = (k) =>
             {
 
-                ObjAndTextRefs obj = StatusesAccordingToMode[k];
-                bool condition = (m == k);
-                if (obj.go)
+                ObjAndTextRefs refs = StatusesAccordingToMode[k];
+                bool isCurrentMode = (m == k);
+                if (refs.go)
                 {
-                    obj.go.SetActive(condition);
+                    refs.go.SetActive(isCurrentMode);
                 }
-                if (obj.text)
+                if (refs.text)
                 {
-                    obj.text.text = obj.str.Replace("{0}", skin.GetThreshold().ToString()).Replace("{1}",skin.GetRemainingThreshold().ToString()).Replace("{2}",skin.GetThresholdUserValue().ToString());
+                    refs.text.text = refs.str.Replace("{0}", skin.GetThreshold().ToString()).Replace("{1}",skin.GetRemainingThreshold().ToString()).Replace("{2}",skin.GetThresholdUserValue().ToString());
                 }
             };
             foreach (Mode key in StatusesAccordingToMode.Keys)
