@@ -128,8 +128,8 @@ namespace AlreNor.Services.GameTools.Pooling
             where T : PoolObject
         {
             Queue<PoolObject> queue = null;
-            var type = Object.GetType() + key;
-            if (!forceNew && _queues.TryGetValue(type, out queue) && queue.Count > 0)
+            var poolKey = Object.GetType() + key;
+            if (!forceNew && _queues.TryGetValue(poolKey, out queue) && queue.Count > 0)
             {
                 T obj = default(T);
                 lock (queue)
@@ -165,13 +165,13 @@ namespace AlreNor.Services.GameTools.Pooling
             {
                 return;
             }
-            var type = Object.GetType() + Object.TypeKey;
+            var poolKey = Object.GetType() + Object.TypeKey;
             Queue<PoolObject> pool = null;
 
-            if (!_queues.TryGetValue(type, out pool))
+            if (!_queues.TryGetValue(poolKey, out pool))
             {
                 pool = new Queue<PoolObject>();
-                _queues.Add(type, pool);
+                _queues.Add(poolKey, pool);
             }
             Object.BeforeDespawn();
             // Necessary so that the object is not reused while OnDisable and OnDestroy are not called yet.
