@@ -114,9 +114,9 @@ namespace AlreNor.Services.GameTools.OfflineShop
             return null;
         }
 
-        public virtual IPromise<bool> SelectSkinWithId(string str)
+        public virtual IPromise<bool> SelectSkinWithId(string id)
         {
-            var skinFound = GetSkinWithId(str);
+            var skinFound = GetSkinWithId(id);
 
             if (skinFound != null)
                 return SelectSkin(skinFound);
@@ -160,10 +160,10 @@ namespace AlreNor.Services.GameTools.OfflineShop
 
             foreach (var s in skins)
             {
-                var t = s.GetType();
-                if (t == SkinType.None) continue;
+                var skinType = s.GetType();
+                if (skinType == SkinType.None) continue;
 
-                var holderTr = playerCellHolder[t];
+                var holderTr = playerCellHolder[skinType];
                 var cell = Instantiate(playerCellPrefab, Vector3.zero, Quaternion.identity, holderTr);
                 cell.transform.SetSiblingIndex(999);
                 cell.skin = s;
