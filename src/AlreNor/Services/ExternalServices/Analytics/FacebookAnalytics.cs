@@ -30,7 +30,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
         public void SendEvent(string key, Dictionary<string, object> parameters = null)
         {
-            bool noParameters = false;
+            bool noValue = false;
             float value = 0;
             // Example: 'LEVEL:3:hard' logs the event 'LEVEL' with name '3' and key2 'hard'.
             string[] split = key.Split(':');
@@ -38,7 +38,7 @@ namespace AlreNor.Services.ExternalServices.Analytics
 
             if (parameters == null)
             {
-                noParameters = true;
+                noValue = true;
                 parameters = new Dictionary<string, object>();
             }
 
@@ -67,11 +67,11 @@ namespace AlreNor.Services.ExternalServices.Analytics
             }
             else
             {
-                noParameters = true;
+                noValue = true;
             }
 
             // Without a value, the event is logged with a null valueToSum.
-            if (noParameters)
+            if (noValue)
             {
                 FB.LogAppEvent(eventName, null, parameters);
             }
