@@ -129,7 +129,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 {
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
 					{
-                        return shopCatalogue.AddProduct(newProduct, true) as IPromise<ShopProduct>;
+                        return shopCatalogue.AddProduct(newProduct, true);
 					})
                     .Then(catalogueProduct =>
                     {
@@ -139,7 +139,7 @@ namespace AlreNor.Services.MetaGame.Shop
                         }
                         return catalogueProduct;
                     });
-                }) as IPromise<ShopProduct>;
+                });
 		}
 
         public static IPromise<ShopProduct> UpdateAsset(
@@ -164,7 +164,7 @@ namespace AlreNor.Services.MetaGame.Shop
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
 					{
-						return shopCatalogue.AddProduct(newProduct, true) as IPromise<ShopProduct>;
+						return shopCatalogue.AddProduct(newProduct, true);
 					})
 					.Then(catalogueProduct =>
 					{
@@ -174,7 +174,7 @@ namespace AlreNor.Services.MetaGame.Shop
 						}
 						return catalogueProduct;
 					});
-				}) as IPromise<ShopProduct>;
+				});
 		}
 
         public static IPromise<ShopProduct> RemoveAsset(ShopProduct product, string assetId)
@@ -196,14 +196,14 @@ namespace AlreNor.Services.MetaGame.Shop
 				{
 					return ShopSDK.GetCatalogue(true, false, true).Then(shopCatalogue =>
 					{
-						return shopCatalogue.AddProduct(newProduct, true) as IPromise<ShopProduct>;
+						return shopCatalogue.AddProduct(newProduct, true);
 					})
 					.Then(catalogueProduct =>
 					{
 						RemoveAssetBundle(assetBundleURL);
 						return catalogueProduct;
 					});
-				}) as IPromise<ShopProduct>;
+				});
 		}
 
 		public static IPromise<ShopProductPack> UpdateProductPack(

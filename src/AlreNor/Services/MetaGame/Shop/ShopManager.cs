@@ -14,15 +14,15 @@ namespace AlreNor.Services.MetaGame.Shop
             if (this.DefaultShopProductPrefab == null)
                 throw new Exception("ShopProduct Prefab was not defined");
             foreach (GameObject child in this.ProductsContainer.GetChildren())
-                UnityEngine.Object.Destroy((UnityEngine.Object)child);
-            ShopController.GetCatalogue(false).Then((Action<ShopCatalogue>)(catalogue =>
+                UnityEngine.Object.Destroy(child);
+            ShopController.GetCatalogue(false).Then(catalogue =>
             {
                 foreach (ShopCategory shopCategory in catalogue.Catalogue.Values)
                 {
                     foreach (System.Collections.Generic.KeyValuePair<string, ShopProduct> product in shopCategory.Products)
                         this.InitProduct(product.Value);
                 }
-            }));
+            });
         }
 
         private void InitProduct(ShopProduct product)

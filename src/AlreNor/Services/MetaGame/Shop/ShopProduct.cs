@@ -122,7 +122,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public virtual void Init(JSONObject json, ShopCategory category)
         {
-            if (!object.ReferenceEquals((object)category, (object)null))
+            if (!object.ReferenceEquals(category, null))
                 this.Category = category;
             if (json == null)
                 return;
@@ -143,118 +143,118 @@ namespace AlreNor.Services.MetaGame.Shop
             this.Released = json["released"].AsBool;
             this.Order = json["order"].AsInt;
             this.CustomData = json["custom"].AsObject;
-            if (json["tags"] != (JSONNode)null && json["tags"].AsArray != (JSONNode)null)
+            if (json["tags"] != null && json["tags"].AsArray != null)
             {
                 JSONArray asArray = json["tags"].AsArray;
                 this.Tags.Clear();
                 for (int index = 0; index < asArray.Count; ++index)
                     this.Tags.Add(asArray[index].AsString);
             }
-            if (json["achievement_ids"] != (JSONNode)null && json["achievement_ids"].AsArray != (JSONNode)null)
+            if (json["achievement_ids"] != null && json["achievement_ids"].AsArray != null)
             {
                 JSONArray asArray = json["achievement_ids"].AsArray;
                 this.AchievementIds.Clear();
                 for (int index = 0; index < asArray.Count; ++index)
                     this.AchievementIds.Add(asArray[index].AsString);
             }
-            this.GetCategory(json["category"].AsObject).Then((Action<ShopCategory>)(a =>
+            this.GetCategory(json["category"].AsObject).Then(a =>
             {
                 this.CategoryFields = new JSONObject();
-                foreach (ShopCategory.Field field in (IEnumerable<ShopCategory.Field>)this.Category.Fields)
+                foreach (ShopCategory.Field field in this.Category.Fields)
                     this.CategoryFields[field.Name] = json[field.Name];
-            }));
+            });
         }
 
         public override JSONObject ToJSON()
         {
             JSONArray jsonArray1 = new JSONArray();
-            foreach (string tag in (IEnumerable<string>)this.Tags)
-                jsonArray1.Add((JSONNode)tag);
+            foreach (string tag in this.Tags)
+                jsonArray1.Add(tag);
             JSONArray jsonArray2 = new JSONArray();
-            foreach (string achievementId in (IEnumerable<string>)this.AchievementIds)
-                jsonArray2.Add((JSONNode)achievementId);
+            foreach (string achievementId in this.AchievementIds)
+                jsonArray2.Add(achievementId);
             JSONObject jsonObject = new JSONObject()
             {
                 {
                     "category_id",
-                    (JSONNode)this.CategoryId
+                    this.CategoryId
                 },
                 {
                     "product_id",
-                    (JSONNode)this.ProductId
+                    this.ProductId
                 },
                 {
                     "level",
-                    (JSONNode)(int)this.Level
+                    (int)this.Level
                 },
                 {
                     "promotion",
-                    (JSONNode)this.Promotion
+                    this.Promotion
                 },
                 {
                     "icon_url",
-                    (JSONNode)this.IconURL
+                    this.IconURL
                 },
                 {
                     "name_locale",
-                    (JSONNode)this.NameLocale
+                    this.NameLocale
                 },
                 {
                     "name",
-                    (JSONNode)this.Name
+                    this.Name
                 },
                 {
                     "assets",
-                    (JSONNode)this.Assets.ConvertToJSON<ShopProductAsset>()
+                    this.Assets.ConvertToJSON<ShopProductAsset>()
                 },
                 {
                     "prices",
-                    (JSONNode)this.Prices.ToJSON()
+                    this.Prices.ToJSON()
                 },
                 {
                     "quantity",
-                    (JSONNode)this.Quantity
+                    this.Quantity
                 },
                 {
                     "activated",
-                    (JSONNode)this.Activated
+                    this.Activated
                 },
                 {
                     "notBuyable",
-                    (JSONNode)this.NotBuyable
+                    this.NotBuyable
                 },
                 {
                     "notInChest",
-                    (JSONNode)this.NotInChest
+                    this.NotInChest
                 },
                 {
                     "released",
-                    (JSONNode)this.Released
+                    this.Released
                 },
                 {
                     "order",
-                    (JSONNode)this.Order
+                    this.Order
                 },
                 {
                     "tags",
-                    (JSONNode)jsonArray1
+                    jsonArray1
                 },
                 {
                     "custom",
-                    (JSONNode)this.CustomData
+                    this.CustomData
                 },
                 {
                     "sku",
-                    (JSONNode)this.ProductId
+                    this.ProductId
                 },
                 {
                     "achievement_ids",
-                    (JSONNode)jsonArray2
+                    jsonArray2
                 }
             };
-            foreach (string key in (IEnumerable<string>)this.CategoryFields.Keys)
+            foreach (string key in this.CategoryFields.Keys)
             {
-                if (this.CategoryFields[key] != (JSONNode)null)
+                if (this.CategoryFields[key] != null)
                     jsonObject[key] = this.CategoryFields[key];
             }
             return jsonObject;
@@ -268,16 +268,16 @@ namespace AlreNor.Services.MetaGame.Shop
         public IPromise<ShopCategory> GetCategory(JSONObject fallbackJSON = null)
         {
             bool allowCache = false;
-            return ((object)this.Category == null ? ShopSDK.GetCategory(this.CategoryId, allowCache, fallbackJSON, this) : Promise<ShopCategory>.Resolved(this.Category)).Then<ShopCategory>((Func<ShopCategory, ShopCategory>)(newCategory =>
+            return ((object)this.Category == null ? ShopSDK.GetCategory(this.CategoryId, allowCache, fallbackJSON, this) : Promise<ShopCategory>.Resolved(this.Category)).Then<ShopCategory>(newCategory =>
             {
                 this.Category = newCategory;
                 return this.Category;
-            }));
+            });
         }
 
         public IPromise<Sprite> GetIcon()
         {
-            return this.IconURL == null ? Promise<Sprite>.Rejected((Exception)new AlreNorError(ERROR_STATUS.NETWORK_ERROR, "No icon url was found.")) : Media.GetSprite(this.IconURL, false, false);
+            return this.IconURL == null ? Promise<Sprite>.Rejected(new AlreNorError(ERROR_STATUS.NETWORK_ERROR, "No icon url was found.")) : Media.GetSprite(this.IconURL, false, false);
         }
 
         public bool AddAsset(string key, ShopProductAsset shopProductAsset)
@@ -298,7 +298,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public ShopProductAsset GetAsset(string key)
         {
-            return this.Assets.ContainsKey(key) ? this.Assets[key] : (ShopProductAsset)null;
+            return this.Assets.ContainsKey(key) ? this.Assets[key] : null;
         }
 
         public Dictionary<CURRENCY, ShopProductPrice> GetPrices()
@@ -313,12 +313,12 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public IPromise<AchievementThreshold> GetAchievementThreshold(bool isAdmin = false)
         {
-            return this.GetAchievementThresholds(isAdmin).Then<AchievementThreshold>((Func<List<AchievementThreshold>, IPromise<AchievementThreshold>>)(thresholds => thresholds.Count > 0 ? Promise<AchievementThreshold>.Resolved(thresholds[0]) : Promise<AchievementThreshold>.Rejected((Exception)new Exception("This shop product is not linked to any achievement"))));
+            return this.GetAchievementThresholds(isAdmin).Then<AchievementThreshold>(thresholds => thresholds.Count > 0 ? Promise<AchievementThreshold>.Resolved(thresholds[0]) : Promise<AchievementThreshold>.Rejected(new Exception("This shop product is not linked to any achievement")));
         }
 
         public IPromise<List<AchievementThreshold>> GetAchievementThresholds(bool isAdmin = false)
         {
-            return AchievementsSDK.GetAll(isAdmin, false).Then<List<AchievementThreshold>>((Func<AchievementsCatalogue, List<AchievementThreshold>>)(achievementsCatalogue =>
+            return AchievementsSDK.GetAll(isAdmin, false).Then<List<AchievementThreshold>>(achievementsCatalogue =>
             {
                 List<AchievementThreshold> thresholds = new List<AchievementThreshold>();
                 foreach (string achievementId in this.AchievementIds)
@@ -327,13 +327,13 @@ namespace AlreNor.Services.MetaGame.Shop
                     {
                         foreach (AchievementThreshold threshold in achievementsCatalogue.Achievements[achievementId].Thresholds)
                         {
-                            if (threshold.Prize != (JSONNode)null && threshold.Prize.CategoryId == this.CategoryId && threshold.Prize.ProductId == this.ProductId)
+                            if (threshold.Prize != null && threshold.Prize.CategoryId == this.CategoryId && threshold.Prize.ProductId == this.ProductId)
                                 thresholds.Add(threshold);
                         }
                     }
                 }
                 return thresholds;
-            }));
+            });
         }
 
         public ShopProductRef GetProductRef()
@@ -343,7 +343,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public IPromise<int> AddQuantity(int quantity, CURRENCY compensationCurrency = CURRENCY.NONE)
         {
-            return this.TryAddQuantity(quantity, compensationCurrency).Then<int>((Func<OfferedProduct, IPromise<int>>)(addQuantity => Promise<int>.Resolved(this.Quantity)));
+            return this.TryAddQuantity(quantity, compensationCurrency).Then<int>(addQuantity => Promise<int>.Resolved(this.Quantity));
         }
 
         public IPromise<OfferedProduct> TryAddQuantity(
@@ -356,72 +356,72 @@ namespace AlreNor.Services.MetaGame.Shop
                     new Exception("Quantity value can not be less than 0"));
             }
 
-            return this.CheckAuthorizedToAddQuantity(quantity).Then<OfferedProduct>((Func<bool, IPromise<OfferedProduct>>)(canAddQuantity =>
+            return this.CheckAuthorizedToAddQuantity(quantity).Then<OfferedProduct>(canAddQuantity =>
             {
                 ShopProductRef productRef = this.GetProductRef();
                 productRef.Quantity = quantity;
                 if (canAddQuantity)
                     this.Quantity += quantity;
-                return !canAddQuantity && compensationCurrency != CURRENCY.NONE ? this.OfferCompensation(quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation)))) : Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)null));
-            }));
+                return !canAddQuantity && compensationCurrency != CURRENCY.NONE ? this.OfferCompensation(quantity, compensationCurrency).Then<OfferedProduct>(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, compensation))) : Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, null));
+            });
         }
 
         public virtual IPromise<bool> CheckAuthorizedToAddQuantity(int quantity)
         {
             if (this.Quantity + quantity < 0)
-                return Promise<bool>.Rejected((Exception)new Exception("Quantity value can not be less than 0"));
+                return Promise<bool>.Rejected(new Exception("Quantity value can not be less than 0"));
             if (this.Quantity + quantity <= 1)
                 return Promise<bool>.Resolved(true);
-            return this.GetCategory().Then<bool>((Func<ShopCategory, bool>)(category => category.MultiOwnership));
+            return this.GetCategory().Then<bool>(category => category.MultiOwnership);
         }
 
         public IPromise<int> SetQuantity(int quantity, CURRENCY compensationCurrency)
         {
-            return this.TrySetQuantity(quantity, compensationCurrency).Then<int>((Func<OfferedProduct, int>)(addQuantity => this.Quantity));
+            return this.TrySetQuantity(quantity, compensationCurrency).Then<int>(addQuantity => this.Quantity);
         }
 
         public IPromise<OfferedProduct> TrySetQuantity(int quantity, CURRENCY compensationCurrency)
         {
             if (quantity < 0)
-                return Promise<OfferedProduct>.Rejected((Exception)new Exception("Quantity value can not be less than 0"));
-            return this.CheckAuthorizedToAddQuantity(quantity - this.Quantity).Then<OfferedProduct>((Func<bool, IPromise<OfferedProduct>>)(canSetQuantity => this.GetCategory().Then<OfferedProduct>((Func<ShopCategory, IPromise<OfferedProduct>>)(category =>
+                return Promise<OfferedProduct>.Rejected(new Exception("Quantity value can not be less than 0"));
+            return this.CheckAuthorizedToAddQuantity(quantity - this.Quantity).Then<OfferedProduct>(canSetQuantity => this.GetCategory().Then<OfferedProduct>(category =>
             {
                 ShopProductRef productRef = this.GetProductRef();
                 productRef.Quantity = quantity;
                 if (!canSetQuantity && compensationCurrency != CURRENCY.NONE)
-                    return this.OfferCompensation(quantity - this.Quantity, compensationCurrency).Then<OfferedProduct>((Func<Transaction, IPromise<OfferedProduct>>)(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)compensation))));
+                    return this.OfferCompensation(quantity - this.Quantity, compensationCurrency).Then<OfferedProduct>(compensation => Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, compensation)));
                 if (!category.MultiOwnership && quantity > 1)
                     this.Quantity = 1;
                 else
                     this.Quantity = quantity;
-                return Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, (Transaction)null));
-            }))));
+                return Promise<OfferedProduct>.Resolved(new OfferedProduct(productRef, null));
+            }));
         }
 
         public IPromise<Transaction> OfferCompensation(int quantity, CURRENCY currency)
         {
             JSONArray compensationTable = new JSONArray();
-            compensationTable.Add((JSONNode)10);
-            compensationTable.Add((JSONNode)50);
-            compensationTable.Add((JSONNode)300);
-            compensationTable.Add((JSONNode)1000);
+            compensationTable.Add(10);
+            compensationTable.Add(50);
+            compensationTable.Add(300);
+            compensationTable.Add(1000);
             int compensation = (int)compensationTable[(int)this.Level] * quantity;
-            return MoneyController.Earn(currency, compensation, TransactionSource.NONE).Then<Transaction>((Func<WalletView, IPromise<Transaction>>)(a =>
+            return MoneyController.Earn(currency, compensation, TransactionSource.NONE).Then<Transaction>(a =>
             {
-                ShellLog.Log(ShellLog.LogSource.Shop, (object)("Offer financial compensation of " + (object)compensation + " " + currency.ToString() + " for shopProduct : " + this.Name));
+                ShellLog.Log(ShellLog.LogSource.Shop, "Offer financial compensation of " + compensation + " " + currency.ToString() + " for shopProduct : " + this.Name);
                 return Promise<Transaction>.Resolved(new Transaction(currency, compensation, TransactionSource.NONE));
-            }));
+            });
         }
 
         public virtual object Clone()
         {
-            return (object)new ShopProduct(this.ToJSON(), this.Category);
+            return new ShopProduct(this.ToJSON(), this.Category);
         }
 
         public override bool IsSame(JSONBasedClass other)
         {
             ShopProduct shopProduct = other as ShopProduct;
-            return !((JSONNode)shopProduct == (JSONNode)null) && shopProduct.ProductId == this.ProductId && shopProduct.CategoryId == this.CategoryId;
+            return shopProduct != null && shopProduct.ProductId == this.ProductId && shopProduct.CategoryId == this.CategoryId;
         }
 
         public override bool Update(JSONBasedClass other)
@@ -432,7 +432,7 @@ namespace AlreNor.Services.MetaGame.Shop
         public bool Update(JSONBasedClass other, bool keepUserData)
         {
             ShopProduct shopProduct = other as ShopProduct;
-            if ((JSONNode)shopProduct == (JSONNode)null)
+            if (shopProduct == null)
                 return false;
             bool flag = false;
             List<string> localGameFields = new List<string>()
@@ -465,14 +465,14 @@ namespace AlreNor.Services.MetaGame.Shop
                 if (!localGameFields.Contains(str) || !keepUserData)
                 {
                     PropertyInfo property = typeof(ShopProduct).GetProperty(str);
-                    if (!(property == (PropertyInfo)null))
+                    if (property != null)
                     {
-                        object obj = property.GetValue((object)shopProduct, (object[])null);
-                        object left = property.GetValue((object)this, (object[])null);
+                        object obj = property.GetValue(shopProduct, null);
+                        object left = property.GetValue(this, null);
                         if (obj != null && obj != left)
                         {
                             flag = true;
-                            property.SetValue((object)this, obj, (object[])null);
+                            property.SetValue(this, obj, null);
                         }
                     }
                 }

@@ -45,10 +45,10 @@ namespace AlreNor.Services.MetaGame.Shop
         {
             JSONObject jsonObject = new JSONObject();
             if (this.Width != 0)
-                jsonObject.Add("width", (JSONNode)this.Width);
+                jsonObject.Add("width", this.Width);
             if (this.Height != 0)
-                jsonObject.Add("height", (JSONNode)this.Height);
-            jsonObject.SafeAccumulate("json", (JSONNode)this.URLJson).SafeAccumulate("image", (JSONNode)this.URLImage).SafeAccumulate("assetbundle", (JSONNode)this.URLAssetBundle);
+                jsonObject.Add("height", this.Height);
+            jsonObject.SafeAccumulate("json", this.URLJson).SafeAccumulate("image", this.URLImage).SafeAccumulate("assetbundle", this.URLAssetBundle);
             return jsonObject;
         }
 
@@ -61,12 +61,12 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public IPromise<JSONObject> GetJSON()
         {
-            return !this.HasJSON ? Promise<JSONObject>.Rejected((Exception)new Exception("This asset has not a json.")) : Promise<JSONObject>.Resolved(new JSONObject());
+            return !this.HasJSON ? Promise<JSONObject>.Rejected(new Exception("This asset has not a json.")) : Promise<JSONObject>.Resolved(new JSONObject());
         }
 
         public IPromise<Sprite> GetSprite()
         {
-            return !this.HasImage ? Promise<Sprite>.Rejected((Exception)new Exception("This asset has not a image.")) : Media.GetSprite(this.URLImage, false, false);
+            return !this.HasImage ? Promise<Sprite>.Rejected(new Exception("This asset has not a image.")) : Media.GetSprite(this.URLImage, false, false);
         }
     }
 }

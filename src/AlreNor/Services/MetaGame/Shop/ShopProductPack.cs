@@ -30,21 +30,21 @@ namespace AlreNor.Services.MetaGame.Shop
         public override JSONObject ToJSON()
         {
             JSONObject jsonObject = base.ToJSON();
-            jsonObject["content"] = (JSONNode)this.Content.ConvertIntoJSONArray<ShopProductRef>();
+            jsonObject["content"] = this.Content.ConvertIntoJSONArray<ShopProductRef>();
             return jsonObject;
         }
 
         public override object Clone()
         {
-            return (object)new ShopProductPack(this.ToJSON(), this.Category);
+            return new ShopProductPack(this.ToJSON(), this.Category);
         }
 
         public override bool Update(JSONBasedClass other)
         {
             ShopProduct shopProduct = other as ShopProduct;
-            if ((JSONNode)shopProduct == (JSONNode)null)
+            if (shopProduct == null)
                 return false;
-            bool flag = base.Update((JSONBasedClass)shopProduct);
+            bool flag = base.Update(shopProduct);
             ShopProductPack shopProductPack = (ShopProductPack)shopProduct;
             foreach (string str in new List<string>()
             {
@@ -52,14 +52,14 @@ namespace AlreNor.Services.MetaGame.Shop
             })
             {
                 PropertyInfo property = shopProductPack.GetType().GetProperty(str);
-                if (!(property == (PropertyInfo)null))
+                if (property != null)
                 {
-                    object obj = property.GetValue((object)shopProduct, (object[])null);
-                    object left = property.GetValue((object)this, (object[])null);
+                    object obj = property.GetValue(shopProduct, null);
+                    object left = property.GetValue(this, null);
                     if (obj != null && obj != left)
                     {
                         flag = true;
-                        property.SetValue((object)this, obj, (object[])null);
+                        property.SetValue(this, obj, null);
                     }
                 }
             }

@@ -25,11 +25,11 @@ namespace AlreNor.Services.MetaGame.Shop
                 return;
             this.Prices.Clear();
             if ((bool)json["coins"])
-                this.Prices.Add(CURRENCY.COINS, new ShopProductPrice(json["coins"].AsInt, CURRENCY.COINS, (string)null));
+                this.Prices.Add(CURRENCY.COINS, new ShopProductPrice(json["coins"].AsInt, CURRENCY.COINS, null));
             if ((bool)json["premium_currency"])
-                this.Prices.Add(CURRENCY.PREMIUM, new ShopProductPrice(json["premium_currency"].AsInt, CURRENCY.PREMIUM, (string)null));
+                this.Prices.Add(CURRENCY.PREMIUM, new ShopProductPrice(json["premium_currency"].AsInt, CURRENCY.PREMIUM, null));
             if ((bool)json["soft_currency"])
-                this.Prices.Add(CURRENCY.SOFT, new ShopProductPrice(json["soft_currency"].AsInt, CURRENCY.SOFT, (string)null));
+                this.Prices.Add(CURRENCY.SOFT, new ShopProductPrice(json["soft_currency"].AsInt, CURRENCY.SOFT, null));
             if (!(bool)json["IAP"])
                 return;
             this.Prices.Add(CURRENCY.IAP, new ShopProductPrice((int)json["IAP"].AsObject["price"], CURRENCY.IAP, (string)json["IAP"].AsObject["currency"]));
@@ -39,21 +39,21 @@ namespace AlreNor.Services.MetaGame.Shop
         {
             JSONObject jsonObject = new JSONObject();
             if (this.Prices.ContainsKey(CURRENCY.COINS))
-                jsonObject["coins"] = (JSONNode)this.Prices[CURRENCY.COINS].Amount;
+                jsonObject["coins"] = this.Prices[CURRENCY.COINS].Amount;
             if (this.Prices.ContainsKey(CURRENCY.PREMIUM))
-                jsonObject["premium_currency"] = (JSONNode)this.Prices[CURRENCY.PREMIUM].Amount;
+                jsonObject["premium_currency"] = this.Prices[CURRENCY.PREMIUM].Amount;
             if (this.Prices.ContainsKey(CURRENCY.SOFT))
-                jsonObject["soft_currency"] = (JSONNode)this.Prices[CURRENCY.SOFT].Amount;
+                jsonObject["soft_currency"] = this.Prices[CURRENCY.SOFT].Amount;
             if (this.Prices.ContainsKey(CURRENCY.IAP))
-                jsonObject["IAP"] = (JSONNode)new JSONObject()
+                jsonObject["IAP"] = new JSONObject()
         {
           {
             "price",
-            (JSONNode) this.Prices[CURRENCY.IAP].Amount
+            this.Prices[CURRENCY.IAP].Amount
           },
           {
             "currency",
-            (JSONNode) this.Prices[CURRENCY.IAP].CurrencyName
+            this.Prices[CURRENCY.IAP].CurrencyName
           }
         };
             return jsonObject;
@@ -66,7 +66,7 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public string GetIAPCurrency()
         {
-            return this.Prices.ContainsKey(CURRENCY.IAP) ? this.Prices[CURRENCY.IAP].CurrencyName : (string)null;
+            return this.Prices.ContainsKey(CURRENCY.IAP) ? this.Prices[CURRENCY.IAP].CurrencyName : null;
         }
     }
 }
