@@ -244,7 +244,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 return false;
 
             bool update = false;
-            List<string> tab =
+            List<string> properties =
             new List<string>
             {
                 "CategoryId",
@@ -263,17 +263,17 @@ namespace AlreNor.Services.MetaGame.Shop
                 "Fields"
             };
 
-            foreach (string name in tab)
+            foreach (string name in properties)
             {
                 var prop = GetType().GetProperty(name);
                 if (prop == null)
                     continue;
-                object a = prop.GetValue(this, null);
-                object b = prop.GetValue(otherCat, null);
-                if (b != null && b != a)
+                object currentValue = prop.GetValue(this, null);
+                object newValue = prop.GetValue(otherCat, null);
+                if (newValue != null && newValue != currentValue)
                 {
                     update = true;
-                    prop.SetValue(this, b, null);
+                    prop.SetValue(this, newValue, null);
                 }
             }
             

@@ -420,10 +420,10 @@ namespace AlreNor.Services.MetaGame.Shop
       if(!fileInfo.Exists)
         return;
       fileInfo.Delete();
-      StreamWriter txt = fileInfo.CreateText();
-      txt.Write(content);
-      txt.Close();
-      txt.Dispose();
+      StreamWriter writer = fileInfo.CreateText();
+      writer.Write(content);
+      writer.Close();
+      writer.Dispose();
     }
     #endregion
 
@@ -518,18 +518,18 @@ namespace AlreNor.Services.MetaGame.Shop
       return skins;
     }
 
-    public static int GetSkinExit(string name)
+    public static int GetSkinExists(string name)
     {
       List<string> skins = GetSkins();
-      int isExit = 0;
+      int exists = 0;
       foreach (var skin in skins)
       {
         if (name == skin)
         {
-          isExit = 1;
+          exists = 1;
         }
       }
-      return isExit;
+      return exists;
     }
     #endregion
 

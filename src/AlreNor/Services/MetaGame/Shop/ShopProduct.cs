@@ -107,7 +107,7 @@ namespace AlreNor.Services.MetaGame.Shop
             this.IconURL = job["icon_url"].ToString();
             this.NameLocale = job["name_locale"].ToString();
             this.Name = job["name"].ToString();
-            this.Quantity = ShopController.GetSkinExit(this.ProductId);
+            this.Quantity = ShopController.GetSkinExists(this.ProductId);
             this.Activated = (bool)job["activated"];
             this.NotBuyable = (bool)job["notBuyable"];
             this.NotInChest = (bool)job["notInChest"];
@@ -145,17 +145,17 @@ namespace AlreNor.Services.MetaGame.Shop
             this.CustomData = json["custom"].AsObject;
             if (json["tags"] != null && json["tags"].AsArray != null)
             {
-                JSONArray asArray = json["tags"].AsArray;
+                JSONArray tags = json["tags"].AsArray;
                 this.Tags.Clear();
-                for (int index = 0; index < asArray.Count; ++index)
-                    this.Tags.Add(asArray[index].AsString);
+                for (int index = 0; index < tags.Count; ++index)
+                    this.Tags.Add(tags[index].AsString);
             }
             if (json["achievement_ids"] != null && json["achievement_ids"].AsArray != null)
             {
-                JSONArray asArray = json["achievement_ids"].AsArray;
+                JSONArray achievementIds = json["achievement_ids"].AsArray;
                 this.AchievementIds.Clear();
-                for (int index = 0; index < asArray.Count; ++index)
-                    this.AchievementIds.Add(asArray[index].AsString);
+                for (int index = 0; index < achievementIds.Count; ++index)
+                    this.AchievementIds.Add(achievementIds[index].AsString);
             }
             this.GetCategory(json["category"].AsObject).Then(a =>
             {
@@ -167,12 +167,12 @@ namespace AlreNor.Services.MetaGame.Shop
 
         public override JSONObject ToJSON()
         {
-            JSONArray jsonArray1 = new JSONArray();
+            JSONArray tagsArray = new JSONArray();
             foreach (string tag in this.Tags)
-                jsonArray1.Add(tag);
-            JSONArray jsonArray2 = new JSONArray();
+                tagsArray.Add(tag);
+            JSONArray achievementIdsArray = new JSONArray();
             foreach (string achievementId in this.AchievementIds)
-                jsonArray2.Add(achievementId);
+                achievementIdsArray.Add(achievementId);
             JSONObject jsonObject = new JSONObject()
             {
                 {
@@ -237,7 +237,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 },
                 {
                     "tags",
-                    jsonArray1
+                    tagsArray
                 },
                 {
                     "custom",
@@ -249,7 +249,7 @@ namespace AlreNor.Services.MetaGame.Shop
                 },
                 {
                     "achievement_ids",
-                    jsonArray2
+                    achievementIdsArray
                 }
             };
             foreach (string key in this.CategoryFields.Keys)
@@ -434,13 +434,13 @@ namespace AlreNor.Services.MetaGame.Shop
             ShopProduct shopProduct = other as ShopProduct;
             if (shopProduct == null)
                 return false;
-            bool flag = false;
+            bool hasBeenUpdated = false;
             List<string> localGameFields = new List<string>()
             {
                 "Quantity",
                 "Activated"
             };
-            foreach (string str in new List<string>()
+            foreach (string propertyName in new List<string>()
             {
                 "CategoryId",
                 "ProductId",
@@ -462,22 +462,22 @@ namespace AlreNor.Services.MetaGame.Shop
                 "CustomData"
             })
             {
-                if (!localGameFields.Contains(str) || !keepUserData)
+                if (!localGameFields.Contains(propertyName) || !keepUserData)
                 {
-                    PropertyInfo property = typeof(ShopProduct).GetProperty(str);
+                    PropertyInfo property = typeof(ShopProduct).GetProperty(propertyName);
                     if (property != null)
                     {
-                        object obj = property.GetValue(shopProduct, null);
-                        object left = property.GetValue(this, null);
-                        if (obj != null && obj != left)
+                        object newValue = property.GetValue(shopProduct, null);
+                        object currentValue = property.GetValue(this, null);
+                        if (newValue != null && newValue != currentValue)
                         {
-                            flag = true;
-                            property.SetValue(this, obj, null);
+                            hasBeenUpdated = true;
+                            property.SetValue(this, newValue, null);
                         }
                     }
                 }
             }
-            return flag;
+            return hasBeenUpdated;
         }
 
         public int CompareTo(ShopProduct shopProduct)

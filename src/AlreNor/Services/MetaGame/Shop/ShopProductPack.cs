@@ -44,26 +44,26 @@ namespace AlreNor.Services.MetaGame.Shop
             ShopProduct shopProduct = other as ShopProduct;
             if (shopProduct == null)
                 return false;
-            bool flag = base.Update(shopProduct);
+            bool hasBeenUpdated = base.Update(shopProduct);
             ShopProductPack shopProductPack = (ShopProductPack)shopProduct;
-            foreach (string str in new List<string>()
+            foreach (string propertyName in new List<string>()
             {
                 "Content"
             })
             {
-                PropertyInfo property = shopProductPack.GetType().GetProperty(str);
+                PropertyInfo property = shopProductPack.GetType().GetProperty(propertyName);
                 if (property != null)
                 {
-                    object obj = property.GetValue(shopProduct, null);
-                    object left = property.GetValue(this, null);
-                    if (obj != null && obj != left)
+                    object newValue = property.GetValue(shopProduct, null);
+                    object currentValue = property.GetValue(this, null);
+                    if (newValue != null && newValue != currentValue)
                     {
-                        flag = true;
-                        property.SetValue(this, obj, null);
+                        hasBeenUpdated = true;
+                        property.SetValue(this, newValue, null);
                     }
                 }
             }
-            return flag;
+            return hasBeenUpdated;
         }
     }
 }

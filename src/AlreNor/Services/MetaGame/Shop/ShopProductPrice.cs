@@ -12,10 +12,7 @@ namespace AlreNor.Services.MetaGame.Shop
         {
             this.Amount = amount;
             this.Currency = currency;
-            string str = currencyName;
-            if (currencyName == null)
-                str = this.Currency.ToString();
-            this.CurrencyName = str;
+            this.CurrencyName = currencyName ?? this.Currency.ToString();
         }
     }
 }
