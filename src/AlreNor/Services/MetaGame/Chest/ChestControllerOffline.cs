@@ -108,9 +108,9 @@ namespace AlreNor.Services.MetaGame.Chest
             return ApplicationController.GetSelectedApplication().Then(app =>
             {
                 int acceleration = (int) app.ModulesConfig["chests"]["acceleration"];
-                var offlineChest = GetMine();
+                var slot = GetMine();
                 chest.SetActivatedAt(chest.ActivatedAt - acceleration);
-                offlineChest.Save();
+                slot.Save();
 
                 return Promise<UserChest>.Resolved(chest);
             });

@@ -88,7 +88,7 @@ namespace AlreNor.Services.MetaGame.Chest
         /// <returns></returns>
         public double GetNbCurrencyToOpen(Application app)
         {
-            return Math.Ceiling(ActivationTime / (double)(double) app.ModulesConfig["chests"]["timePerCurrency"]);
+            return Math.Ceiling(ActivationTime / (double)app.ModulesConfig["chests"]["timePerCurrency"]);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace AlreNor.Services.MetaGame.Chest
         /// <returns></returns>
         public double GetNbCurrencyToAccelerate(Application app)
         {
-            return Math.Ceiling(GetTimeRemaining() / (double)(double)app.ModulesConfig["chests"]["timePerCurrency"]);
+            return Math.Ceiling(GetTimeRemaining() / (double)app.ModulesConfig["chests"]["timePerCurrency"]);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace AlreNor.Services.MetaGame.Chest.Unity
 {
     public abstract class ChestComponent : MonoBehaviour
     {
-        public UserChest _userChest { get; private set; }
+        public UserChest UserChest { get; private set; }
 
         //========================
         //          INIT
@@ -18,7 +18,7 @@ namespace AlreNor.Services.MetaGame.Chest.Unity
 
         public virtual void Init(UserChest chest)
         {
-            this._userChest = chest;
+            this.UserChest = chest;
         }
 
         //========================
@@ -27,12 +27,12 @@ namespace AlreNor.Services.MetaGame.Chest.Unity
 
         public virtual void ActivateChest()
         {
-            ChestControllerOffline.ActivateOne(this._userChest);
+            ChestControllerOffline.ActivateOne(this.UserChest);
         }
 
         public virtual void AccelerateChest()
         {
-            ChestControllerOffline.AccelerateOne(this._userChest).Catch(error =>
+            ChestControllerOffline.AccelerateOne(this.UserChest).Catch(error =>
             {
                 ShellLog.Log(ShellLog.LogSource.Shop, error);
             });
