@@ -70,16 +70,16 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                         totalWeight += list[i].Weight;
                     }
 
-                    int r = new System.Random().Next(totalWeight) + 1;
+                    int remainingWeight = new System.Random().Next(totalWeight) + 1;
 
                     int index = -1;
-                    while (r > 0 && (index + 1) < list.Count)
+                    while (remainingWeight > 0 && (index + 1) < list.Count)
                     {
                         ++index;
-                        r -= list[index].Weight;
+                        remainingWeight -= list[index].Weight;
                     }
 
-                    if (index < 0 || index >= list.Count || r > 0)
+                    if (index < 0 || index >= list.Count || remainingWeight > 0)
                     {
                         return Promise<CrossPromotionModel>.Rejected(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "No app to promote."));
                     }

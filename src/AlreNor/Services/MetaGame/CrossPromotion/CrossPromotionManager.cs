@@ -69,30 +69,30 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             return ApplicationController.GetSelectedApplication(true).Then(
                 a =>
                 {
-                    List<IPromise<CrossPromotionModel>> Promises = new List<IPromise<CrossPromotionModel>>();
+                    List<IPromise<CrossPromotionModel>> promises = new List<IPromise<CrossPromotionModel>>();
 
                     foreach (var crossPromotionType in crossPromotionTypes)
                     {
                         if (CachedPromises.ContainsKey(crossPromotionType))
                         {
-                            Promises.Add(CachedPromises[crossPromotionType]);
+                            promises.Add(CachedPromises[crossPromotionType]);
                         }
                         else
                         {
-                            var Promise = CrossPromotionController.GetPromotion(crossPromotionType);
+                            var promise = CrossPromotionController.GetPromotion(crossPromotionType);
                             var type = crossPromotionType;
                             
-                            Promise.Catch((e) =>
+                            promise.Catch((e) =>
                             {
                                 CachedPromises.Remove(type);
                             });
 
-                            CachedPromises.Add(crossPromotionType, Promise);
-                            Promises.Add(Promise);
+                            CachedPromises.Add(crossPromotionType, promise);
+                            promises.Add(promise);
                         }
                     }
                     
-                    return Promise<CrossPromotionModel>.All(Promises);
+                    return Promise<CrossPromotionModel>.All(promises);
                 }).Then((crossPromotionData) =>
                 {
                     foreach (CrossPromotionModel crossPromo in crossPromotionData)
@@ -266,9 +266,9 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             
             string appAdTypeVideoPlayerKey = GetCrossPromoVideoPlayerKey(crossPromotionApp);
 
-            foreach (var VideoPlayerEntry in CrossPromotionVideoPlayer)
+            foreach (var videoPlayerEntry in CrossPromotionVideoPlayer)
             {
-                string key = VideoPlayerEntry.Key;
+                string key = videoPlayerEntry.Key;
                 
                 HideCrossPromo(null, null, key);
             }
@@ -298,8 +298,8 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             var promotions = CrossPromotionController.promotions;
             bool hasNotPromotion = promotions == null || !promotions.ContainsKey(adTypeString);
             
-            string appAdTypeVidePlayerKey = promotions == null || !promotions.ContainsKey(adTypeString) ? string.Empty : promotions[adTypeString].Slug + "_" + adTypeString;
-            bool hasNotVideoPlayer = CrossPromotionController.crossPromotionAdsTypes[crossPromotionType].isVideo && (CrossPromotionVideoPlayer == null || !CrossPromotionVideoPlayer.ContainsKey(appAdTypeVidePlayerKey));
+            string appAdTypeVideoPlayerKey = promotions == null || !promotions.ContainsKey(adTypeString) ? string.Empty : promotions[adTypeString].Slug + "_" + adTypeString;
+            bool hasNotVideoPlayer = CrossPromotionController.crossPromotionAdsTypes[crossPromotionType].isVideo && (CrossPromotionVideoPlayer == null || !CrossPromotionVideoPlayer.ContainsKey(appAdTypeVideoPlayerKey));
 
             return !(hasNotPromotion|| hasNotVideoPlayer);
         }

@@ -48,7 +48,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
 
         public override JSONObject ToJSON()
         {
-            var JsonAdsType = new JSONObject();
+            var jsonAdsType = new JSONObject();
             var json = new JSONObject();
             
             json.Add("url", URL);
@@ -57,9 +57,9 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             json.Add("disableSound", DisableSound);
             json.Add("doesLoop", DoesLoop);
             
-            JsonAdsType.Add(typeKey, json);
+            jsonAdsType.Add(typeKey, json);
 
-            return JsonAdsType;
+            return jsonAdsType;
         }
 
         public IPromise<Sprite> GetSprite()

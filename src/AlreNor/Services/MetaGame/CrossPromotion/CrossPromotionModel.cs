@@ -70,18 +70,18 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 return false;
             }
 
-            var CPJson = json["cross_promotion"].AsObject;
+            var crossPromotionJson = json["cross_promotion"].AsObject;
 
-            if (!CPJson.Has("links"))
+            if (!crossPromotionJson.Has("links"))
             {
                 return false;
             }
             
-            var medias = CPJson["medias"].AsObject;
+            var medias = crossPromotionJson["medias"].AsObject;
             
-            var links = CPJson["links"].AsObject;
+            var links = crossPromotionJson["links"].AsObject;
             
-            var trackingLinks = CPJson["impression_tracking_links"].AsObject;
+            var trackingLinks = crossPromotionJson["impression_tracking_links"].AsObject;
             
             Organization = new CrossPromotionOrganization(orgaJson);
             
@@ -111,7 +111,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         {
             var jsonData = new JSONObject();
             
-            var Orga = Organization.ToJSON();
+            var jsonOrganization = Organization.ToJSON();
             
             var cp = new JSONObject();
             
@@ -126,7 +126,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
             cp.Add("impression_tracking_links", jsonTrackingLinks);
             
             jsonData.Add("name", Name).Add("slug", Slug).Add("androidAppId", AndroidAppId).Add("iosAppId", iOSAppId).Add("weight", Weight).Add("icon_url", IconURL);
-            jsonData.Add("organization", Orga);
+            jsonData.Add("organization", jsonOrganization);
             jsonData.Add("cross_promotion", cp);
 
             return jsonData;
