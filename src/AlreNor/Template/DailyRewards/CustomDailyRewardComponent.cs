@@ -68,7 +68,7 @@ namespace AlreNor.Template.DailyRewards
                             ClaimButton.GetComponent<Image>().color = Color.grey;
                             dailyRewardProduct.SetState(DailyRewardProduct.STATE.CLAIMED);
                         }))
-                        .Catch((delegate (Exception error) { Debug.LogError((object) error); }));
+                        .Catch((delegate (Exception error) { Debug.LogError(error); }));
                 });
             }
 

@@ -13,10 +13,9 @@ namespace AlreNor.Services.MetaGame.DailyRewards
                 .Then(selectedApplication =>
                 {
                     var slug = selectedApplication.Slug;
-                    var _forceReset = forceReset;
                     return GamingCloud.ApplicationController.GetOne(
                         slug, 
-                        forceReset: _forceReset); 
+                        forceReset: forceReset); 
                 }).Then(application =>
                 {
                     return application.DailyReward;

@@ -274,9 +274,9 @@ namespace AlreNor.Services.MetaGame.DailyRewards
                                                                                                       new ActionToken(
                                                                                                           "daily_reward",
                                                                                                           args);
-                                                                                                  var responseAA =
+                                                                                                  var response =
                                                                                                       new JSONObject();
-                                                                                                  responseAA.Add(
+                                                                                                  response.Add(
                                                                                                       "action_token",
                                                                                                       actionToken
                                                                                                           .action_token);
