@@ -41,11 +41,11 @@ namespace AlreNor.Services.MetaGame.Achievements.Model
 			foreach (var product in Products)
 				productsJSONArray.Add(product);
 
-			var profileJSON = new JSONObject();
-			profileJSON.Add("products", productsJSONArray);
-			profileJSON.Add("profile", User);
+			var json = new JSONObject();
+			json.Add("products", productsJSONArray);
+			json.Add("profile", User);
 
-			return profileJSON;
+			return json;
 		}
 	}
 }

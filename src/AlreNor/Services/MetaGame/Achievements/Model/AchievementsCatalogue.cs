@@ -84,18 +84,18 @@ namespace AlreNor.Services.MetaGame.Achievements.Model
 			{
 				if (catalogue.IsEmpty)
 				{
-					CachedData cachedAchievement = null;
-					DataCache.GetOne<AchievementsCatalogue>(isAdmin ? ADMIN_CACHE_KEY : CACHE_KEY, out cachedAchievement);
-					if (cachedAchievement != null && cachedAchievement.Data != null)
+					CachedData cachedCatalogue = null;
+					DataCache.GetOne<AchievementsCatalogue>(isAdmin ? ADMIN_CACHE_KEY : CACHE_KEY, out cachedCatalogue);
+					if (cachedCatalogue != null && cachedCatalogue.Data != null)
 					{
-						AchievementsCatalogue achievementsCatalogue = cachedAchievement
+						AchievementsCatalogue achievementsCatalogue = cachedCatalogue
 							.Extract<AchievementsCatalogue>();
 						if (achievementsCatalogue != null)
 						{
 							catalogue = achievementsCatalogue;
 							catalogue.IsEmpty = false;
 							catalogue.Save(isAdmin);
-							catalogue.IsOutDated = !cachedAchievement.IsValid();
+							catalogue.IsOutDated = !cachedCatalogue.IsValid();
 						}
 					}
 				}
