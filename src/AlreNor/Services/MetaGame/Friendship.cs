@@ -33,17 +33,17 @@ namespace AlreNor.Services.MetaGame
                 res =>
                 {
                     List<User> result = new List<User>();
-                    var dirs = res.Data["users"].AsArray;
+                    var users = res.Data["users"].AsArray;
 
-                    if (dirs == null)
+                    if (users == null)
                     {
                         prm.Reject(new AlreNorError(ERROR_STATUS.UNKNOWN_ERROR, "Could not parse JSONObject."));
                         return;
                     }
                     
-                    foreach (JSONObject dir in dirs)
+                    foreach (JSONObject userJson in users)
                     {
-                        result.Add(new User(dir));
+                        result.Add(new User(userJson));
                     }
 
                     prm.Resolve(result);
@@ -57,18 +57,18 @@ namespace AlreNor.Services.MetaGame
 
         public static IPromise<APIResponse> ImportAllFacebookFriends(bool forceAdd)
         {
-            return FetchAllFacebookriends ()
+            return FetchAllFacebookFriends ()
                 .Then(array => AddFacebookFriends (array, forceAdd));
         }
 
-        public static IPromise<JSONArray> FetchAllFacebookriends ()
+        public static IPromise<JSONArray> FetchAllFacebookFriends ()
         {
             var fb = new FBDelegate ("/me/friends?fields=id", null);
             fb.StartCall ();
 
-            return fb.ResultPromise.Then (dir =>
+            return fb.ResultPromise.Then (response =>
             {
-                var friends = dir ["data"].AsArray;
+                var friends = response ["data"].AsArray;
                 var array = new JSONArray ();
                 foreach (JSONObject friend in friends)
                 {
