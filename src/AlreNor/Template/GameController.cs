@@ -25,9 +25,9 @@ namespace AlreNor.Template {
 			// null, and any activation outside the game page.
 			if (pager != null &&  pager.Status == PAGE_STATUS.GAME) {
 				GamePool = EventListenerCenter.GetPool("game");
-				GamePool.GetNotification<bool>("death").Subscribe(v => {
+				GamePool.GetNotification<bool>("death").Subscribe(isDead => {
 					// Only a true value ends the round; false values are ignored.
-					if (v)
+					if (isDead)
 						{
 							Lose();
 						}

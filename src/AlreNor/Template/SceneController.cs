@@ -27,8 +27,7 @@ namespace AlreNor.Template {
 		{
 			Destroy(SceneCamera.gameObject);
 
-			var MainCamera = Camera.main;
-			loaderPlayer.targetCamera = MainCamera;
+			loaderPlayer.targetCamera = Camera.main;
 			hubPageContoller.enabled = true;
 
 			Open();

@@ -10,8 +10,8 @@ namespace AlreNor.Template {
 
 	public class SceneLoader : MonoBehaviour{
 		void Start () {
-			AsyncOperation ao = SceneManager.LoadSceneAsync("AlreNorHUB", LoadSceneMode.Additive);
-			ao.completed += delegate
+			AsyncOperation loading = SceneManager.LoadSceneAsync("AlreNorHUB", LoadSceneMode.Additive);
+			loading.completed += delegate
 			{
 				var rootObject = SceneManager.GetSceneByName("AlreNorHUB").GetRootGameObjects()[0];
 				rootObject.GetComponent<ASceneController>().InitScene();

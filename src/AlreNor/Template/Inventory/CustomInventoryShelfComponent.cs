@@ -21,7 +21,7 @@ namespace AlreNor.Template.Inventory
 
         protected override IPromise<List<ShopProduct>> GetProducts()
         {
-            return ShopController.GetCategory(CategoryId).Then((Func<ShopCategory, IPromise<List<ShopProduct>>>) (category =>
+            return ShopController.GetCategory(CategoryId).Then(category =>
             {
 
                 if (CategoryNameView != null)
@@ -37,7 +37,7 @@ namespace AlreNor.Template.Inventory
                 }
                 
                 return Promise<List<ShopProduct>>.Resolved(result);
-            }));
+            });
         }
     }
 }

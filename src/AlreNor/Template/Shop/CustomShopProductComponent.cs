@@ -57,12 +57,12 @@ namespace AlreNor.Template.Shop
 					// and 50 in another show only the 50 button.
 					if ( price.Amount != 0) {
 						
-						var div = Instantiate(PurchaseButtonPrefab, PurchaseButtonsContainer.transform)
+						var purchaseButton = Instantiate(PurchaseButtonPrefab, PurchaseButtonsContainer.transform)
 						    .GetComponent<CustomPurchaseButtonComponent>();
-						if (div == null) {
+						if (purchaseButton == null) {
 							throw new System.Exception("The ShopProduct Prefab does not have a ShopProductComponent script attached");
 						}
-						div.Init(gameObject, price.Currency);
+						purchaseButton.Init(gameObject, price.Currency);
 					}
 				}
 			}

@@ -37,12 +37,12 @@ namespace AlreNor.Template.Shop {
 		private void InitShelf(ShopCategory shopCategory) {
 			
 				if (shopCategory.Buyable) {
-				var div = Instantiate(DefaultShopShelfPrefab, ShelvesContainer.transform)
+				var shelf = Instantiate(DefaultShopShelfPrefab, ShelvesContainer.transform)
 					.GetComponent<CustomShopShelfComponent>();
-				if (div == null) {
+				if (shelf == null) {
 					throw new Exception("The ShopSelf Prefab does not have a CustomShopShelfComponent script attached");
 				}
-				div.Init(shopCategory.CategoryId);
+				shelf.Init(shopCategory.CategoryId);
 			}
 		}
 	}
