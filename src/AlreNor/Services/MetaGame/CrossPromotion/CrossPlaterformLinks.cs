@@ -65,9 +65,7 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
                 return null;
             }
                     
-            string deviceID = string.Empty;
-
-            deviceID = SystemInfo.deviceUniqueIdentifier;
+            string deviceID = SystemInfo.deviceUniqueIdentifier;
             string appID = GamingCloud.ApplicationController.Application != null ? GamingCloud.ApplicationController.Application.Slug : UnityEngine.Application.identifier;
 
             JSONObject json = new JSONObject()

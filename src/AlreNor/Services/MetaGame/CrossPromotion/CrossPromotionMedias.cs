@@ -29,8 +29,6 @@ namespace AlreNor.Services.MetaGame.CrossPromotion
         {
             var mediaJson = json[typeKey].AsObject;
             URL = mediaJson["url"].AsString;
-            
-            URL = mediaJson["url"].AsString;
 				
             URL = URL.Replace (
                 "s3-eu-west-1.amazonaws.com/api.studio.example",
