@@ -126,7 +126,7 @@ namespace AlreNor.Services.MetaGame
                 bool isMe = userId.Equals(Session.Instance.Id);
                 string cacheKey = "UserAccount_" + userId;
                 JSONObject parameters = new JSONObject();
-                parameters.Add("user_id", (JSONNode)userId);
+                parameters.Add("user_id", userId);
 
                 if (isMe)
                 {

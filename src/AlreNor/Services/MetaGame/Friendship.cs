@@ -24,7 +24,7 @@ namespace AlreNor.Services.MetaGame
             }
 
             JSONObject parameters = new JSONObject();
-            parameters.Add("prefix", (JSONNode)prefix);
+            parameters.Add("prefix", prefix);
 
             RequestHandler.Post(
                 "/friendship/search",
@@ -72,7 +72,7 @@ namespace AlreNor.Services.MetaGame
                 var array = new JSONArray ();
                 foreach (JSONObject friend in friends)
                 {
-                    array.Add((JSONNode)friend["id"].AsString);
+                    array.Add(friend["id"].AsString);
                 }
                 return array;
             });
