@@ -93,22 +93,22 @@ namespace AlreNor.Tools.Extensions
         {
             // Kept axes come from the current rotation read back as Euler angles, so they are in
             // the 0 to 360 form Unity returns, not the values last assigned.
-            var pos = t.rotation.eulerAngles;
+            var euler = t.rotation.eulerAngles;
 
-            x = (float.IsNaN(x)) ? pos.x : x;
-            y = (float.IsNaN(y)) ? pos.y : y;
-            z = (float.IsNaN(z)) ? pos.z : z;
+            x = (float.IsNaN(x)) ? euler.x : x;
+            y = (float.IsNaN(y)) ? euler.y : y;
+            z = (float.IsNaN(z)) ? euler.z : z;
 
             t.rotation = Quaternion.Euler(x, y, z);
         }
 
         public static void SetLocalRotation(this Transform t, float x = Single.NaN, float y = Single.NaN, float z = Single.NaN)
         {
-            var pos = t.localRotation.eulerAngles;
+            var euler = t.localRotation.eulerAngles;
 
-            x = (float.IsNaN(x)) ? pos.x : x;
-            y = (float.IsNaN(y)) ? pos.y : y;
-            z = (float.IsNaN(z)) ? pos.z : z;
+            x = (float.IsNaN(x)) ? euler.x : x;
+            y = (float.IsNaN(y)) ? euler.y : y;
+            z = (float.IsNaN(z)) ? euler.z : z;
 
             t.localRotation = Quaternion.Euler(x, y, z);
         }
@@ -116,11 +116,11 @@ namespace AlreNor.Tools.Extensions
         // SCALER
         public static void SetScale(this Transform t, float x = Single.NaN, float y = Single.NaN, float z = Single.NaN)
         {
-            var pos = t.localScale;
+            var scale = t.localScale;
 
-            x = (float.IsNaN(x)) ? pos.x : x;
-            y = (float.IsNaN(y)) ? pos.y : y;
-            z = (float.IsNaN(z)) ? pos.z : z;
+            x = (float.IsNaN(x)) ? scale.x : x;
+            y = (float.IsNaN(y)) ? scale.y : y;
+            z = (float.IsNaN(z)) ? scale.z : z;
 
             t.localScale = new Vector3(x, y, z);
         }
@@ -156,9 +156,9 @@ namespace AlreNor.Tools.Extensions
         {
             // localScale returns a copy, so the axis is changed on a local vector and the whole
             // vector is written back.
-            var locaScale = t.localScale;
-            locaScale.x = scaleX;
-            t.localScale = locaScale;
+            var localScale = t.localScale;
+            localScale.x = scaleX;
+            t.localScale = localScale;
         }
 
         public static void SetScaleY(this GameObject go, float scaleY)
@@ -168,9 +168,9 @@ namespace AlreNor.Tools.Extensions
 
         public static void SetScaleY(this Transform t, float scaleY)
         {
-            var locaScale = t.localScale;
-            locaScale.y = scaleY;
-            t.localScale = locaScale;
+            var localScale = t.localScale;
+            localScale.y = scaleY;
+            t.localScale = localScale;
         }
 
         public static void SetScaleZ(this GameObject go, float scaleZ)
@@ -180,9 +180,9 @@ namespace AlreNor.Tools.Extensions
 
         public static void SetScaleZ(this Transform t, float scaleZ)
         {
-            var locaScale = t.localScale;
-            locaScale.z = scaleZ;
-            t.localScale = locaScale;
+            var localScale = t.localScale;
+            localScale.z = scaleZ;
+            t.localScale = localScale;
         }
 
         // CONVERT VECTOR2/3
@@ -206,10 +206,10 @@ namespace AlreNor.Tools.Extensions
     // COVER takes the larger ratio so the result covers the target, giving 200x100 in that
     // example. Any other mode takes the smaller ratio so the result fits inside, giving 100x50.
     // Either way the aspect ratio is kept and only sizeDelta changes.
-    float minScale = (fit == RESCALE_MODE.COVER) ? Mathf.Max(scaleW, scaleH) : Mathf.Min(scaleW, scaleH);
+    float scale = (fit == RESCALE_MODE.COVER) ? Mathf.Max(scaleW, scaleH) : Mathf.Min(scaleW, scaleH);
 
-    Rect fit_target = new Rect(0, 0, transform.sizeDelta.x * minScale, transform.sizeDelta.y * minScale);
-    transform.sizeDelta = new Vector2(fit_target.width, fit_target.height);
+    Rect fitted = new Rect(0, 0, transform.sizeDelta.x * scale, transform.sizeDelta.y * scale);
+    transform.sizeDelta = new Vector2(fitted.width, fitted.height);
 }
 
     }
