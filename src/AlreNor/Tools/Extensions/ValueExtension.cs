@@ -32,11 +32,11 @@ namespace AlreNor.Tools.Extensions
             var timer = 0f;
             while (timer < duration)
             {
-                var val = timer / duration;
-                val = val.Interpolate(easing);
+                var progress = timer / duration;
+                progress = progress.Interpolate(easing);
                 // The cast truncates toward zero: counting from 0 to 10 with linear easing, at 45%
                 // of the duration the step value is (int)4.5 = 4.
-                start = (int) (initialValue + (val * diff));
+                start = (int) (initialValue + (progress * diff));
                 stepAction(start);
                 yield return null;
                 timer += Time.realtimeSinceStartup - lastTime;
@@ -64,9 +64,9 @@ namespace AlreNor.Tools.Extensions
             var timer = 0f;
             while (timer < duration)
             {
-                var val = timer / duration;
-                val = val.Interpolate(easing);
-                start = initialValue + (val * diff);
+                var progress = timer / duration;
+                progress = progress.Interpolate(easing);
+                start = initialValue + (progress * diff);
                 stepAction(start);
 
                 yield return null;
@@ -84,9 +84,9 @@ namespace AlreNor.Tools.Extensions
             // start and diff are captured by the lambda, so each step is start plus diff times the
             // eased fraction. Easing is applied inside the float counter, not here.
             var diff = target - start;
-            0f.IncrementTo(1f, duration, val =>
+            0f.IncrementTo(1f, duration, progress =>
             {
-                stepAction(start + diff * val);
+                stepAction(start + diff * progress);
             }, finishAction, easing); 
         }
 
@@ -94,9 +94,9 @@ namespace AlreNor.Tools.Extensions
             Action finishAction = null, EasingFunctions easing = EasingFunctions.Linear)
         {
             var diff = target - start;
-            0f.IncrementTo(1f, duration, val =>
+            0f.IncrementTo(1f, duration, progress =>
             {
-                stepAction(start + diff * val);
+                stepAction(start + diff * progress);
             }, finishAction, easing); 
         }
 
@@ -158,11 +158,11 @@ namespace AlreNor.Tools.Extensions
         {
             // Parses dash-separated hex pairs, the form BitConverter.ToString writes: "0A-FF"
             // gives {10, 255}. A part that is not valid hex throws.
-            string[] arr = str.Split('-');
-            byte[] array = new byte[arr.Length];
-            for (int i = 0; i < arr.Length; ++i )
-                array[i] = Convert.ToByte(arr[i], 16);
-            return array;
+            string[] hexPairs = str.Split('-');
+            byte[] bytes = new byte[hexPairs.Length];
+            for (int i = 0; i < hexPairs.Length; ++i )
+                bytes[i] = Convert.ToByte(hexPairs[i], 16);
+            return bytes;
         }
         
         public static Texture2D ToTexture2D(this byte[] array, int width, int height) {
