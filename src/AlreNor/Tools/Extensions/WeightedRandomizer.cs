@@ -63,13 +63,13 @@ namespace AlreNor.Tools.Extensions
             // which is below 3, and the second item is chosen. Draws from 1 to 4 all pick it,
             // three times out of four.
             // Random.value can be 1: % 1 keeps the draw below the sum.
-            double weightsSum = UnityEngine.Random.value % 1 * GetWeightsSum();
+            double draw = UnityEngine.Random.value % 1 * GetWeightsSum();
 
             foreach (var entry in pool)
             {
-                if(weightsSum < entry.Weight)
+                if(draw < entry.Weight)
                     return entry.Item;
-                weightsSum -= entry.Weight;
+                draw -= entry.Weight;
             }
             throw new Exception("This code is unreachable");
         }
