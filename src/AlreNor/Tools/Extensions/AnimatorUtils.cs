@@ -13,9 +13,8 @@ namespace AlreNor.Tools.Extensions
 			yield return null;
 			yield return new WaitUntil(() =>
 			{
-				bool isOverOrChanged = animator.GetCurrentAnimatorStateInfo(layerIndex).normalizedTime >= 1f
+				return animator.GetCurrentAnimatorStateInfo(layerIndex).normalizedTime >= 1f
 					|| !animator.GetCurrentAnimatorStateInfo(layerIndex).IsName(stateName);
-				return isOverOrChanged;
 			});
 
 		}

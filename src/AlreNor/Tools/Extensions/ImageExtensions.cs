@@ -34,17 +34,14 @@ namespace AlreNor.Tools.Extensions
 
 		public static byte[] GetBytes(this Texture2D texture)
 		{
-            byte[] bytes = null;
-
             try
 			{
-                bytes = texture.EncodeToPNG();
-                return bytes;
+                return texture.EncodeToPNG();
             }
             catch (Exception e)
 			{
                 ShellLog.LogError(e);
-                return bytes;
+                return null;
             }
 		}
 
