@@ -7,10 +7,10 @@ namespace AlreNor.Tools.Extensions
 {
     public static class DictionnaryExtensions
     {
-        public static Dictionary<X, Y> Fuse<X,Y>(this IEnumerable<Dictionary<X,Y>> dict)
+        public static Dictionary<X, Y> Fuse<X,Y>(this IEnumerable<Dictionary<X,Y>> dictionaries)
         {
             var dictionary = new Dictionary<X, Y>();
-            return dict
+            return dictionaries
                 .Aggregate(dictionary, (current, subDict) => 
                         current.Concat(subDict).GroupBy(d => d.Key).ToDictionary(d => d.Key, d => d.First().Value)
                     );
@@ -30,12 +30,12 @@ namespace AlreNor.Tools.Extensions
             }
         }
 
-        public static string IntoString<X,Y>(this Dictionary<X, Y> dir)
+        public static string IntoString<X,Y>(this Dictionary<X, Y> dict)
         {
             var builder = new StringBuilder();
 
             builder.Append("Directory<" + typeof(X) + ", " + typeof(Y) + "> :");
-            foreach(var row in dir)
+            foreach(var row in dict)
             {
                 builder.Append("\nKey : " + row.Key + " - Value : " + row.Value);
             }
@@ -77,10 +77,10 @@ namespace AlreNor.Tools.Extensions
             return jsonDict;
         }
 
-        public static void DeepClear<X, Y>(this Dictionary<X, List<Y>> dir)
+        public static void DeepClear<X, Y>(this Dictionary<X, List<Y>> dict)
         {
-            foreach(var key in dir.Keys)
-                dir[key].Clear();
+            foreach(var key in dict.Keys)
+                dict[key].Clear();
         } 
     }
 }

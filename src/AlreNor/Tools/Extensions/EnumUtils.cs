@@ -35,9 +35,9 @@ namespace AlreNor.Tools.Extensions
             return values[index % values.Count];
         }
 
-        public static bool HasFlag(int me, int flag)
+        public static bool HasFlag(int value, int flag)
         {
-            return (me & flag) == flag;
+            return (value & flag) == flag;
         }
     }
 }

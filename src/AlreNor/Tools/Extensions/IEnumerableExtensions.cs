@@ -9,14 +9,14 @@ namespace AlreNor.Tools.Extensions
         /// <summary>
         /// Add a new element in lazy enumeration
         /// </summary>
-        /// <param name="bas">Base of the enumeration</param>
+        /// <param name="source">Base of the enumeration</param>
         /// <param name="newElem">New element</param>
         /// <typeparam name="X">Enumeration type</typeparam>
         /// <returns></returns>
-        public static IEnumerable<X> Add<X>(this IEnumerable<X> bas, X newElem)
+        public static IEnumerable<X> Add<X>(this IEnumerable<X> source, X newElem)
         {
             var list = new List<X>();
-            foreach (var elem in bas)
+            foreach (var elem in source)
             {
                 list.Add(elem);
             }
