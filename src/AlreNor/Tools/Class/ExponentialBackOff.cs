@@ -41,13 +41,13 @@ namespace AlreNor.Tools.Class
             get { return _currentDelay; }
         }
 
-        public ExponentialBackOff(Action<int> actionToRepeat, float intitialTimeToWait = 1f, float multiplicator = 2f,
+        public ExponentialBackOff(Action<int> actionToRepeat, float initialTimeToWait = 1f, float multiplicator = 2f,
             int maximumRepetition = Int32.MaxValue)
         {
             _actionToRepeat = actionToRepeat;
             _multiplicator = multiplicator;
             _maximumRepetition = maximumRepetition;
-            _initialTimeToWait = intitialTimeToWait;
+            _initialTimeToWait = initialTimeToWait;
             Reset();
         }
 
