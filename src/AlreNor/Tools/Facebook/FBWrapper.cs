@@ -11,7 +11,7 @@ namespace AlreNor.Tools.Facebook
 {
     public class FBDelegate
     {
-        FacebookDelegate<IGraphResult> Deleg;
+        FacebookDelegate<IGraphResult> graphCallback;
 
         private Promise<JSONObject> resultPromise;
         public IPromise<JSONObject> ResultPromise => resultPromise;
@@ -31,7 +31,7 @@ namespace AlreNor.Tools.Facebook
             }
             this.parameters = parameters;
 
-            Deleg = (IGraphResult result) =>
+            graphCallback = (IGraphResult result) =>
             {
                 if (result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.ResultDictionary == null)
                 {
@@ -45,7 +45,7 @@ namespace AlreNor.Tools.Facebook
 
         public void StartCall()
         {
-            MainThreadExecutor.ExecuteInUpdate(() => FB.API(route, HttpMethod.GET, Deleg, parameters));
+            MainThreadExecutor.ExecuteInUpdate(() => FB.API(route, HttpMethod.GET, graphCallback, parameters));
         }
     }
 
@@ -137,12 +137,12 @@ namespace AlreNor.Tools.Facebook
                 this.logInPromise.Reject(new Exception("User cancelled login"));
                 return;
             }
-            FBDelegate delegate1 = new FBDelegate("me?fields=id, first_name, last_name, gender, email, birthday, location", null);
+            FBDelegate profileRequest = new FBDelegate("me?fields=id, first_name, last_name, gender, email, birthday, location", null);
 
-            delegate1.ResultPromise.Then(js =>
+            profileRequest.ResultPromise.Then(profile =>
             {
-                js.Add("access_token", result.AccessToken.TokenString);
-                this.logInPromise.Resolve(js);
+                profile.Add("access_token", result.AccessToken.TokenString);
+                this.logInPromise.Resolve(profile);
             })
             .Catch(err =>
             {
@@ -150,7 +150,7 @@ namespace AlreNor.Tools.Facebook
             })
             .Done();
 
-            delegate1.StartCall();
+            profileRequest.StartCall();
         }
     }
 }
