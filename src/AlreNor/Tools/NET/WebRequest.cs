@@ -145,12 +145,12 @@ namespace AlreNor.Tools.NET
 
         static IEnumerator DownloadTextFileCoroutine(string url, Promise<string> promise)
         {
-            WWW w = new WWW(url);
-            yield return w;
-            if (w.error != null || string.IsNullOrEmpty(w.text))
-                promise.Reject(new SystemException(w.error));
+            WWW www = new WWW(url);
+            yield return www;
+            if (www.error != null || string.IsNullOrEmpty(www.text))
+                promise.Reject(new SystemException(www.error));
             else
-                promise.Resolve(w.text);
+                promise.Resolve(www.text);
         }
 
 
@@ -159,14 +159,14 @@ namespace AlreNor.Tools.NET
             UriBuilder uriBuilder = new UriBuilder(url);
             string queryParameters = string.Empty;
 
-            var remainingParam = 1;
+            var paramNumber = 1;
             foreach(var key in queryStrings.Keys)
             {
                 queryParameters += key + "=" + Uri.EscapeDataString((string)queryStrings[key]);
-                if (queryStrings.Count != remainingParam)
+                if (queryStrings.Count != paramNumber)
                     queryParameters += "&";
 
-                ++remainingParam;
+                ++paramNumber;
             }
 
             if (uriBuilder.Query != null && uriBuilder.Query.Length > 1)
