@@ -91,7 +91,7 @@ namespace AlreNor.Tools.Unity
         {
         }
 
-        static string _getFilePath(string path, WorkspaceSettings.ENVIRONMENT? environment)
+        static string GetFilePath(string path, WorkspaceSettings.ENVIRONMENT? environment)
         {
             if (Application.isPlaying)
             {
@@ -99,8 +99,8 @@ namespace AlreNor.Tools.Unity
             }
             
             // Directory can not exist so we create a new directory.
-            string folder = Application.streamingAssetsPath + "/" + path;
-            string pathToFolder = folder.Remove(folder.LastIndexOf('/'));
+            string fullPath = Application.streamingAssetsPath + "/" + path;
+            string pathToFolder = fullPath.Remove(fullPath.LastIndexOf('/'));
             if (pathToFolder != string.Empty && !Directory.Exists(pathToFolder))
             {
                 Directory.CreateDirectory(pathToFolder);
