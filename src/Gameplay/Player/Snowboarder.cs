@@ -128,9 +128,9 @@ namespace Gameplay.Player
             lastBoosterTriggerTime = Mathf.NegativeInfinity;
             lastMalusTriggerTime = Time.time - malusDuration;
 
-            var a = GetComponent<SnowBoardController>();
-            if (a != null)
-                a.enabled = !IsBot;
+            var controller = GetComponent<SnowBoardController>();
+            if (controller != null)
+                controller.enabled = !IsBot;
             GetComponent<IAController>().enabled = IsBot;
 
             ragdollRoot.SetActive(false);
@@ -229,7 +229,7 @@ namespace Gameplay.Player
 
                 boosterFxDuration = 1.5f;
                 var trailActive = Time.time - lastBoosterTriggerTime < boosterFxDuration;
-                if((bool)fxTrailBoost) fxTrailBoost.SetActive(trailActive);
+                if(fxTrailBoost) fxTrailBoost.SetActive(trailActive);
 
                 GetComponentInChildren<Stickman>().XBlend = acceleration.x / TurningForce;
             }
@@ -337,9 +337,9 @@ namespace Gameplay.Player
             // Kill collider, eject ragdoll
             GetComponent<Collider>().enabled = false;
             GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
-            var temp = GetComponentInChildren<CameraTarget>().transform;
-            temp.SetParent(ragdollRoot.transform.GetChild(0));
-            temp.localPosition = Vector3.zero;
+            var cameraTarget = GetComponentInChildren<CameraTarget>().transform;
+            cameraTarget.SetParent(ragdollRoot.transform.GetChild(0));
+            cameraTarget.localPosition = Vector3.zero;
             ragdollRoot.SetActive(true);
 
             // Knock board off
