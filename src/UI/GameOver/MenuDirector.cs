@@ -19,8 +19,8 @@ namespace UI.GameOver
         [SerializeField] private Animator leaderBoardAnimator;
     
         public const int GameSceneIndex = 0;
-        private const int MetaGameSceneIndex = 1;
-        private const int LootBoxSceneIndex = 2;
+        private const int MainSceneIndex = 1;
+        private const int MetaGameSceneIndex = 2;
         
 
         private readonly List<string> finishers = new List<string>();
@@ -78,7 +78,6 @@ namespace UI.GameOver
             }
             else
             {
-                bool aVictory = isVictory;
                 bool isWinning = isVictory && playerLeading;
                 finishLineMenu.gameObject.SetActive(true);
                 finishLineMenu.GetComponent<Animator>().Play(isWinning ? "SpecialWin" : "SpecialLoose", 0, 0);
@@ -89,7 +88,7 @@ namespace UI.GameOver
                 }
                 else
                 {
-                    if (aVictory)
+                    if (isVictory)
                     {
                         collectButton.SetupAsContinue();
                     }
@@ -148,7 +147,7 @@ namespace UI.GameOver
             for (var i = 0; i < leaderBoardLabels.Count; i++)
             {
                 var label = leaderBoardLabels[i];
-                var otherPlayer = label.text = GetPlayerNameByIndex(i);
+                label.text = GetPlayerNameByIndex(i);
                 if (i == RankIndicator.LastPlayerRank - 1)
                 {
                     label.text = "你";
@@ -180,7 +179,7 @@ namespace UI.GameOver
         {
             if (withMetaGameTransition)
             {
-                SceneManager.LoadScene(LootBoxSceneIndex);
+                SceneManager.LoadScene(MetaGameSceneIndex);
                 return;
             }
 
@@ -194,7 +193,7 @@ namespace UI.GameOver
 
         public static void GoToMainScene()
         {
-            SceneManager.LoadScene(MetaGameSceneIndex);
+            SceneManager.LoadScene(MainSceneIndex);
         }
 
         private void Update()
