@@ -18,7 +18,7 @@ namespace UI
             Time.timeScale = 1;
 
             animator = GetComponent<Animator>();
-            index = LevelBuilder.CurrentLevelIndex % 4;
+            index = LevelBuilder.CurrentLevelIndex % LevelBuilder.SpecialLevelInterval;
             animator.SetInteger("index", index);
         }
 

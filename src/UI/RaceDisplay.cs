@@ -25,7 +25,7 @@ namespace UI
 		{
 			base.Awake();
 
-			int nextMilestoneLevelIndex = intervalStart + 4;
+			int nextMilestoneLevelIndex = intervalStart + LevelDesign.LevelBuilder.SpecialLevelInterval;
 			left = nextMilestoneLevelIndex - (LevelDesign.LevelBuilder.CurrentLevelIndex + offset);
 
             if (left + offset == 0)

@@ -15,7 +15,7 @@ namespace UI.StartMenu
 
         protected void Awake()
         {
-            intervalStart = Mathf.FloorToInt(LevelBuilder.CurrentLevelIndex / 4f) * 4;
+            intervalStart = Mathf.FloorToInt(LevelBuilder.CurrentLevelIndex / (float)LevelBuilder.SpecialLevelInterval) * LevelBuilder.SpecialLevelInterval;
             GetComponent<Text>().text = $"{prefix}{intervalStart + offset}{suffix}";
         }
     }
