@@ -24,26 +24,26 @@ namespace UI.LootBox
 
         void Awake()
         {
-            JObject o = (JObject)JsonConvert.DeserializeObject((Resources.Load("test") as TextAsset).text);
-            if (o != null)
+            JObject json = (JObject)JsonConvert.DeserializeObject((Resources.Load("test") as TextAsset).text);
+            if (json != null)
             {
-                ShopCategory category = new ShopCategory(o);
+                ShopCategory category = new ShopCategory(json);
                 CategoryLoaded(category);
             }
         }
 
         private static string DetermineRandomSkin(ShopCategory skins)
         {
-            List<ShopProduct> booleans = skins.Products
+            List<ShopProduct> lockedSkins = skins.Products
                 .Select(kv => kv.Value)
                 .ToList()
                 .FindAll(p => !p.IsOwned);
 
             string skinId = string.Empty;
 
-            if (booleans.Count != 0)
+            if (lockedSkins.Count != 0)
             {
-                skinId = booleans.RandomElement().ProductId;
+                skinId = lockedSkins.RandomElement().ProductId;
             }
 
             return skinId;

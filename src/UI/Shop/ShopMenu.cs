@@ -53,10 +53,10 @@ namespace UI.Shop
         void Start()
         {
             ShopCategory category = null;
-            JObject o = (JObject)JsonConvert.DeserializeObject((Resources.Load("test") as TextAsset).text);
-            if (o != null)
+            JObject json = (JObject)JsonConvert.DeserializeObject((Resources.Load("test") as TextAsset).text);
+            if (json != null)
             {
-                category = new ShopCategory(o);
+                category = new ShopCategory(json);
             }
             
             CategoryLoaded(category);

@@ -27,9 +27,9 @@ namespace UI.Shop
             }
 
             product = skin;
-            Text t = GetComponentInChildren<Text>();                        
-            if (t != null)
-                t.text = skin.Name;
+            Text label = GetComponentInChildren<Text>();                        
+            if (label != null)
+                label.text = skin.Name;
 
             if (skin.Quantity > 0)
                 for (int i = 0; i < trans.Length; i++)
@@ -46,9 +46,9 @@ namespace UI.Shop
         {
             selecticon.gameObject.SetActive(false);
             product = skin;
-            Text t = GetComponentInChildren<Text>();            
-            if (t != null)
-                t.text = skin.Name;
+            Text label = GetComponentInChildren<Text>();            
+            if (label != null)
+                label.text = skin.Name;
 
             if (skin.Quantity > 0)
                 for (int i = 0; i < trans.Length; i++)
@@ -81,23 +81,23 @@ namespace UI.Shop
         public void UpdateState()
         {
             bool unlocked = product.IsOwned;
-            var comp = GetComponent<Animator>();
+            var animator = GetComponent<Animator>();
 
             GetComponentInChildren<Button>().interactable = unlocked && ShopMenu.CurrentSkin != product.ProductId;
 
             if (ShopMenu.CurrentSkin == product.ProductId)
             {
                 selecticon.gameObject.SetActive(true);
-                comp.Play("Active");
+                animator.Play("Active");
             }
             else if (unlocked)
             {
                 selecticon.gameObject.SetActive(false);
-                comp.Play("Unlocked");
+                animator.Play("Unlocked");
             }
             else
             {
-                comp.Play("Locked");
+                animator.Play("Locked");
             }
         }
     }
