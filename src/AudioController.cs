@@ -29,22 +29,22 @@ public class AudioController
         audio.volume = sound;
     }
 
-    public void SetAudioClip(AudioClip[] temp)
+    public void SetAudioClip(AudioClip[] clips)
     {
-        if (temp == null || temp.Length == 0)
+        if (clips == null || clips.Length == 0)
         {
             return;
         }
-        audioClips = temp;
+        audioClips = clips;
     }
 
-    public void SetAudioSource(AudioSource temp)
+    public void SetAudioSource(AudioSource source)
     {
-        if (temp == null)
+        if (source == null)
         {
             return;
         }
-        audio = temp;
+        audio = source;
     }
 
     public bool PlayAudio (string sourcename, bool isLoop = false, bool iswait = false)
@@ -63,14 +63,14 @@ public class AudioController
         // sound keeps going.
         if (iswait && audio.isPlaying)
         {
-            GameObject o = MonoBehaviour.Instantiate(audio.gameObject);
-            AudioSource source = o.GetComponent<AudioSource>();
+            GameObject clone = MonoBehaviour.Instantiate(audio.gameObject);
+            AudioSource source = clone.GetComponent<AudioSource>();
             source.clip = clip;
             source.loop = isLoop;
             source.Play();
             if (!isLoop)
             {
-                MonoBehaviour.Destroy(o, clip.length);
+                MonoBehaviour.Destroy(clone, clip.length);
             }
         }
         else
