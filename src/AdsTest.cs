@@ -21,7 +21,7 @@ public class AdsTest : MonoBehaviour
     /// <summary>
     /// Banner toggle state, starting false, so the first DisplayBanner call hides the banner.
     /// </summary>
-    private bool sw = false;
+    private bool showBannerNext = false;
 
     void Start()
     {
@@ -73,14 +73,14 @@ public class AdsTest : MonoBehaviour
 
     public void DisplayBanner() 
     { 
-        // The banner is shown when sw is true, then the flag flips, so calls alternate: hide,
-        // show, hide.
-        if(sw)
+        // The banner is shown when showBannerNext is true, then the flag flips, so calls
+        // alternate: hide, show, hide.
+        if(showBannerNext)
             AdsCenter.Instance.DisplayBanner();
         else 
             AdsCenter.Instance.HideBanner(); 
         
-        sw = !sw;
+        showBannerNext = !showBannerNext;
     }
 
     /// <summary>
