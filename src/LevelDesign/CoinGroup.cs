@@ -13,9 +13,9 @@ namespace LevelDesign
 		{
 			if (string.IsNullOrEmpty(groupTag))
 			{
-				string ErrorMsg = "CoinGroup without a tag !";
-				Debug.LogError(ErrorMsg);
-				gameObject.name = ErrorMsg;
+				string errorMsg = "CoinGroup without a tag !";
+				Debug.LogError(errorMsg);
+				gameObject.name = errorMsg;
 			}
 			else
 			{
@@ -25,8 +25,8 @@ namespace LevelDesign
 
 		private void UpdateName()
 		{
-			int SpawnCount = GetSpawnCount();
-			gameObject.name = string.Format("CoinGroup({0})[{1}]", groupTag, SpawnCount);
+			int spawnCount = GetSpawnCount();
+			gameObject.name = string.Format("CoinGroup({0})[{1}]", groupTag, spawnCount);
 		}
 
 		private int GetSpawnCount()

@@ -48,15 +48,15 @@ namespace UI
 
         static Texture2D ToTexture2D(Texture tex)
         {
-            Texture2D d = new Texture2D(tex.width, tex.height);
+            Texture2D copy = new Texture2D(tex.width, tex.height);
             RenderTexture prev = RenderTexture.active;
 
             RenderTexture.active = (RenderTexture)tex;
-            d.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0);
-            d.Apply(updateMipmaps: false);
+            copy.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0);
+            copy.Apply(updateMipmaps: false);
             RenderTexture.active = prev;
 
-            return d;
+            return copy;
         }
     }
 }

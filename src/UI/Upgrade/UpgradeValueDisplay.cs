@@ -19,8 +19,8 @@ namespace UI.Upgrade
         {
             const int MAX_UPGRADE_LEVEL = 50;
             
-            float level = GetComponentInParent<UpgradeMenu>().GetUpgradeLevel(type) / (float)MAX_UPGRADE_LEVEL;
-            GetComponent<Text>().text = $"{level * (max - min) + min:F1}{unit}";
+            float levelRatio = GetComponentInParent<UpgradeMenu>().GetUpgradeLevel(type) / (float)MAX_UPGRADE_LEVEL;
+            GetComponent<Text>().text = $"{levelRatio * (max - min) + min:F1}{unit}";
         }
     }
 }
