@@ -9,7 +9,6 @@ namespace UI.GameOver
     {
         private void Update()
         {
-            string s = $"{RankIndicator.LastPlayerRank}";
             GetComponent<Text>().text = $"{RankIndicator.LastPlayerRank}";
         }
     }
