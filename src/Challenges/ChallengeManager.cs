@@ -133,13 +133,13 @@ namespace Challenges
             }
             else
             {
-                var challengeHistory = new ChallengeCompletionLog
+                var newEntry = new ChallengeCompletionLog
                 {
                     type = completedChallenge.type,
                     completionCount = 1,
                     lastCompletion = DateTime.UtcNow
                 };
-                challengeCompletionHistory.Add(challengeHistory);                
+                challengeCompletionHistory.Add(newEntry);                
             }
             DataSave.Set("challenge_history", challengeCompletionHistory);
         }
@@ -185,9 +185,9 @@ namespace Challenges
                 return neverSeenBeforeTypes.GetRandomElement();
             }
 
-            var lessFrequentType = challengeCompletionHistory.Min(c => c.completionCount);
+            var lowestCompletionCount = challengeCompletionHistory.Min(c => c.completionCount);
             var lessFrequentChallengeEntries = challengeCompletionHistory
-                .Where(c => c.completionCount == lessFrequentType)
+                .Where(c => c.completionCount == lowestCompletionCount)
                 .ToList();
             if (lessFrequentChallengeEntries.Count > 1)
             {
