@@ -167,7 +167,7 @@ namespace UI.GameOver
                 return finishers[index];
             }
 
-            return RankIndicator.GetRankByIndex(index);
+            return RankIndicator.GetNameByIndex(index);
         }
 
         public void Collect(int amount)

@@ -70,7 +70,7 @@ namespace UI.InGame
 
         public static int LastPlayerRank { get; private set; } = -1;
 
-        public static string GetRankByIndex(int index)
+        public static string GetNameByIndex(int index)
         {
             return index >= contenders.Count || index < 0 ? string.Empty : contenders[index].name;
         }
