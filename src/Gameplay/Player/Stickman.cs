@@ -100,7 +100,7 @@ namespace Gameplay.Player
 
             if (!isInWaitMode && !isDead)
             {
-                SetSnowSnowEmission(!InAir);
+                SetSnowEmission(!InAir);
                 SetTrails(InAir);
             }
         }
@@ -120,7 +120,7 @@ namespace Gameplay.Player
 
         public void WaitMode()
         {
-            SetSnowSnowEmission(false);
+            SetSnowEmission(false);
             GetComponentInChildren<Animator>().Play("Wait", 0, Random.Range(0f, 1f));
             isInWaitMode = true;
         }
@@ -164,7 +164,7 @@ namespace Gameplay.Player
                 TriggerLandingAnimation(collisionForce);
             }
         }
-        void SetSnowSnowEmission(bool isActive)
+        void SetSnowEmission(bool isActive)
         {
             foreach (var p in trailParticles)
                 p.enableEmission = isActive;
@@ -205,7 +205,7 @@ namespace Gameplay.Player
             GetComponentInChildren<Animator>().enabled = false;
             InAir = false;
             isDead = true;
-            SetSnowSnowEmission(false);
+            SetSnowEmission(false);
             SetTrails(true);
         }
 
