@@ -1,5 +1,5 @@
 // Stand-in for the TypeReferences library (TypeReferences.ClassGrouping): the rest of it is in
-// src/TypeReferences/ClassTypeReference.cs.
+// src/TypeReferences/ClassTypeConstraintAttribute.cs.
 namespace TypeReferences
 {
     public enum ClassGrouping
